@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class iOSHapticFeedbackExample : MonoBehaviour
+{
+    void OnGUI()
+    {
+        // Casts indices 0 to 6 to the feedback type, one 50 px button per value, stacked 60 px
+        // apart.
+        for (int i = 0; i < 7; i++)
+        {
+            if (GUI.Button(new Rect(0, i * 60, 300, 50), "Trigger " + (iOSHapticFeedback.iOSFeedbackType)i))
+            {
+                iOSHapticFeedback.Instance.Trigger((iOSHapticFeedback.iOSFeedbackType)i);
+            }
+        }
+    }
+}
