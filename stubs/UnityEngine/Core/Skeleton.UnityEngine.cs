@@ -238,6 +238,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => throw null;
         public static bool GetMouseButtonUp(int button) => throw null;
         public static Vector2 mouseScrollDelta => throw null;
+        public static string inputString => throw null;
         public static bool GetKey(KeyCode key) => throw null;
     }
 }
@@ -251,4 +252,49 @@ namespace AOT
 {
     [System.AttributeUsage(System.AttributeTargets.Method)]
     public class MonoPInvokeCallbackAttribute : System.Attribute { public MonoPInvokeCallbackAttribute(System.Type type) { } }
+}
+// contract: Unity members the stand-in's own parts use (beyond what src calls)
+namespace UnityEngine
+{
+    public partial class GameObject
+    {
+        public GameObject(string name, params System.Type[] components) { }
+        public bool activeInHierarchy => throw null;
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => throw null;
+        public T GetComponentInParent<T>() => throw null;
+        public bool CompareTag(string tag) => throw null;
+        public Component AddComponent(System.Type componentType) => throw null;
+        public Component GetComponent(System.Type type) => throw null;
+    }
+    public partial class Component
+    {
+        public T GetComponentInChildren<T>() => throw null;
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => throw null;
+        public Component GetComponent(System.Type type) => throw null;
+        public bool CompareTag(string tag) => throw null;
+    }
+    public partial class Behaviour { public bool isActiveAndEnabled => throw null; }
+    public partial class Object
+    {
+        public int GetInstanceID() => throw null;
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => throw null;
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => throw null;
+    }
+    public partial class Transform
+    {
+        public int GetSiblingIndex() => throw null;
+        public void SetSiblingIndex(int index) => throw null;
+        public Transform root => throw null;
+        public Transform Find(string n) => throw null;
+        public Vector3 lossyScale => throw null;
+        public Vector3 InverseTransformDirection(Vector3 direction) => throw null;
+        public Vector3 TransformVector(Vector3 vector) => throw null;
+    }
+    public static partial class Time
+    {
+        public static float time => throw null;
+        public static int frameCount => throw null;
+        public static float unscaledDeltaTime => throw null;
+        public static float unscaledTime => throw null;
+    }
 }

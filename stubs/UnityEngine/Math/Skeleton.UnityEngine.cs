@@ -217,3 +217,113 @@ namespace UnityEngine
     public partial struct Bounds { public static bool operator ==(Bounds a, Bounds b) => throw null; }
     public partial struct Color { public static bool operator ==(Color a, Color b) => throw null; }
 }
+// contract: Unity members the stand-in's own parts use (beyond what src calls)
+namespace UnityEngine
+{
+    public partial struct Matrix4x4
+    {
+        public float m02, m03, m12, m13, m22, m23, m30, m31, m32, m33;
+        public Matrix4x4 inverse => throw null;
+        public Matrix4x4 transpose => throw null;
+        public Quaternion rotation => throw null;
+        public static Matrix4x4 zero => throw null;
+        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar) => throw null;
+        public static Matrix4x4 Scale(Vector3 vector) => throw null;
+        public Vector3 MultiplyPoint(Vector3 point) => throw null;
+        public Vector3 MultiplyVector(Vector3 vector) => throw null;
+        public Vector4 GetRow(int index) => throw null;
+        public void SetColumn(int index, Vector4 column) => throw null;
+        public void SetRow(int index, Vector4 row) => throw null;
+        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector) => throw null;
+    }
+    public partial struct Quaternion
+    {
+        public Quaternion(float x, float y, float z, float w) { throw null; }
+        public static Quaternion AngleAxis(float angle, Vector3 axis) => throw null;
+        public static float Dot(Quaternion a, Quaternion b) => throw null;
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => throw null;
+        public static Quaternion LookRotation(Vector3 forward) => throw null;
+        public Quaternion normalized => throw null;
+    }
+    public partial struct Vector2
+    {
+        public static Vector2 Scale(Vector2 a, Vector2 b) => throw null;
+        public static Vector2 operator /(Vector2 a, float d) => throw null;
+        public static Vector2 operator *(Vector2 a, Vector2 b) => throw null;
+        public static Vector2 up => throw null;
+        public static Vector2 right => throw null;
+        public float this[int index] { get => throw null; set => throw null; }
+    }
+    public partial struct Vector3
+    {
+        public static Vector3 Scale(Vector3 a, Vector3 b) => throw null;
+        public static Vector3 Min(Vector3 a, Vector3 b) => throw null;
+        public static Vector3 Max(Vector3 a, Vector3 b) => throw null;
+        public static float Angle(Vector3 from, Vector3 to) => throw null;
+        public static Vector3 Project(Vector3 vector, Vector3 onNormal) => throw null;
+        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => throw null;
+        public static Vector3 Normalize(Vector3 value) => throw null;
+        public float this[int index] { get => throw null; set => throw null; }
+    }
+    public partial struct Vector4
+    {
+        public float y, z;
+        public static implicit operator Vector4(Vector3 v) => throw null;
+        public static Vector4 operator *(Vector4 a, float d) => throw null;
+        public static Vector4 operator +(Vector4 a, Vector4 b) => throw null;
+        public static Vector4 operator -(Vector4 a, Vector4 b) => throw null;
+        public static Vector4 zero => throw null;
+    }
+    public partial struct Bounds
+    {
+        public Vector3 min { get => throw null; set => throw null; }
+        public Vector3 max { get => throw null; set => throw null; }
+        public void SetMinMax(Vector3 min, Vector3 max) => throw null;
+        public void Encapsulate(Vector3 point) => throw null;
+        public bool IntersectRay(Ray ray, out float distance) => throw null;
+        public void Expand(float amount) => throw null;
+    }
+    public partial struct Rect
+    {
+        public float x, y, width, height;
+        public float xMin => throw null;
+        public float yMin => throw null;
+        public float xMax => throw null;
+        public float yMax => throw null;
+        public Vector2 center => throw null;
+        public Vector2 position => throw null;
+        public Vector2 min => throw null;
+        public Vector2 max => throw null;
+        public bool Contains(Vector2 point) => throw null;
+    }
+    public partial struct Ray { public Ray(Vector3 origin, Vector3 direction) { throw null; } }
+    public partial struct Color
+    {
+        public static Color clear => throw null;
+        public static Color operator *(Color a, float b) => throw null;
+        public static implicit operator Vector4(Color c) => throw null;
+    }
+    public partial struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { throw null; }
+        public static implicit operator Color32(Color c) => throw null;
+        public static implicit operator Color(Color32 c) => throw null;
+    }
+    public static partial class Mathf
+    {
+        public const float Epsilon = float.Epsilon;
+        public const float Infinity = float.PositiveInfinity;
+        public static bool Approximately(float a, float b) => throw null;
+        public static float Atan2(float y, float x) => throw null;
+        public static float Acos(float f) => throw null;
+        public static float Asin(float f) => throw null;
+        public static float Atan(float f) => throw null;
+        public static float Repeat(float t, float length) => throw null;
+        public static float InverseLerp(float a, float b, float value) => throw null;
+        public static float DeltaAngle(float current, float target) => throw null;
+        public static float Log(float f) => throw null;
+        public static int Max(int a, int b) => throw null;
+        public static int Abs(int value) => throw null;
+    }
+}

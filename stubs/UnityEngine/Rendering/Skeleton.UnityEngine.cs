@@ -243,3 +243,22 @@ namespace UnityEngine
         public void Clear() => throw null;
     }
 }
+// contract: Unity members the stand-in's own parts use (beyond what src calls)
+namespace UnityEngine
+{
+    public partial class Camera
+    {
+        public float aspect { get => throw null; set => throw null; }
+        public Rect rect { get => throw null; set => throw null; }
+        public Rect pixelRect => throw null;
+        public int pixelWidth => throw null;
+        public int pixelHeight => throw null;
+        public Matrix4x4 worldToCameraMatrix => throw null;
+        public Matrix4x4 cameraToWorldMatrix => throw null;
+        public static Camera[] allCameras => throw null;
+        public Vector3 ViewportToScreenPoint(Vector3 position) => throw null;
+        public Vector3 ScreenToViewportPoint(Vector3 position) => throw null;
+        public Vector3 ViewportToWorldPoint(Vector3 position) => throw null;
+    }
+    public partial class Renderer { public Bounds bounds => throw null; }
+}
