@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.LayerMask: a 32-bit layer mask that converts to and from int.
+namespace UnityEngine
+{
+    public struct LayerMask
+    {
+        int m_Mask;
+
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+    }
+}
