@@ -72,8 +72,10 @@ namespace UnityEngine
 
         static float Positive(double radians)
         {
-            float d = (float)(radians * Mathf.Rad2Deg);
-            return d < -0.0001F ? d + 360F : d > 359.9999F ? d - 360F : d;
+            float d = (float)(radians * Mathf.Rad2Deg) + 0F;
+            if (d < 0F)
+                d += 360F;
+            return d >= 360F ? d - 360F : d;
         }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
