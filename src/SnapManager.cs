@@ -1,7 +1,5 @@
 using UnityEngine;
 using Zenderia;
-using Zenderia.UnityWrapper;
-using Zenderia.Service;
 using Zenderia.Configurator;
 
 public class SnapManager : MonoBehaviour

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Wikitude;
 using Rapi;
-using Adapters.Rendering;
 
 namespace Zenderia
 {

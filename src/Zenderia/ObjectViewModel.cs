@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI.Extensions;
 using Rapi;
 using Zenderia.Planner;
 

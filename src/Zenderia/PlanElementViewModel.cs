@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System;
-using UnityEngine.UI.Extensions;
 using Rapi;
 using Zenderia.Planner;
 

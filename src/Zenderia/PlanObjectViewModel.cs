@@ -4,7 +4,6 @@ using Zenderia.Planner;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI.Extensions;
 
 namespace Zenderia
 {
