@@ -1,7 +1,6 @@
 // Stand-in for the Unity ARKit plug-in's types that src/UnityEngine/XR/iOS and Utils/SerializationUtils.cs use but do not hold.
 using System;
 using UnityEngine;
-using UnityEngine.XR.iOS;
 
 namespace UnityEngine.XR.iOS
 {
