@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// Walkthrough view: the camera sits at the FpsController's camera pivot, which its joysticks and
+/// the pans passed on here move; pinch and zoom narrow or widen the field of view.
+/// </summary>
+public class FirstPersonCameraController : CameraController
+{
+    public FpsController character;
+    public float minFieldOfView = 20f;
+    public float maxFieldOfView = 90f;
+
+    private float defaultFieldOfView;
+
+    public override CameraType type
+    {
+        get { return CameraType.FirstPerson; }
+    }
+
+    private void Awake()
+    {
+        defaultFieldOfView = fieldOfView;
+    }
+
+    public override void Apply(out Vector3 position, out Quaternion rotation, bool instant)
+    {
+        position = character.cameraPivot.position;
+        rotation = character.cameraPivot.rotation;
+    }
+
+    public override void Reset()
+    {
+        fieldOfView = defaultFieldOfView;
+    }
+
+    public override void Panned(Vector2 delta, bool ended)
+    {
+        character.Panned(delta);
+    }
+
+    public override void TwoPointPanned(Vector2 delta, bool ended)
+    {
+        character.OnAlternativeDeltaMoveTwoFinger(delta);
+    }
+
+    public override void Scaled(float factor, bool ended)
+    {
+        fieldOfView = Mathf.Clamp(fieldOfView / Mathf.Sqrt(factor), minFieldOfView, maxFieldOfView);
+    }
+
+    public override float GetZoomLevel()
+    {
+        return Mathf.InverseLerp(maxFieldOfView, minFieldOfView, fieldOfView);
+    }
+
+    public override void SetZoomLevel(float level)
+    {
+        fieldOfView = Mathf.Lerp(maxFieldOfView, minFieldOfView, level);
+    }
+}
