@@ -11,6 +11,12 @@ namespace Cpp
 /// by its paired int, named with an l suffix (b and bl, c and cl); keep each pair adjacent and in
 /// that order.
 /// </summary>
+internal delegate void delegate_V ();
+internal delegate void delegate_V_B (bool a);
+internal delegate void delegate_V_F (float a);
+internal delegate void delegate_V_FFFF (float a, float b, float c, float d);
+internal delegate void delegate_V_I (int a);
+internal delegate void delegate_V_IA (int a, IntPtr b, int bl);
 internal delegate void delegate_V_IAAAA (int a, IntPtr b, int bl, IntPtr c, int cl, IntPtr d, int dl, IntPtr e, int el);
 /// <summary>
 /// Seven signatures end in the same Vector2, float, Vector2 tail; keep that order when adding a
@@ -60,9 +66,12 @@ internal delegate void delegate_V_Sv2FFS (String a, Vector2 b, float c, float d,
 internal delegate void delegate_V_Sv3BBI (String a, Vector3 b, bool d, bool e, int f);
 internal delegate void delegate_V_v2I (Vector2 a, int b);
 /// <summary>
-/// These are the only delegates that return a value. A handler must produce a Vector3, and when
-/// several handlers are attached only the last one's result is returned.
+/// These are the only delegates that return a value. When several handlers are attached only the
+/// last one's result is returned.
 /// </summary>
+internal delegate bool delegate_B ();
+internal delegate Zenderia.ByteData delegate_Bd_II (int a, int b);
+internal delegate float delegate_F ();
 internal delegate Vector3 delegate_v3_I (int a);
 internal delegate Vector3 delegate_v3_v2 (Vector2 a);
 

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 namespace Zenderia
 {
     /// <summary>
-    /// Holds no state; it only registers managed callbacks with the native core and converts native
+    /// Registers managed callbacks with the native core, keeping them alive, and converts native
     /// arrays for the few callbacks that need marshalling.
     /// </summary>
     public class ConfiguratorInterfaceCpp
@@ -17,6 +17,23 @@ namespace Zenderia
         {
 
         }
+
+        // Kept in static fields so the collector does not free them while the native core holds them.
+        private static Cpp.delegate_V_I planObjectUpdated, planObjectConfigurationUpdated,
+            componentMetaUpdated, componentConfigurationUpdated, deleteComponent,
+            configurationLoadingErrorByObjectId, onPlanObjectConstructionDone, beginConstruction,
+            endConstruction, selectComponent, frameStaticComponent, activateDockHints,
+            activateDockHintsIntern;
+        private static Cpp.delegate_V deleteAllComponents, deactivateDockHints;
+        private static Cpp.delegate_V_II configurationLoaded, previewConstructionDone, addDockPreview;
+        private static Cpp.delegate_V_Iv3v3I createRootComponent, createComponent;
+        private static Cpp.delegate_V_Iv3 updatePlanObjectPosition, updatePlanObjectRotation,
+            updatePlanComponentPosition, updatePlanComponentRotation;
+        private static Cpp.delegate_V_Iv3v3 updatePlanObjectTransform, updatePlanComponentTransform;
+        private static Cpp.delegate_V_IIv3v3 dockComponent;
+        private static Cpp.delegate_v3_I getComponentDimensions, getObjectDimensions;
+        private static Cpp.delegate_V_IA setPreviewPointAssociations, setPreviewLineAssociations;
+        private static Cpp.delegate_V_ISAAAA addBakedMesh;
 
         /// <summary>
         /// The argument order must match the native signature exactly, because the native side
@@ -72,38 +89,38 @@ namespace Zenderia
             // The last four callbacks are routed through this class because their native arrays
             // have to be copied into managed arrays before the configurator sees them.
             initUnityConfiguratorInterfaceCallbacks(MainController.settings.libraryHashCode,
-                Zenderia.Configurator.ConfiguratorInterface.PlanObjectUpdated,
-                Zenderia.Configurator.ConfiguratorInterface.PlanObjectConfigurationUpdated,
-                Zenderia.Configurator.ConfiguratorInterface.ComponentMetaUpdated,
-                Zenderia.Configurator.ConfiguratorInterface.ComponentConfigurationUpdated,
-                Zenderia.Configurator.ConfiguratorInterface.DeleteComponent,
-                Zenderia.Configurator.ConfiguratorInterface.DeleteAllComponents,
-                Zenderia.Configurator.ConfiguratorInterface.ConfigurationLoaded,
-                Zenderia.Configurator.ConfiguratorInterface.ConfigurationLoadingErrorByObjectId,
-                Zenderia.Configurator.ConfiguratorInterface.CreateRootComponent,
-                Zenderia.Configurator.ConfiguratorInterface.CreateComponent,
-                Zenderia.Configurator.ConfiguratorInterface.OnPlanObjectConstructionDone,
-                Zenderia.Configurator.ConfiguratorInterface.PreviewConstructionDone,
-                Zenderia.Configurator.ConfiguratorInterface.AddDockPreview,
-                Zenderia.Configurator.ConfiguratorInterface.BeginConstruction,
-                Zenderia.Configurator.ConfiguratorInterface.EndConstruction,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectPosition,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectRotation,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectTransform,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentPosition,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentRotation,
-                Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentTransform,
-                Zenderia.Configurator.ConfiguratorInterface.DockComponent,
-                Zenderia.Configurator.ConfiguratorInterface.GetComponentDimensions,
-                Zenderia.Configurator.ConfiguratorInterface.GetObjectDimensions,
-                Zenderia.Configurator.ConfiguratorInterface.SelectComponent,
-                Zenderia.Configurator.ConfiguratorInterface.FrameStaticComponent,
-                Zenderia.Configurator.ConfiguratorInterface.ActivateDockHints,
-                Zenderia.Configurator.ConfiguratorInterface.DeactivateDockHints,
-                SetPreviewPointAssociations,
-                SetPreviewLineAssociations,
-                AddBakedMesh,
-                ActivateDockHintsIntern);
+                planObjectUpdated = Zenderia.Configurator.ConfiguratorInterface.PlanObjectUpdated,
+                planObjectConfigurationUpdated = Zenderia.Configurator.ConfiguratorInterface.PlanObjectConfigurationUpdated,
+                componentMetaUpdated = Zenderia.Configurator.ConfiguratorInterface.ComponentMetaUpdated,
+                componentConfigurationUpdated = Zenderia.Configurator.ConfiguratorInterface.ComponentConfigurationUpdated,
+                deleteComponent = Zenderia.Configurator.ConfiguratorInterface.DeleteComponent,
+                deleteAllComponents = Zenderia.Configurator.ConfiguratorInterface.DeleteAllComponents,
+                configurationLoaded = Zenderia.Configurator.ConfiguratorInterface.ConfigurationLoaded,
+                configurationLoadingErrorByObjectId = Zenderia.Configurator.ConfiguratorInterface.ConfigurationLoadingErrorByObjectId,
+                createRootComponent = Zenderia.Configurator.ConfiguratorInterface.CreateRootComponent,
+                createComponent = Zenderia.Configurator.ConfiguratorInterface.CreateComponent,
+                onPlanObjectConstructionDone = Zenderia.Configurator.ConfiguratorInterface.OnPlanObjectConstructionDone,
+                previewConstructionDone = Zenderia.Configurator.ConfiguratorInterface.PreviewConstructionDone,
+                addDockPreview = Zenderia.Configurator.ConfiguratorInterface.AddDockPreview,
+                beginConstruction = Zenderia.Configurator.ConfiguratorInterface.BeginConstruction,
+                endConstruction = Zenderia.Configurator.ConfiguratorInterface.EndConstruction,
+                updatePlanObjectPosition = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectPosition,
+                updatePlanObjectRotation = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectRotation,
+                updatePlanObjectTransform = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanObjectTransform,
+                updatePlanComponentPosition = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentPosition,
+                updatePlanComponentRotation = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentRotation,
+                updatePlanComponentTransform = Zenderia.Configurator.ConfiguratorInterface.UpdatePlanComponentTransform,
+                dockComponent = Zenderia.Configurator.ConfiguratorInterface.DockComponent,
+                getComponentDimensions = Zenderia.Configurator.ConfiguratorInterface.GetComponentDimensions,
+                getObjectDimensions = Zenderia.Configurator.ConfiguratorInterface.GetObjectDimensions,
+                selectComponent = Zenderia.Configurator.ConfiguratorInterface.SelectComponent,
+                frameStaticComponent = Zenderia.Configurator.ConfiguratorInterface.FrameStaticComponent,
+                activateDockHints = Zenderia.Configurator.ConfiguratorInterface.ActivateDockHints,
+                deactivateDockHints = Zenderia.Configurator.ConfiguratorInterface.DeactivateDockHints,
+                setPreviewPointAssociations = SetPreviewPointAssociations,
+                setPreviewLineAssociations = SetPreviewLineAssociations,
+                addBakedMesh = AddBakedMesh,
+                activateDockHintsIntern = ActivateDockHintsIntern);
         }
 
         /// <summary>

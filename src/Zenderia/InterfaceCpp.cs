@@ -5,6 +5,31 @@ namespace Zenderia
 {
     public class InterfaceCpp
     {
+        // Kept in static fields so the collector does not free them while the native core holds them.
+        private static Cpp.delegate_V_Sv3BBI setItem;
+        private static Cpp.delegate_V_IB setPlanObject;
+        private static Cpp.delegate_V_S setConfiguration, onMaterialLoadedError, onTexturesLoadedError;
+        private static Cpp.delegate_V_I setView, selectObject, createPlanTopPrintView;
+        private static Cpp.delegate_V clearContent, applicationDidReceiveMemoryWarningWrapper,
+            revokeMemoryWarningWrapper, quitIsolation, clearSelection, clearFrameStatic,
+            setCameraModeFirstPerson, setCameraModeOrbit, setCameraModeOrtho, fitToScreen,
+            augmentedShowAllPlanObjects, augmentedShowActivePlanObjectOnly, augmentedResetTransformation,
+            augmentedStartTracking, augmentedStopTracking, resetViewport;
+        private static Cpp.delegate_V_SIB setPlanXml;
+        private static Cpp.delegate_V_PB isolateObject;
+        private static Cpp.delegate_B getIsIsolationMode;
+        private static Cpp.delegate_F getZoomLevel;
+        private static Cpp.delegate_V_F setZoomLevel;
+        private static Cpp.delegate_V_P selectTextElement;
+        private static Cpp.delegate_V_B requestMeasureToolActive;
+        private static Cpp.delegate_V_FFFF setViewport;
+        private static Cpp.delegate_v3_v2 getWorldPosition3d;
+        private static Cpp.delegate_V_II createPlanTopView;
+        private static Cpp.delegate_Bd_II createComponentTopView, createComponentPerspectiveView;
+        private static Cpp.delegate_V_IIIB createComponentViews;
+        private static Cpp.delegate_V_v2I dragStart, dragUpdate, dragEnd;
+        private static Cpp.delegate_V_SS onCatalogItemLoaded, onTexturesLoaded, onMaterialLoaded;
+
         /// <summary>
         /// Binds the native entry point; the parameter order here must match the native declaration
         /// exactly, because delegates are passed positionally and a mismatch would invoke the wrong
@@ -68,49 +93,49 @@ namespace Zenderia
             // a callback means inserting it at the same position in both lists and in the native
             // side.
             initUnityInterfaceCallbacks(MainController.settings.libraryHashCodeInterface,
-                                        Interface.SetItem,
-                                        Interface.SetPlanObject,
-                                        Interface.SetConfiguration,
-                                        Interface.SetView,
-                                        Interface.ClearContent,
-                                        Interface.ApplicationDidReceiveMemoryWarningWrapper,
-                                        Interface.RevokeMemoryWarningWrapper,
-                                        Interface.OnMaterialLoadedError,
-                                        Interface.OnTexturesLoadedError,
-                                        Interface.SetPlanXml,
-                                        Interface.IsolateObject,
-                                        Interface.QuitIsolation,
-                                        Interface.GetIsIsolationMode,
-                                        Interface.SelectObject,
-                                        Interface.ClearSelection,
-                                        Interface.ClearFrameStatic,
-                                        Interface.SetCameraModeFirstPerson,
-                                        Interface.SetCameraModeOrbit,
-                                        Interface.SetCameraModeOrtho,
-                                        Interface.FitToScreen,
-                                        Interface.GetZoomLevel,
-                                        Interface.SetZoomLevel,
-                                        Interface.SelectTextElement,
-                                        Interface.RequestMeasureToolActive,
-                                        Interface.AugmentedShowAllPlanObjects,
-                                        Interface.AugmentedShowActivePlanObjectOnly,
-                                        Interface.AugmentedResetTransformation,
-                                        Interface.AugmentedStartTracking,
-                                        Interface.AugmentedStopTracking,
-                                        Interface.SetViewport,
-                                        Interface.ResetViewport,
-                                        Interface.GetWorldPosition3d,
-                                        Interface.CreatePlanTopView,
-                                        Interface.CreatePlanTopPrintView,
-                                        Interface.CreateComponentTopView,
-                                        Interface.CreateComponentPerspectiveView,
-                                        Interface.CreateComponentViews,
-                                        Interface.DragStart,
-                                        Interface.DragUpdate,
-                                        Interface.DragEnd,
-                                        Interface.OnCatalogItemLoaded,
-                                        InterfaceJson.OnTexturesLoaded,
-                                        InterfaceJson.OnMaterialLoaded);
+                                        setItem = Interface.SetItem,
+                                        setPlanObject = Interface.SetPlanObject,
+                                        setConfiguration = Interface.SetConfiguration,
+                                        setView = Interface.SetView,
+                                        clearContent = Interface.ClearContent,
+                                        applicationDidReceiveMemoryWarningWrapper = Interface.ApplicationDidReceiveMemoryWarningWrapper,
+                                        revokeMemoryWarningWrapper = Interface.RevokeMemoryWarningWrapper,
+                                        onMaterialLoadedError = Interface.OnMaterialLoadedError,
+                                        onTexturesLoadedError = Interface.OnTexturesLoadedError,
+                                        setPlanXml = Interface.SetPlanXml,
+                                        isolateObject = Interface.IsolateObject,
+                                        quitIsolation = Interface.QuitIsolation,
+                                        getIsIsolationMode = Interface.GetIsIsolationMode,
+                                        selectObject = Interface.SelectObject,
+                                        clearSelection = Interface.ClearSelection,
+                                        clearFrameStatic = Interface.ClearFrameStatic,
+                                        setCameraModeFirstPerson = Interface.SetCameraModeFirstPerson,
+                                        setCameraModeOrbit = Interface.SetCameraModeOrbit,
+                                        setCameraModeOrtho = Interface.SetCameraModeOrtho,
+                                        fitToScreen = Interface.FitToScreen,
+                                        getZoomLevel = Interface.GetZoomLevel,
+                                        setZoomLevel = Interface.SetZoomLevel,
+                                        selectTextElement = Interface.SelectTextElement,
+                                        requestMeasureToolActive = Interface.RequestMeasureToolActive,
+                                        augmentedShowAllPlanObjects = Interface.AugmentedShowAllPlanObjects,
+                                        augmentedShowActivePlanObjectOnly = Interface.AugmentedShowActivePlanObjectOnly,
+                                        augmentedResetTransformation = Interface.AugmentedResetTransformation,
+                                        augmentedStartTracking = Interface.AugmentedStartTracking,
+                                        augmentedStopTracking = Interface.AugmentedStopTracking,
+                                        setViewport = Interface.SetViewport,
+                                        resetViewport = Interface.ResetViewport,
+                                        getWorldPosition3d = Interface.GetWorldPosition3d,
+                                        createPlanTopView = Interface.CreatePlanTopView,
+                                        createPlanTopPrintView = Interface.CreatePlanTopPrintView,
+                                        createComponentTopView = Interface.CreateComponentTopView,
+                                        createComponentPerspectiveView = Interface.CreateComponentPerspectiveView,
+                                        createComponentViews = Interface.CreateComponentViews,
+                                        dragStart = Interface.DragStart,
+                                        dragUpdate = Interface.DragUpdate,
+                                        dragEnd = Interface.DragEnd,
+                                        onCatalogItemLoaded = Interface.OnCatalogItemLoaded,
+                                        onTexturesLoaded = InterfaceJson.OnTexturesLoaded,
+                                        onMaterialLoaded = InterfaceJson.OnMaterialLoaded);
         }
     }
 }

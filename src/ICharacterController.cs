@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// A first-person controller that the app places and turns in the plan.
+/// </summary>
+public interface ICharacterController {
+	void SetPosition(Vector3 position);
+	void SetRotation(float rotation);
+	void SetParent(Transform parent, bool worldPositionStays);
+}
