@@ -246,7 +246,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public class UnityEvent<T0> { public void AddListener(UnityAction<T0> call) => throw null; }
+    public class UnityEvent<T0> { public void AddListener(UnityAction<T0> call) => throw null; public void Invoke(T0 arg0) => throw null; }
 }
 namespace AOT
 {
