@@ -193,6 +193,7 @@ bool readFile(const std::string& path, std::string& text)
 bool readData(const std::string& rel, std::string& text)
 {
     if (!readFile(dataDir() + "/" + rel, text)) return false;
+    while (!text.empty() && isspace((unsigned char)text.back())) text.pop_back();
     for (size_t p; (p = text.find("{DATA}")) != std::string::npos;) text.replace(p, 6, dataDir());
     return true;
 }
