@@ -385,16 +385,21 @@ static std::string parseArgs(const Cb& c, const std::vector<std::string>& t, std
 {
     const char* sig = strchr(c.sig, '_');
     size_t k = 1, arrays = 0;
-    auto next = [&](float& v) { return k < t.size() && number(t[k++], v); };
+    auto next = [&](float& v) { return number(t[k++], v); };
     for (const char* s = sig ? sig + 1 : ""; *s; s++)
     {
         Arg a;
         bool ok = true;
+        if (k + (*s == 'v' ? s[1] - '0' : 1) > t.size()) return "missing arguments";
         if (*s == 'v') ok = *++s == '2' ? next(a.v2.x) && next(a.v2.y) : next(a.v3.x) && next(a.v3.y) && next(a.v3.z);
-        else if (k >= t.size()) return "missing arguments";
-        else if (*s == 'I') ok = number(t[k++], a.f), a.i = (int)a.f;
+        else if (*s == 'I') { ok = number(t[k++], a.f); a.i = (int)a.f; }
         else if (*s == 'F') ok = number(t[k++], a.f);
-        else if (*s == 'B') a.i = t[k] == "1" || t[k] == "true", ok = a.i || t[k] == "0" || t[k] == "false", k++;
+        else if (*s == 'B')
+        {
+            const std::string& b = t[k++];
+            a.i = b == "1" || b == "true";
+            ok = a.i || b == "0" || b == "false";
+        }
         else if (*s == 'S')
         {
             a.s = t[k++];

@@ -392,7 +392,7 @@ static void build(const XNode& root)
                     Elem* w = byId(x.i("wall"));
                     e->wall = w && w->type == WALL ? w : nullptr;
                     attach(e);
-                    if (x.attr("along")) e->along = x.f("along"), place(e);
+                    if (e->wall && x.attr("along")) e->along = x.f("along"), place(e);
                 }
             }
             if (type == TEXT) e->text = trim(x.text);
