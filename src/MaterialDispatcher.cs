@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Rapi;
+using Material = UnityEngine.Material;
 
 /// <summary>
 /// Holds one material and every renderer slot that shows it. Replacing the material, by download or

@@ -12,12 +12,15 @@ public class ObjectIconsMenu : MonoBehaviour
     /// </summary>
     public enum ObjectIconFeature : int
     {
+        None = 0,
         Inspector = 1,
         Duplicate = 2,
         Flip = 4,
         Delete = 8,
         Configure = 16,
         Catalog = 32,
+        Replace = 64,
+        Curtains = 128,
     };
 
     /// <summary>

@@ -207,7 +207,7 @@ namespace Zenderia
             PostSetContent();
         }
 
-        public void SetItem(Rapi.ItemParameter item)
+        public void SetItem(ItemParameter item)
         {
             PreSetObject();
 

@@ -7,7 +7,7 @@ namespace Zenderia
     /// View model for a configurable plan object; its configurationId links the object to the
     /// configurator, and it forwards configurator callbacks to its view.
     /// </summary>
-    public class ConfigurableObjectViewModel : ObjectViewModel, IConfigurationViewModel
+    public class ConfigurableObjectViewModel : ObjectViewModel, IObjectViewModel, IConfigurationViewModel
     {
         private ObjectView _objectView;
 

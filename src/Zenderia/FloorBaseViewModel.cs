@@ -70,7 +70,7 @@ namespace Zenderia
 			{
 				Vector2 position;
 				PlannerInterface.getFloorRandomPointInside(nativeReference, out position);
-				position.PositionModelToView();
+				VectorExtension.PositionModelToView(ref position);
 				return position;
 			}
 		}

@@ -85,7 +85,7 @@ namespace Zenderia
 			get {
 				Vector3 p;
 				PlannerInterface.getImagePosition(nativeReference, out p);
-				p.PositionModelToView();
+				VectorExtension.PositionModelToView(ref p);
 				// Z is mirrored between model and view space; the setter flips it back before
 				// converting.
 				p.z *= -1.0f;
@@ -93,7 +93,7 @@ namespace Zenderia
 			}
 			set {
 				value.z *= -1.0f;
-				value.PositionViewToModel();
+				VectorExtension.PositionViewToModel(ref value);
 				PlannerInterface.setPlanElementPosition(nativeReference, value);
 			}
 		}

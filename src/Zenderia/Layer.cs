@@ -30,6 +30,7 @@ namespace Zenderia
         public const int FurniturePreIsolation  = 19;
         public const int FurnitureFX            = 20;
         public const int FurnitureSecondary     = 21;
+        public const int Invisible              = 22;
 
         /// <summary>
         /// IDs must stay within 0–31, the bit range of a LayerMask. The light probe camera renders

@@ -5,6 +5,7 @@ using Rapi;
 using Zenderia.Configurator;
 using Zenderia.Planner;
 using UnityEngine;
+using Component = UnityEngine.Component;
 
 namespace Zenderia
 {
@@ -234,7 +235,7 @@ namespace Zenderia
             private set;
         }
 
-        public Component configuration {
+        public Rapi.Component configuration {
             get;
             private set;
         }
@@ -548,7 +549,7 @@ namespace Zenderia
         /// Only a running ARMain receives the configuration directly. From None or Plan the
         /// Augmented scene is loaded. In Object view the configuration is only stored.
         /// </summary>
-        public void SetConfiguration(Component configuration, bool editable = true) {
+        public void SetConfiguration(Rapi.Component configuration, bool editable = true) {
             ConfiguratorInterface.Reset();
             ResetContent();
             this.configuration = configuration;

@@ -25,7 +25,7 @@ namespace Zenderia
             {
                 Vector2 p;
                 PlannerInterface.getMeasurePoint1(nativeReference, out p);
-                p.PositionModelToView();
+                VectorExtension.PositionModelToView(ref p);
                 return p;
             }
             set
@@ -41,7 +41,7 @@ namespace Zenderia
             {
                 Vector2 p;
                 PlannerInterface.getMeasurePoint2(nativeReference, out p);
-                p.PositionModelToView();
+                VectorExtension.PositionModelToView(ref p);
                 return p;
             }
             set

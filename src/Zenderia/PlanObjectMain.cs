@@ -144,7 +144,7 @@ namespace Zenderia
             var vm = new StaticObjectViewModel(item);
             // Objects are created hidden; isolation mode and the camera framing are set up
             // afterwards in SetPlanObjectObject.
-            var newObject = (ObjectView)vm.CreateViewObject(context, null, hidden: true);
+            var newObject = (ObjectView)vm.CreateViewObject(context, null, visible: false);
             SetPlanObjectObject(newObject);
 
             PostSetObject();
@@ -155,7 +155,7 @@ namespace Zenderia
             PreSetObject();
 
             var vm = new ConfigurableObjectViewModel(configurationId);
-            var newObject = (ObjectView)vm.CreateViewObject(context, null, hidden: true);
+            var newObject = (ObjectView)vm.CreateViewObject(context, null, visible: false);
             ObjectViewConfigurable objectViewConfigurable = newObject.GetConfigurable();
             if (objectViewConfigurable != null)
             {

@@ -125,7 +125,7 @@ namespace Zenderia
         {
             var newBounds = new Bounds();
             Vector3 pos = origin + size * 0.5f;
-            pos.PositionModelToView();
+            VectorExtension.PositionModelToView(ref pos);
             newBounds.center = pos;
 
             size.DimensionModelToView();
@@ -241,7 +241,7 @@ namespace Zenderia
                 // Once a wall exists, the first wall is no longer drawn with a single click;
                 // RemoveElementCallback turns this back on when the last wall goes.
                 if (PlanMain.exists) PlanMain.Instance.firstWallWithSingleClick = false;
-                Interface.LoadCatalogItems();
+                Rapi.Interface.LoadCatalogItems();
             }
         }
 
@@ -263,7 +263,7 @@ namespace Zenderia
                     }
                 }
                 floorViewModel.viewObject.interactive = iact;
-                Interface.LoadCatalogItems();
+                Rapi.Interface.LoadCatalogItems();
             }
         }
 
@@ -273,7 +273,7 @@ namespace Zenderia
             if (initialized)
             {
                 planObjectViewModel.InitViews(_context);
-                Interface.LoadCatalogItems();
+                Rapi.Interface.LoadCatalogItems();
             }
         }
 

@@ -8,7 +8,7 @@ namespace Zenderia
     /// <summary>
     /// Plan object whose dimensions and type arrive later from an async catalog item request.
     /// </summary>
-    public class StaticObjectViewModel : ObjectViewModel, ICatalogItemRequester
+    public class StaticObjectViewModel : ObjectViewModel, IObjectViewModel, ICatalogItemRequester
     {
         private CatalogItem catalogItem;
         private ObjectViewStatic objectViewStatic;
@@ -65,7 +65,7 @@ namespace Zenderia
 
             // The catalog request is sent after view is set, because OnCatalogItemLoaded uses
             // view.
-            Interface.RequestCatalogItem(this, this.id);
+            Rapi.Interface.RequestCatalogItem(this, this.id);
             return obj;
         }
 

@@ -22,7 +22,7 @@ namespace Zenderia
             {
                 Vector3 pos;
                 PlannerInterface.getPlanElementPosition(nativeReference, out pos);
-                pos.PositionModelToView();
+                VectorExtension.PositionModelToView(ref pos);
                 return pos.V3toV2();
             }
             set

@@ -45,7 +45,7 @@ namespace Zenderia
             {
                 Vector2 leftCorner;
                 PlannerInterface.getWallCornerFromLeft(this.nativeReference, out leftCorner);
-                leftCorner.PositionModelToView();
+                VectorExtension.PositionModelToView(ref leftCorner);
                 return leftCorner;
             }
         }
@@ -55,7 +55,7 @@ namespace Zenderia
             {
                 Vector2 rightCorner;
                 PlannerInterface.getWallCornerFromRight(this.nativeReference, out rightCorner);
-                rightCorner.PositionModelToView();
+                VectorExtension.PositionModelToView(ref rightCorner);
                 return rightCorner;
             }
         }
@@ -65,7 +65,7 @@ namespace Zenderia
             {
                 Vector2 leftCorner;
                 PlannerInterface.getWallCornerToLeft(this.nativeReference, out leftCorner);
-                leftCorner.PositionModelToView();
+                VectorExtension.PositionModelToView(ref leftCorner);
                 return leftCorner;
             }
         }
@@ -75,7 +75,7 @@ namespace Zenderia
             {
                 Vector2 rightCorner;
                 PlannerInterface.getWallCornerToRight(this.nativeReference, out rightCorner);
-                rightCorner.PositionModelToView();
+                VectorExtension.PositionModelToView(ref rightCorner);
                 return rightCorner;
             }
         }
@@ -123,7 +123,7 @@ namespace Zenderia
             {
                 Vector2 center;
                 PlannerInterface.getWallCenter(this.nativeReference, out center);
-                center.PositionModelToView();
+                VectorExtension.PositionModelToView(ref center);
                 return center;
             }
             set

@@ -21,11 +21,12 @@ namespace Zenderia
     }
 
     /// <summary>
-    /// TopOrthogonal is zero, so an unset ViewMode reads as top orthogonal.
+    /// TopOrthogonal is zero, so an unset ViewMode reads as top orthogonal; _2d is another name for it.
     /// </summary>
     public enum ViewMode {
         TopOrthogonal,
-        FreePerspective
+        FreePerspective,
+        _2d = TopOrthogonal
     }
 
     public enum ViewType {

@@ -367,7 +367,7 @@ namespace Zenderia.Configurator {
 					snapLineHint.SnapAtPosition( true, snapPosition );
 				}
 				else {
-					dragCurrentSnapHint.Snap();
+					dragCurrentSnapHint.Snap(true);
 				}
 			}
 			else {

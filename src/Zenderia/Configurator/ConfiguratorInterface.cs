@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Diagnostics;
 using System.Text;
-using Debug = UnityEngine.Debug;
+using AOT;
 
 namespace Zenderia.Configurator
 {
@@ -322,7 +322,7 @@ namespace Zenderia.Configurator
         public static bool GetPlanComponentTransform(int componentId, out Vector3 position, out Vector3 rotation, out Vector3 dimensions)
         {
             var success = getPlanComponentTransform(componentId, out position, out rotation, out dimensions);
-            position.PositionModelToView();
+            VectorExtension.PositionModelToView(ref position);
             rotation.EulerAnglesModelToView();
             dimensions.DimensionModelToView();
             return success;
@@ -370,7 +370,7 @@ namespace Zenderia.Configurator
         {
             // Callers pass view-space positions. The engine expects model space, so the struct
             // copy is converted before marshalling.
-            position.PositionViewToModel();
+            VectorExtension.PositionViewToModel(ref position);
             requestDockComponent(childComponentId, childDockPointId, parentComponentId, parentDockPointId, position);
         }
 
@@ -605,7 +605,7 @@ namespace Zenderia.Configurator
             }
             instance.transform.SetParent(objectView.contentRoot, false);
 
-            position.PositionModelToView();
+            VectorExtension.PositionModelToView(ref position);
             instance.transform.localPosition = position;
             instance.transform.localEulerAngles = eulerAngles.ZenderiaEulerModelToView();
 
@@ -671,7 +671,7 @@ namespace Zenderia.Configurator
 
             component = instance.GetComponent<ComponentView>();
             component.id = id;
-            position.PositionModelToView();
+            VectorExtension.PositionModelToView(ref position);
             
             ComponentView parentComponent = null;
             // Any positive parent id docks at the converted position with zero rotation, so
@@ -868,7 +868,7 @@ namespace Zenderia.Configurator
 
             if (TryGetComponentView(childComponentId,out component) && TryGetComponentView(parentComponentId, out parentComponent))
             {
-                dockPosition.PositionModelToView();
+                VectorExtension.PositionModelToView(ref dockPosition);
                 dockEulerAngles.EulerAnglesModelToView();
                 component.Dock(parentComponent, dockPosition, dockEulerAngles);
             }

@@ -1,3 +1,4 @@
+using AOT;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -450,7 +451,7 @@ namespace Zenderia.Planner
             realDimensions.DimensionViewToModel();
             // Both dimensions and position are converted from view to model units. The rotation is
             // converted from degrees to radians, as in AddPlanObject.
-            realPosition.PositionViewToModel();
+            VectorExtension.PositionViewToModel(ref realPosition);
             IntPtr planElement = addConfiguration(configuration, Rapi.ObjectTypeHelper.ToXmlString(objectType), realDimensions, realPosition, rotation * Mathf.Deg2Rad);
             if (planElement == IntPtr.Zero)
             {
