@@ -512,7 +512,7 @@ namespace Zenderia
                 }
                 else
                 {
-                    ViewBase viewObject = selectable.target;
+                    ViewBase viewObject = selectable.target as ViewBase;
                     if (viewObject is ObjectView)
                     {
                         ObjectView objectView = viewObject as ObjectView;
