@@ -20,7 +20,7 @@ public static class EaseUtils
     /// Starts at 0 for t = 0 and decays towards 0 while oscillating; at t = 1 the value is roughly
     /// 0.001.
     /// </summary>
-    public static float EaseOutElasticTowardsZero(float t)
+    public static float EaseOutElasticTowardsZero(this float t)
     {
         float p = 0.3f;
         return Mathf.Pow(2, -10 * t) * (Mathf.Sin((t - p / 4) * (2 * Mathf.PI) / p) + 1);

@@ -24,8 +24,8 @@ public class IsolateHighlighter : Highlighter
     public override void UpdateHighlighter()
     {
         // An active piece is isolated, a child of an isolated piece is pre-isolated, and anything
-        // else goes back to the combined layer.
-        MeshUtils.MoveToLayerRecursively(transform, _isActivated ? RenderLayer.IsolatedFurniture : _preIsolation ? RenderLayer.PreIsolatedFurniture : RenderLayer.Combined, Layer.CombinedFurnitureMask, false);
+        // else goes back to the furniture layer.
+        MeshUtils.MoveToLayerRecursively(transform, _isActivated ? Layer.FurnitureIsolation : _preIsolation ? Layer.FurniturePreIsolation : Layer.Furniture, Layer.CombinedFurnitureMask, false);
         UpdateSubHighlighterImplementation(isActivated || _preIsolation);
     }
 
@@ -55,7 +55,7 @@ public class IsolateHighlighter : Highlighter
         if (_preIsolation != activate)
         {
             _preIsolation = activate;
-            MeshUtils.MoveToLayerRecursively(transform, activate ? RenderLayer.PreIsolatedFurniture : RenderLayer.Combined, Layer.CombinedFurnitureMask, false);
+            MeshUtils.MoveToLayerRecursively(transform, activate ? Layer.FurniturePreIsolation : Layer.Furniture, Layer.CombinedFurnitureMask, false);
         }
     }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Linear algebra method utility.
 /// </summary>
-public class LinearAlgebraUtils
+public static class LinearAlgebraUtils
 {
     /// <summary>
     /// Round the vector to a precision.
@@ -23,7 +23,7 @@ public class LinearAlgebraUtils
     /// <summary>
     /// Get intersect ray with y plane.
     /// </summary>
-    public static bool IntersectRayYPlane(Ray ray, float y, out Vector3 result)
+    public static bool IntersectRayYPlane(this Ray ray, float y, out Vector3 result)
     {
         // A ray parallel to the plane never meets it. Otherwise the hit is origin + direction·(y −
         // origin.y)/direction.y, even when that lies behind the origin. Example: origin (0,2,0),
@@ -93,6 +93,23 @@ public class LinearAlgebraUtils
             intersection = line1Point1 + direction * Mathf.Abs(distance);
             return true;
         }
+    }
+
+    /// <summary>
+    /// Where the line through a1 and a2 meets the line through b1 and b2; false, with the point
+    /// zero, when they are parallel.
+    /// </summary>
+    public static bool LineLineIntersectionPoint(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, out Vector2 intersection)
+    {
+        Vector2 da = a2 - a1, db = b2 - b1, ab = b1 - a1;
+        float denominator = da.x * db.y - da.y * db.x;
+        if (Mathf.Abs(denominator) <= 1e-6f * da.magnitude * db.magnitude)
+        {
+            intersection = Vector2.zero;
+            return false;
+        }
+        intersection = a1 + da * ((ab.x * db.y - ab.y * db.x) / denominator);
+        return true;
     }
 
     /// <summary>

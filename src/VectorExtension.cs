@@ -15,7 +15,7 @@ public static class VectorExtension {
     /// Positions View to model.
     /// </summary>
     /// <param name="position">Position.</param>
-    public static void PositionViewToModel(ref Vector2 position) {
+    public static void PositionViewToModel(this ref Vector2 position) {
         position.x = position.x * VIEW_TO_MODEL_FACTOR;
         position.y = position.y * VIEW_TO_MODEL_FACTOR;
     }
@@ -85,7 +85,7 @@ public static class VectorExtension {
     /// <summary>
     /// Converts euler angels from model to view space
     /// </summary>
-    public static void EulerAnglesModelToView(ref Vector3 modelEulerAngles) {
+    public static void EulerAnglesModelToView(this ref Vector3 modelEulerAngles) {
         // Converts radians to degrees, negates every axis and swaps y with z: model (a,b,c)
         // becomes (-a°,-c°,-b°). This differs from ZenderiaEulerModelToView.
         modelEulerAngles.x *= -Mathf.Rad2Deg;
@@ -99,7 +99,7 @@ public static class VectorExtension {
     /// </summary>
     /// <param name="position">vector3 position of a point in zenderia model space</param>
     /// <returns>vector3</returns>
-    public static Vector3 ZenderiaPositionModelToView(ref Vector3 position) {
+    public static Vector3 ZenderiaPositionModelToView(this ref Vector3 position) {
         // Gives the same result as PositionModelToView(Vector3). The ref argument is read but
         // never modified.
         return new Vector3(position.x * MODEL_TO_VIEW_FACTOR, position.z * MODEL_TO_VIEW_FACTOR,
@@ -114,7 +114,7 @@ public static class VectorExtension {
     /// Dimensions the model to view.
     /// </summary>
     /// <param name="dimensions">Dimensions.</param>
-    public static void DimensionModelToView(ref Vector2 dimensions) {
+    public static void DimensionModelToView(this ref Vector2 dimensions) {
         dimensions.x = dimensions.x * MODEL_TO_VIEW_FACTOR;
         dimensions.y = dimensions.y * MODEL_TO_VIEW_FACTOR;
     }
@@ -123,7 +123,7 @@ public static class VectorExtension {
     /// Dimensions the view to model.
     /// </summary>
     /// <param name="dimensions">Dimensions.</param>
-    public static void DimensionViewToModel(ref Vector2 dimensions) {
+    public static void DimensionViewToModel(this ref Vector2 dimensions) {
         dimensions.x = dimensions.x * VIEW_TO_MODEL_FACTOR;
         dimensions.y = dimensions.y * VIEW_TO_MODEL_FACTOR;
     }
@@ -132,7 +132,7 @@ public static class VectorExtension {
     /// Dimensions the model to view.
     /// </summary>
     /// <param name="dimensions">Dimensions.</param>
-    public static void DimensionModelToView(ref Vector3 dimensions) {
+    public static void DimensionModelToView(this ref Vector3 dimensions) {
         dimensions.x = dimensions.x * MODEL_TO_VIEW_FACTOR;
         float tmp = dimensions.y;
         dimensions.y = dimensions.z * MODEL_TO_VIEW_FACTOR;
@@ -143,7 +143,7 @@ public static class VectorExtension {
     /// Dimensions the view to model.
     /// </summary>
     /// <param name="dimensions">Dimensions.</param>
-    public static void DimensionViewToModel(ref Vector3 dimensions) {
+    public static void DimensionViewToModel(this ref Vector3 dimensions) {
         dimensions.x = dimensions.x * VIEW_TO_MODEL_FACTOR;
         float tmp = dimensions.y;
         dimensions.y = dimensions.z * VIEW_TO_MODEL_FACTOR;
@@ -153,7 +153,7 @@ public static class VectorExtension {
     /// <summary>
     /// Converts points from one space to another and switches over axis.
     /// </summary>
-    public static Vector3 ZenderiaEulerViewToModel(ref Vector3 viewEulerAngles) {
+    public static Vector3 ZenderiaEulerViewToModel(this ref Vector3 viewEulerAngles) {
         // Only the axes move; the unit is kept. (10,20,30) becomes (10,-30,20).
         return new Vector3(viewEulerAngles.x, -viewEulerAngles.z, viewEulerAngles.y);
     }
@@ -162,7 +162,7 @@ public static class VectorExtension {
     /// Takes radians and returns degrees: model (a,b,c) becomes (a°,c°,-b°). Only y is negated,
     /// unlike EulerAnglesModelToView.
     /// </summary>
-    public static Vector3 ZenderiaEulerModelToView(ref Vector3 modelEulerAngles) {
+    public static Vector3 ZenderiaEulerModelToView(this ref Vector3 modelEulerAngles) {
         return new Vector3(modelEulerAngles.x * Mathf.Rad2Deg, modelEulerAngles.z * Mathf.Rad2Deg, 
             -modelEulerAngles.y * Mathf.Rad2Deg);
     }
