@@ -207,7 +207,7 @@ namespace Zenderia
             PostSetContent();
         }
 
-        public void SetItem(Rapi.ItemParameter item)
+        public void SetItem(ItemParameter item)
         {
             PreSetObject();
 
@@ -512,7 +512,7 @@ namespace Zenderia
                 }
                 else
                 {
-                    ViewBase viewObject = selectable.target;
+                    ViewBase viewObject = selectable.target as ViewBase;
                     if (viewObject is ObjectView)
                     {
                         ObjectView objectView = viewObject as ObjectView;
