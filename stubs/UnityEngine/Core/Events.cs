@@ -1,0 +1,70 @@
+// Stands for UnityEngine.Events: UnityAction delegates and UnityEvents with runtime and persistent (data-set) listeners.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    /// <summary>Persistent listeners (target and method name, set by the Resources loader) run before runtime ones.</summary>
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        List<(Object target, string method)> m_Persistent = new List<(Object, string)>();
+        internal Delegate m_Calls;
+
+        internal void AddPersistentListener(Object target, string method) => m_Persistent.Add((target, method));
+
+        /// <summary>A copy for Instantiate: persistent listeners with their targets remapped, no runtime listeners.</summary>
+        internal UnityEventBase Clone(Dictionary<Object, Object> map)
+        {
+            var copy = (UnityEventBase)MemberwiseClone();
+            copy.m_Persistent = m_Persistent.Select(p => (p.target is not null && map.TryGetValue(p.target, out var t) ? t : p.target, p.method)).ToList();
+            copy.m_Calls = null;
+            return copy;
+        }
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var (target, method) in m_Persistent.ToArray())
+            {
+                if (!target) continue;
+                MethodInfo m = null;
+                for (var t = target.GetType(); m == null && t != null; t = t.BaseType)
+                    m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(x => x.Name == method && x.GetParameters().Length <= args.Length)
+                        .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
+                if (m == null) Debug.LogError("UnityEvent: no method " + method + " on " + target.GetType());
+                else m.Invoke(target, args.Take(m.GetParameters().Length).ToArray());
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => m_Calls = Delegate.Combine(m_Calls, call);
+        public void RemoveListener(UnityAction call) => m_Calls = Delegate.Remove(m_Calls, call);
+        public void Invoke()
+        {
+            InvokePersistent();
+            ((UnityAction)m_Calls)?.Invoke();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => m_Calls = Delegate.Combine(m_Calls, call);
+        public void RemoveListener(UnityAction<T0> call) => m_Calls = Delegate.Remove(m_Calls, call);
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(arg0);
+            ((UnityAction<T0>)m_Calls)?.Invoke(arg0);
+        }
+    }
+}

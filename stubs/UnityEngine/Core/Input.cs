@@ -1,0 +1,120 @@
+// Stands for UnityEngine.Input (mouse, keys, axes, no touches), fed by the host through Engine.
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Comma = 44, Minus = 45, Period = 46,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304,
+    }
+
+    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
+
+    public enum DeviceOrientation { Portrait = 1, LandscapeLeft = 3 }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public TouchPhase phase { get; set; }
+        public Vector2 position { get; set; }
+    }
+
+    /// <summary>Button and key edges set by the host between frames hold for the next frame only.</summary>
+    public static class Input
+    {
+        internal static Vector3 s_Mouse;
+        static Vector3 s_LastMouse, s_MouseDelta;
+        static readonly bool[] s_Buttons = new bool[3], s_Down = new bool[3], s_Up = new bool[3], s_NextDown = new bool[3], s_NextUp = new bool[3];
+        static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>(),
+            s_NextKeysDown = new HashSet<KeyCode>(), s_NextKeysUp = new HashSet<KeyCode>();
+        static readonly StringBuilder s_NextChars = new StringBuilder();
+        static string s_Chars = "";
+
+        public static Vector3 mousePosition => s_Mouse;
+        public static bool mousePresent => true;
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+        public static string inputString => s_Chars;
+        public static int touchCount => 0;
+        public static Touch[] touches => new Touch[0];
+        public static Touch GetTouch(int index) => touches[index];
+        public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.LandscapeLeft;
+
+        public static bool GetMouseButton(int button) => button < 3 && s_Buttons[button];
+        public static bool GetMouseButtonDown(int button) => button < 3 && s_Down[button];
+        public static bool GetMouseButtonUp(int button) => button < 3 && s_Up[button];
+        public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => s_KeysUp.Contains(key);
+
+        /// <summary>Horizontal/Vertical from the arrows and WASD, Mouse X/Y from the mouse delta (sensitivity 0.1), others 0.</summary>
+        public static float GetAxis(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Horizontal": return Axis(KeyCode.RightArrow, KeyCode.D) - Axis(KeyCode.LeftArrow, KeyCode.A);
+                case "Vertical": return Axis(KeyCode.UpArrow, KeyCode.W) - Axis(KeyCode.DownArrow, KeyCode.S);
+                case "Mouse X": return s_MouseDelta.x * 0.1f;
+                case "Mouse Y": return s_MouseDelta.y * 0.1f;
+                default: return 0;
+            }
+        }
+
+        static float Axis(KeyCode a, KeyCode b) => GetKey(a) || GetKey(b) ? 1 : 0;
+
+        internal static void SetButton(int button, bool down)
+        {
+            if (s_Buttons[button] == down) return;
+            s_Buttons[button] = down;
+            (down ? s_NextDown : s_NextUp)[button] = true;
+        }
+
+        internal static void SetKey(KeyCode key, bool down)
+        {
+            if (down ? !s_Keys.Add(key) : !s_Keys.Remove(key)) return;
+            (down ? s_NextKeysDown : s_NextKeysUp).Add(key);
+            if (!down) return;
+            bool shift = GetKey(KeyCode.LeftShift) || GetKey(KeyCode.RightShift);
+            if (key >= KeyCode.A && key <= KeyCode.Z) s_NextChars.Append(shift ? char.ToUpperInvariant((char)key) : (char)key);
+            else if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9 || key is KeyCode.Space or KeyCode.Comma or KeyCode.Minus or KeyCode.Period) s_NextChars.Append((char)key);
+            else if (key == KeyCode.Return) s_NextChars.Append('\n');
+            else if (key == KeyCode.Backspace) s_NextChars.Append('\b');
+        }
+
+        internal static void BeginFrame()
+        {
+            s_MouseDelta = s_Mouse - s_LastMouse;
+            s_LastMouse = s_Mouse;
+            for (int i = 0; i < 3; i++)
+            {
+                s_Down[i] = s_NextDown[i];
+                s_Up[i] = s_NextUp[i];
+                s_NextDown[i] = s_NextUp[i] = false;
+            }
+            Swap(s_KeysDown, s_NextKeysDown);
+            Swap(s_KeysUp, s_NextKeysUp);
+            s_Chars = s_NextChars.ToString();
+            s_NextChars.Clear();
+        }
+
+        static void Swap(HashSet<KeyCode> now, HashSet<KeyCode> next)
+        {
+            now.Clear();
+            now.UnionWith(next);
+            next.Clear();
+        }
+
+        internal static void Reset()
+        {
+            BeginFrame();
+            BeginFrame();
+            s_Mouse = s_LastMouse = s_MouseDelta = Vector3.zero;
+            System.Array.Clear(s_Buttons);
+            s_Keys.Clear();
+            deviceOrientation = DeviceOrientation.LandscapeLeft;
+        }
+    }
+}
