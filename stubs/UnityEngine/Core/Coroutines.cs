@@ -31,6 +31,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_Running = new List<Coroutine>();
         IEnumerator m_Routine;
         MonoBehaviour m_Owner;
+        Coroutine m_Waiter;
         object m_Wait;
         float m_Until;
         int m_Frame;
@@ -44,21 +45,24 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Advances to the next yield; at the end, a coroutine waiting on this one resumes at once.</summary>
         void Step()
         {
             m_Frame = Time.frameCount;
             try
             {
-                if (!m_Routine.MoveNext()) { Finish(); return; }
-                m_Wait = m_Routine.Current;
-                if (m_Wait is IEnumerator nested) m_Wait = Start(m_Owner, nested);
-                else if (m_Wait is WaitForSeconds w) m_Until = Time.time + w.m_Seconds;
+                if (m_Routine.MoveNext())
+                {
+                    m_Wait = m_Routine.Current;
+                    if (m_Wait is IEnumerator nested) m_Wait = Start(m_Owner, nested);
+                    if (m_Wait is Coroutine c) c.m_Waiter = this;
+                    else if (m_Wait is WaitForSeconds w) m_Until = Time.time + w.m_Seconds;
+                    return;
+                }
             }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-                Finish();
-            }
+            catch (Exception e) { Debug.LogException(e); }
+            Finish();
+            if (m_Waiter is { m_Done: false } waiter && waiter.m_Wait == this) waiter.Step();
         }
 
         internal void Finish()

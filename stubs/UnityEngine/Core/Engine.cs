@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             s_AssetsRoot = Path.GetFullPath(assetsFolder);
             SceneManager.ReadBuildSettings();
-            try { Assembly.Load("Assembly-CSharp"); } catch (FileNotFoundException) { }
+            try { foreach (var name in Assembly.Load("Assembly-CSharp").GetReferencedAssemblies()) Assembly.Load(name); } catch (FileNotFoundException) { }
             var methods = new List<(MethodInfo, RuntimeInitializeOnLoadMethodAttribute)>();
             foreach (var a in ScriptAssemblies())
                 foreach (var t in a.GetTypes())
