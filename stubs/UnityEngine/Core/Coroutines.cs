@@ -1,5 +1,4 @@
-// Stands for Unity's coroutine runner and its yield instructions (YieldInstruction, Coroutine, WaitForSeconds,
-// WaitForEndOfFrame, AsyncOperation).
+// Stands for Unity's coroutine runner and its yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, AsyncOperation).
 using System;
 using System.Collections;
 using System.Collections.Generic;

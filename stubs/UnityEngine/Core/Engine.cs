@@ -1,5 +1,4 @@
-// Stand-in only (no Unity counterpart): the host's handle on the engine (boot, frames, input, quit), the scene's
-// object registry and the message dispatch (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy).
+// Stand-in only, no Unity counterpart: the host's handle (boot, frames, input, quit), the scene registry and message dispatch.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,13 +27,11 @@ namespace UnityEngine
             s_AssetsRoot = Path.GetFullPath(assetsFolder);
             SceneManager.ReadBuildSettings();
             try { foreach (var name in Assembly.Load("Assembly-CSharp").GetReferencedAssemblies()) Assembly.Load(name); } catch (FileNotFoundException) { }
-            var methods = new List<(MethodInfo, RuntimeInitializeOnLoadMethodAttribute)>();
-            foreach (var a in ScriptAssemblies())
-                foreach (var t in a.GetTypes())
-                    foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is { } attribute) methods.Add((m, attribute));
-            foreach (var (m, _) in methods.OrderBy(p => p.Item2.loadType == RuntimeInitializeLoadType.AfterSceneLoad))
-                m.Invoke(null, null);
+            var methods = ScriptAssemblies().SelectMany(a => a.GetTypes())
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Select(m => (m, attribute: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>())).Where(p => p.attribute != null)
+                .OrderBy(p => p.attribute.loadType == RuntimeInitializeLoadType.AfterSceneLoad).ToList();
+            foreach (var (m, _) in methods) m.Invoke(null, null);
             SceneManager.LoadScene(0);
             Frame();
         }

@@ -1,5 +1,4 @@
-// Stands for UnityEngine.JsonUtility (FromJson with Unity's field rules) and holds the serialization rules the
-// Resources loader and Instantiate share.
+// Stands for UnityEngine.JsonUtility (FromJson by Unity's field rules); also the serialization rules Resources and Instantiate share.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -55,7 +55,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
-            foreach (var go in Engine.s_Objects.ToArray())
+            foreach (var go in Engine.s_Objects)
             {
                 if (go.m_Destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);

@@ -1,5 +1,4 @@
-// Stands for UnityEngine.SceneManagement: scenes by build index or name (build order from <assets>/BuildSettings.json);
-// a load takes effect at the start of the next frame.
+// Stands for UnityEngine.SceneManagement: scenes by index or name (order from <assets>/BuildSettings.json), loaded next frame.
 using System;
 using System.IO;
 using System.Linq;
