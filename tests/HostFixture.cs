@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Boots the engine stand-in once on the project's Assets through the host's command class and captures what
+/// is printed: the engine's and host's lines (Console) and the core's (its log).
+/// </summary>
+public sealed class HostFixture : IDisposable
+{
+    readonly StringWriter console = new StringWriter();
+
+    /// <summary>What the boot printed.</summary>
+    public string BootOutput { get; }
+
+    public HostFixture()
+    {
+        Console.SetOut(console);
+        Host.Commands.Boot();
+        BootOutput = Take();
+    }
+
+    /// <summary>Runs one command line as the host does (with its frame) and returns what it printed.</summary>
+    public string Run(string line)
+    {
+        Take();
+        Host.Commands.Execute(line);
+        return Take();
+    }
+
+    /// <summary>Everything printed since the last call: Console's lines, then the core's.</summary>
+    public string Take()
+    {
+        var text = console.ToString() + Host.Commands.TakeCoreOutput() + "\n";
+        console.GetStringBuilder().Clear();
+        return text;
+    }
+
+    /// <summary>The first active object with this component, or null.</summary>
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    public void Dispose() => Engine.Quit();
+}
+
+[CollectionDefinition("Host")]
+public sealed class HostCollection : ICollectionFixture<HostFixture> { }
