@@ -1,0 +1,113 @@
+// Stand-in for Unity's Collider and its shapes: plain state plus a world-space ray test per shape.
+namespace UnityEngine
+{
+    public abstract class Collider : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] bool m_IsTrigger;
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+
+        internal abstract bool Raycast(Ray ray, float maxDistance, out RaycastHit hit);
+
+        // Ray against the box center +- size/2 in this transform's local space (rotation and scale included);
+        // a ray starting inside the box does not hit it.
+        internal bool RayBox(Vector3 center, Vector3 size, Ray ray, float maxDistance, out RaycastHit hit)
+        {
+            hit = default;
+            var w2l = transform.worldToLocalMatrix;
+            Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            int axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float lo = center[i] - Mathf.Abs(size[i]) / 2, hi = center[i] + Mathf.Abs(size[i]) / 2;
+                if (Mathf.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < lo || o[i] > hi) return false;
+                    continue;
+                }
+                float t1 = (lo - o[i]) / d[i], t2 = (hi - o[i]) / d[i];
+                if (Mathf.Min(t1, t2) > near) { near = Mathf.Min(t1, t2); axis = i; }
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            if (near > far || near < 0 || near > maxDistance) return false;
+            var n = Vector3.zero;
+            n[axis] = d[axis] > 0 ? -1 : 1;
+            hit = new RaycastHit { collider = this, distance = near, point = ray.GetPoint(near), normal = w2l.transpose.MultiplyVector(n).normalized };
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] Vector3 m_Center;
+        [SerializeField] Vector3 m_Size = Vector3.one;
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Size; set => m_Size = value; }
+
+        internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit) => RayBox(m_Center, m_Size, ray, maxDistance, out hit);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        [SerializeField] Vector3 m_Center;
+        [SerializeField] float m_Radius = 0.5f;
+        [SerializeField] float m_Height = 2;
+        [SerializeField] int m_Direction = 1;
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public float radius { get => m_Radius; set => m_Radius = value; }
+        public float height { get => m_Height; set => m_Height = value; }
+        public int direction { get => m_Direction; set => m_Direction = value; }
+
+        // Approximated by the capsule's bounding box.
+        internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
+        {
+            var size = Vector3.one * 2 * m_Radius;
+            size[m_Direction] = Mathf.Max(m_Height, 2 * m_Radius);
+            return RayBox(m_Center, size, ray, maxDistance, out hit);
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        [SerializeField] Mesh m_Mesh;
+        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
+
+        // Front faces only (clockwise winding as seen along the ray), as Unity's default queries.
+        internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
+        {
+            hit = default;
+            if (m_Mesh == null) return false;
+            var w2l = transform.worldToLocalMatrix;
+            var l2w = transform.localToWorldMatrix;
+            Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
+            bool mirrored = Vector3.Dot(Vector3.Cross(l2w.GetColumn(0), l2w.GetColumn(1)), l2w.GetColumn(2)) < 0;
+            Vector3[] v = m_Mesh.vertices;
+            int[] tri = m_Mesh.triangles;
+            float best = maxDistance;
+            int found = -1;
+            for (int i = 0; i + 2 < tri.Length; i += 3)
+            {
+                Vector3 a = v[tri[i]], e1 = v[tri[i + 1]] - a, e2 = v[tri[i + 2]] - a;
+                if ((Vector3.Dot(Vector3.Cross(e1, e2), d) < 0) == mirrored) continue;
+                var p = Vector3.Cross(d, e2);
+                float det = Vector3.Dot(e1, p);
+                if (Mathf.Abs(det) < 1e-12f) continue;
+                var s = o - a;
+                float u = Vector3.Dot(s, p) / det;
+                if (u < 0 || u > 1) continue;
+                var q = Vector3.Cross(s, e1);
+                float w = Vector3.Dot(d, q) / det, t = Vector3.Dot(e2, q) / det;
+                if (w < 0 || u + w > 1 || t < 0 || t > best) continue;
+                best = t;
+                found = i;
+            }
+            if (found < 0) return false;
+            Vector3 w0 = l2w.MultiplyPoint3x4(v[tri[found]]);
+            var normal = Vector3.Cross(l2w.MultiplyPoint3x4(v[tri[found + 1]]) - w0, l2w.MultiplyPoint3x4(v[tri[found + 2]]) - w0).normalized;
+            hit = new RaycastHit { collider = this, distance = best, point = ray.GetPoint(best), normal = normal };
+            return true;
+        }
+    }
+}
