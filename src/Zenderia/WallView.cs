@@ -138,7 +138,7 @@ namespace Zenderia
 			var openings = new List<Vector4>();
 			if (!meta)
 			{
-				foreach (WallSectionViewModel section in viewModel.GetAttachedWallSections())
+				foreach (WallSectionViewModel section in viewModel.GetAttachedWallSections() ?? new WallSectionViewModel[0])
 				{
 					Vector3 position = section.position, size = section.dimensions;
 					float u = Vector2.Dot(new Vector2(position.x, position.z) - origin, dir);
