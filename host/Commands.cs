@@ -60,7 +60,7 @@ namespace Host
             foreach (var c in go.GetComponents<MonoBehaviour>())
             {
                 var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                m?.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
+                if (m != null) Invoke(m, c, m.GetParameters().Length == 0 ? null : new object[] { arg });
             }
         }
 
@@ -78,9 +78,16 @@ namespace Host
                 p.ParameterType == typeof(Vector2) ? (object)new Vector2(F(t[k++]), F(t[k++]))
                 : p.ParameterType == typeof(bool) ? (object)(t[k++] is "1" or "true")
                 : Convert.ChangeType(t[k++], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-            var result = m.Invoke(null, args);
-            if (m.ReturnType != typeof(void)) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} -> {1}", t[0], result));
+            var result = Invoke(m, null, args);
+            if (result != null) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} -> {1}", t[0], result));
             return true;
+        }
+
+        /// <summary>A script's exception is logged and the host goes on, as in Unity.</summary>
+        static object Invoke(MethodInfo m, object target, object[] args)
+        {
+            try { return m.Invoke(target, args); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
