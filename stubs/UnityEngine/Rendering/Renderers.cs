@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public abstract class Renderer : Component
     {
-        Material[] slots = Array.Empty<Material>();
+        Material[] slots = new Material[1];
 
         public bool enabled { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
