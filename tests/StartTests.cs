@@ -11,6 +11,11 @@ public class StartTests
     [Fact]
     public void BootPlanSceneAndBack()
     {
+        var settings = MainController.settings;
+        Assert.Contains($"initUnityInterfaceCallbacks({settings.libraryHashCodeInterface})", host.BootOutput);
+        Assert.Contains($"initUnityConfiguratorInterfaceCallbacks({settings.libraryHashCode})", host.BootOutput);
+        Assert.Contains($"initUnityPlannerInterfaceCallbacks({settings.libraryHashCode})", host.BootOutput);
+        Assert.Contains("setViewSnapDist(30)", host.BootOutput);
         Assert.Contains("onUnityZenderiaMainLoaded(\"12\")", host.BootOutput);
         host.Run("set_view 1");
         Assert.NotNull(HostFixture.Find<PlanMain>());

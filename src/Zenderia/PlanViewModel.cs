@@ -566,6 +566,11 @@ namespace Zenderia
                     if (floors[i].view2d)
                         floors[i].view2d.UnitChanged();
                 }
+            for (int i = 0; i < measureElements.Count; i++)
+            {
+                if (measureElements[i].view2d)
+                    measureElements[i].view2d.measurement.UnitChanged();
+            }
         }
 
         /// <summary>
