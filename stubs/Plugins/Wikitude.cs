@@ -1,4 +1,4 @@
-// Stand-in for the Wikitude SDK's instant tracking: the tracker plays the device and reports each state change on its next Update.
+// Stand-in for the Wikitude SDK's instant tracking: the tracker plays the device (held DeviceHeightAboveGround over the floor) and reports each state change on its next Update.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -66,6 +66,17 @@ namespace Wikitude
                 OnSceneLost.Invoke(target);
                 OnInitializationStarted.Invoke(target);
             }
+        }
+
+        /// <summary>As the SDK, after the scripts' updates: the camera stands DeviceHeightAboveGround over the floor (y = 0).</summary>
+        void LateUpdate()
+        {
+            var camera = FindObjectOfType<WikitudeCamera>();
+            if (camera == null)
+                return;
+            Vector3 p = camera.transform.position;
+            p.y = DeviceHeightAboveGround;
+            camera.transform.position = p;
         }
     }
 
