@@ -549,7 +549,7 @@ namespace Zenderia
 
         public void ShowPlanObjectsNearActiveOne()
         {
-            throw new System.NotImplementedException("ShowPlanObjectsNearActiveOne not implemented");
+            viewObject.ShowAllPlanObjects();
         }
 
         void UnitChanged()
