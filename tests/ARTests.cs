@@ -101,6 +101,10 @@ public class ARTests
             Assert.All(structure, t => Assert.True(t.gameObject.activeSelf));
             Assert.True(Content.visible);
         }
+        // Without content both leave the view as it is.
+        host.Run("clear_content");
+        Assert.Null(AR.plan);
+        Assert.DoesNotContain("[Error]", host.Run("augmented_show_active_plan_object_only") + host.Run("augmented_show_all_plan_objects"));
         host.Run("set_view 0");
     }
 
