@@ -155,26 +155,6 @@ static void bake(const Comp& c, int target)
     call("end_construction", target);
 }
 
-// Creates the object's components (the first time, or again) and bakes them.
-void confConstruct(int objectId, bool again)
-{
-    if (!objs.count(objectId) || (objs[objectId].constructed && !again)) return;
-    std::vector<int> ids = objectTree(objectId);
-    if (!objs[objectId].constructed)
-    {
-        objs[objectId].constructed = true;
-        for (int id : ids)
-        {
-            Comp c = comps[id];
-            comps[id].created = true;
-            if (id == objs[objectId].root) call("create_root_component", id, V3{}, V3{}, objectId);
-            else call("create_component", id, c.pos, V3{}, c.parent);
-        }
-    }
-    for (int id : ids) if (comps.count(id)) bake(Comp(comps[id]), id);
-    call("on_plan_object_construction_done", objectId);
-}
-
 void confSetPlanObject(int objectId)
 {
     pendingObject = objectId;
@@ -194,7 +174,6 @@ void confContentLoaded()
         return;
     }
     call("configuration_loaded", id, objs[id].root);
-    confConstruct(id, false);
 }
 
 EXPORT int32_t getPlanComponentTransform(int32_t id, V3* pos, V3* euler, V3* dims)
@@ -290,10 +269,25 @@ EXPORT void requestPlanComponentConstruction(int32_t id)
     bake(c, id);
 }
 
+// Creates the object's components the first time, then bakes them.
 EXPORT void requestPlanObjectConstruction(int32_t objectId)
 {
     note("requestPlanObjectConstruction", objectId);
-    confConstruct(objectId, true);
+    if (!objs.count(objectId)) return;
+    std::vector<int> ids = objectTree(objectId);
+    if (!objs[objectId].constructed)
+    {
+        objs[objectId].constructed = true;
+        for (int id : ids)
+        {
+            Comp c = comps[id];
+            comps[id].created = true;
+            if (id == objs[objectId].root) call("create_root_component", id, V3{}, V3{}, objectId);
+            else call("create_component", id, c.pos, V3{}, c.parent);
+        }
+    }
+    for (int id : ids) if (comps.count(id)) bake(Comp(comps[id]), id);
+    call("on_plan_object_construction_done", objectId);
 }
 
 EXPORT void clearSelection() { note("clearSelection"); }

@@ -492,7 +492,11 @@ EXPORT int standin_command(const char* line)
         out(t[0] + ": " + why);
         return -1;
     }
-    if (t[0] == "set_plan_object") confSetPlanObject(args[0].i);
+    // As the app: it loads a configuration into the core before showing it, not when the shown one is set again
+    // (the scripts ignore that too until other content replaces it).
+    static int shown = -1;
+    if (t[0] == "set_plan_object" && args[0].i != shown) confSetPlanObject(shown = args[0].i);
+    else if (t[0] == "clear_content" || t[0] == "set_item" || t[0] == "set_plan_xml" || t[0] == "set_configuration") shown = -1;
     std::string result = invoke(*c, args);
     if (!result.empty()) out(t[0] + " -> " + result);
     return 0;

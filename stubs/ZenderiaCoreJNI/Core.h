@@ -68,6 +68,5 @@ void* planRefOf(const std::string& id); // reference of element `id` or of "plan
 // Configurator (Configurator.cpp) for the other parts.
 int confCreate(const std::string& configuration, int objectId = -1); // new configured object, -1 if unknown
 bool confDims(int objectId, V3& dims);
-void confConstruct(int objectId, bool again = false); // again: bake an object already built once more
 void confSetPlanObject(int objectId);
 void confContentLoaded();

@@ -455,7 +455,6 @@ EXPORT void flushCatalogItemQueue()
         if (!o->configurable || o->announced || !o->ref) continue;
         o->announced = true;
         call("plan_object_configuration_loaded", o->ref, (int)(o->confId >= 0));
-        if (o->confId >= 0) confConstruct(o->confId);
     }
 }
 
