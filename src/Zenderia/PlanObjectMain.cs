@@ -142,9 +142,8 @@ namespace Zenderia
             PreSetObject();
 
             var vm = new StaticObjectViewModel(item);
-            // Objects are created hidden; isolation mode and the camera framing are set up
-            // afterwards in SetPlanObjectObject.
-            var newObject = (ObjectView)vm.CreateViewObject(context, null, visible: false);
+            // Isolation mode and the camera framing are set up afterwards in SetPlanObjectObject.
+            var newObject = (ObjectView)vm.CreateViewObject(context, null);
             SetPlanObjectObject(newObject);
 
             PostSetObject();
@@ -155,7 +154,7 @@ namespace Zenderia
             PreSetObject();
 
             var vm = new ConfigurableObjectViewModel(configurationId);
-            var newObject = (ObjectView)vm.CreateViewObject(context, null, visible: false);
+            var newObject = (ObjectView)vm.CreateViewObject(context, null);
             ObjectViewConfigurable objectViewConfigurable = newObject.GetConfigurable();
             if (objectViewConfigurable != null)
             {

@@ -1,0 +1,177 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zenderia;
+using Zenderia.Configurator;
+
+/// <summary>The Object view (issue 12): a static item, a configured object, its configurator, catalog and materials.</summary>
+[Collection("Host")]
+public class ObjectTests : System.IDisposable
+{
+    readonly HostFixture host;
+
+    public ObjectTests(HostFixture host) { this.host = host; }
+
+    /// <summary>After each test: no view, no stored content, so the next test's content is new to the scripts.</summary>
+    public void Dispose()
+    {
+        host.Run("set_view 0");
+        host.Run("clear_content");
+    }
+
+    static ObjectView View() => HostFixture.Find<ObjectView>();
+
+    /// <summary>Shows configuration 2 "shelf": its root and the left (glass) and right (lacquer) boxes on it.</summary>
+    (string output, ComponentView root, ComponentView left, ComponentView right) Shelf()
+    {
+        var output = host.Run("set_plan_object 2 1") + host.Run("frames 60");
+        var root = View().GetConfigurable().rootComponent;
+        var boxes = root.GetComponentsInChildren<ComponentView>().Where(c => c != root).OrderBy(c => c.transform.position.x).ToArray();
+        return (output, root, boxes[0], boxes[1]);
+    }
+
+    static Vector3 ScreenOf(Renderer r) => Camera.main.WorldToScreenPoint(r.bounds.center);
+
+    static Renderer RendererOf(ComponentView c) => c.GetComponentsInChildren<MeshRenderer>().First(r => r.GetComponentInParent<ComponentView>() == c);
+
+    string Tap(Vector3 p) =>
+        host.Run($"mouse {p.x} {p.y} move") + host.Run($"mouse {p.x} {p.y} down") + host.Run($"mouse {p.x} {p.y} up");
+
+    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");
+
+    /// <summary>The camera looks at the point, within a degree.</summary>
+    static void AssertLooksAt(Vector3 point) =>
+        Assert.True(Vector3.Angle(Camera.main.transform.forward, point - Camera.main.transform.position) < 1f);
+
+    [Fact]
+    public void StaticItemShownReplacedOrMissing()
+    {
+        var output = host.Run("set_item zenderia_white:chair 500 500 900 1 0 16711680") + host.Run("frames 60");
+        Assert.Contains("onUnityZenderiaPlanLoaded()", output);
+        var model = View().transform.Find("chair(Clone)");
+        Assert.Equal(new[] { "Seat", "Back" }, model.GetComponentsInChildren<MeshRenderer>().Select(r => r.name));
+        Assert.All(model.GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled && r.material.color == new Color(1, 0, 0)));
+        var bounds = View().boundsTarget;
+        Near(new Vector3(0.5f, 0.9f, 0.5f), bounds.bounds.size);
+        AssertLooksAt(bounds.center);
+        Assert.Equal(Vector3.one * 100, HostFixture.Find<Room>().transform.localScale);
+
+        host.Run("set_item zenderia_white:door 900 100 2100 0 0 -1");
+        host.Run("frames 60");
+        Assert.Single(Object.FindObjectsOfType<ObjectView>());
+        Assert.NotNull(View().transform.Find("door(Clone)"));
+        Assert.Null(GameObject.Find("chair(Clone)"));
+
+        output = host.Run("set_item zenderia_white:nothing 500 500 900 0 0 -1") + host.Run("frames 60");
+        Assert.Contains("[Error] Loading CatalogItem failed!", output);
+        Assert.NotNull(View().GetComponent<ObjectViewMissingBox>());
+    }
+
+    [Fact]
+    public void ConfiguredObjectBuiltOnceAndFramed()
+    {
+        var (output, root, left, right) = Shelf();
+        Assert.Contains("onUnityZenderiaPlanLoaded()\nrequestPlanObjectConstruction(", output);
+        Assert.Single(output.Split("requestPlanObjectConstruction").Skip(1));
+        Assert.Equal(View().transform, root.transform.parent);
+        Assert.Equal(new[] { root, root }, new[] { left.parentComponent, right.parentComponent });
+        Near(new Vector3(-0.3f, 0.04f, 0), left.transform.localPosition);
+        Assert.Equal(24, RendererOf(right).GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Near(new Vector3(1.2f, 0.34f, 0.35f), View().boundsTarget.bounds.size);
+        AssertLooksAt(View().boundsTarget.center);
+
+        Assert.Equal("\n", host.Run("set_plan_object 2 1"));
+        Assert.Equal(root, View().GetConfigurable().rootComponent);
+    }
+
+    [Fact]
+    public void MaterialsAndTexturesByKey()
+    {
+        var (output, root, left, right) = Shelf();
+        Material walnut = RendererOf(root).sharedMaterial, glass = RendererOf(left).sharedMaterial, lacquer = RendererOf(right).sharedMaterial;
+        Assert.Equal((0.6f, 0.2f, 8), (walnut.GetFloat(MaterialUtils.glossinessPropId), walnut.GetFloat(MaterialUtils.metallicPropId), walnut.mainTexture.width));
+        Assert.Equal((0.3f, MaterialUtils.StandardShaderMode.Transparent), (glass.color.a, MaterialUtils.GetStandardShaderMode(glass)));
+        Assert.Contains("[Error] OnMaterialLoadedError lacquer", output);
+        Assert.Equal(Resources.Load<Material>("Materials/Default").color, lacquer.color);
+
+        host.Run("on_material_loaded walnut \"{\\\"basecolor\\\":{\\\"r\\\":1,\\\"g\\\":0,\\\"b\\\":0},\\\"alphaCutoff\\\":0.5}\"");
+        Assert.Equal((new Color(1, 0, 0), MaterialUtils.StandardShaderMode.Cutout), (walnut.color, MaterialUtils.GetStandardShaderMode(walnut)));
+        Assert.Contains("OnTexturesLoadedError id:walnut", host.Run("on_textures_loaded walnut null"));
+        Assert.Equal(8, walnut.mainTexture.width);
+
+        // A content swap keeps the materials the new content needs: they are not asked for again.
+        host.Run("set_item zenderia_white:chair 500 500 900 0 0 -1");
+        host.Run("clear_content");
+        output = Shelf().output;
+        Assert.DoesNotContain("requestMaterial", output);
+        Assert.Equal(new Color(1, 0, 0), RendererOf(View().GetConfigurable().rootComponent).sharedMaterial.color);
+    }
+
+    [Fact]
+    public void TapSelectsAndDocksOnAHintDeleteRemoves()
+    {
+        var (_, root, left, right) = Shelf();
+        Assert.Contains($"requestSelectComponent({right.id})", Tap(ScreenOf(RendererOf(right))));
+        Assert.Equal(right.selectable, SelectionManager.selected);
+        Assert.Contains($"requestDeleteComponent({right.id})", host.Run("key Delete down") + host.Run("key Delete up"));
+        Assert.True(right == null);
+
+        Tap(Camera.main.WorldToScreenPoint(root.transform.TransformPoint(new Vector3(0.4f, 0.02f, -0.1f))));
+        Assert.Equal(root.selectable, SelectionManager.selected);
+        Assert.DoesNotContain("requestDeleteComponent", host.Run("key Delete down") + host.Run("key Delete up"));
+
+        Assert.Contains($"requestPreviewGeometry({left.id}, ", host.Run($"activate_dock_hints {left.id}") + host.Run("frames 40"));
+        var hints = Object.FindObjectsOfType<SnapHint>();
+        Assert.Equal(new[] { 1, 2 }, hints.Select(h => h.parentDockId).OrderBy(i => i));
+        var free = hints.First(h => h.parentDockId == 2);
+        Assert.Contains($"requestDockComponent({left.id}, 1, {root.id}, 2, (300, 0, 40))", Tap(ScreenOf(free.GetComponent<Renderer>())) + host.Run("frames 2"));
+        Near(new Vector3(0.3f, 0.04f, 0), left.transform.localPosition);
+        Assert.Empty(Object.FindObjectsOfType<SnapHint>());
+
+        host.Run($"activate_dock_hints {root.id}");
+        var popUp = HostFixture.Find<PopUp>();
+        Assert.Contains("Does not fit!", popUp.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        // A tap on empty space ends the snapping through the core.
+        Assert.Contains("requestDeactivateDockHints()", Tap(new Vector3(20, 20)));
+        Assert.False(SnapManager.snappingActive);
+    }
+
+    [Fact]
+    public void ExternalDragDocksOrDeletes()
+    {
+        var (_, root, left, right) = Shelf();
+        Assert.Contains("requestPreviewGeometry(910, ", host.Run("drag_start 200 200 910") + host.Run("frames 40"));
+        var hint = Object.FindObjectsOfType<SnapHint>().First(h => h.parentComponent == right);
+        var p = ScreenOf(hint.GetComponent<Renderer>());
+        host.Run($"drag_update {p.x} {p.y} 910");
+        Assert.Contains($"requestDockComponent(910, 1, {right.id}, 2, (0, 0, 300))", host.Run($"drag_end {p.x} {p.y} 910") + host.Run("frames 2"));
+        var docked = GameObject.Find("Component_910").GetComponent<ComponentView>();
+        Assert.Equal(right, docked.parentComponent);
+
+        // The cabinet fits nowhere on the shelf: dropped on nothing it is deleted.
+        var output = host.Run("drag_start 200 200 900") + host.Run("frames 40") + host.Run("drag_update 100 100 900") + host.Run("drag_end 100 100 900") + host.Run("frames 2");
+        Assert.Contains("requestDeleteComponent(900)", output);
+        Assert.Null(GameObject.Find("Component_900"));
+        Assert.Contains("Does not fit!", HostFixture.Find<PopUp>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void FrameOneComponentThenTheWholeObject()
+    {
+        var (_, _, left, _) = Shelf();
+        var whole = Camera.main.transform.position;
+        host.Run($"frame_static_component {left.id}");
+        host.Run("frames 60");
+        Assert.Equal(CameraController.CameraType.Planner, MainCamera.Instance.currentController.type);
+        AssertLooksAt(left.center);
+        Assert.True(Vector3.Distance(Camera.main.transform.position, left.center) < Vector3.Distance(whole, left.center));
+
+        host.Run("clear_frame_static");
+        host.Run("frames 60");
+        Assert.Equal(CameraController.CameraType.BoundsTarget, MainCamera.Instance.currentController.type);
+        Near(whole, Camera.main.transform.position);
+
+        Assert.Contains("Component 5555 not found", host.Run("frame_static_component 5555") + host.Run("frames 5"));
+        Near(whole, Camera.main.transform.position);
+    }
+}
