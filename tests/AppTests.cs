@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.IO;
+using DownLord;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -72,6 +74,37 @@ public class AppTests
         Assert.Empty(All<PlanView>());
         Assert.NotNull(HostFixture.Find<PlanMain>());
         Assert.DoesNotContain("clearPlan()", host.Run("clear_content"));
+        host.Run("set_view 0");
+    }
+
+    [Fact]
+    public void MemoryWarningAndTheObjectThatFailed()
+    {
+        var plan = Path.Combine(Path.GetTempPath(), "app-missing-item.xml");
+        File.WriteAllText(plan, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ZenderiaCoreJNI-data", "plan.xml")).Replace("zenderia_white:chair", "none:missing"));
+        host.Run("set_view 1");
+        host.Run($"set_plan_xml @{plan} -1 1");
+        host.Run("frames 5");
+        var missing = All<ObjectView>().Single(v => v.viewModel.id == "none:missing");
+        Assert.True(missing.loadingErrorOccured);
+        var at = Camera.main.WorldToScreenPoint(missing.transform.position);
+        string Tap()
+        {
+            host.Run($"mouse {at.x} {at.y} down");
+            host.Run($"mouse {at.x} {at.y} up");
+            return HostFixture.Find<PopUp>()?.GetComponentInChildren<Text>().text;
+        }
+        Assert.Equal("The object could not be loaded.", Tap());
+
+        Assert.Contains("ApplicationDidReceiveMemoryWarning", host.Run("application_did_receive_memory_warning_wrapper"));
+        Assert.True(MainController.memoryShortage);
+        Assert.True(DownloadManager.Instance.memoryShortage);
+        Assert.Equal("The device is running low on memory. Some objects may not be shown.", Tap());
+
+        host.Run("revoke_memory_warning_wrapper");
+        Assert.False(MainController.memoryShortage);
+        Assert.False(DownloadManager.Instance.memoryShortage);
+        Assert.Null(HostFixture.Find<PopUp>());
         host.Run("set_view 0");
     }
 
