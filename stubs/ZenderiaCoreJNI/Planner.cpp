@@ -245,10 +245,12 @@ static void bounds(V3& o, V3& s)
             z1 = std::max(z1, e->pos.z + e->dims.z);
         }
         if (e->type == MEASURE) at(e->p1), at(e->p2);
-        if (e->type == IMAGE) at(xy(e) - V2{e->size.x / 2, e->size.y / 2}), at(xy(e) + V2{e->size.x / 2, e->size.y / 2});
+        if (e->type == IMAGE) // the scripts store an image's y mirrored
+            at(V2{e->pos.x, -e->pos.y} - V2{e->size.x / 2, e->size.y / 2}), at(V2{e->pos.x, -e->pos.y} + V2{e->size.x / 2, e->size.y / 2});
     }
-    o = x0 > x1 ? V3{} : V3{x0, y0, 0};
-    s = x0 > x1 ? V3{} : V3{x1 - x0, y1 - y0, z1};
+    if (x0 > x1) x0 = y0 = -5000, x1 = y1 = 5000; // an empty plan shows 10 m square about the origin
+    o = V3{x0, y0, 0};
+    s = V3{x1 - x0, y1 - y0, z1};
 }
 
 static void sendBounds()
