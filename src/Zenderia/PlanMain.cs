@@ -167,7 +167,7 @@ namespace Zenderia
             {
                 AddMeasurePoint(position);
             }
-            else if (firstWallWithSingleClick && wallDrawingAllowed)
+            else if (wallDrawingAllowed && firstWallWithSingleClick && plan.wallCount == 0)
             {
                 BeginWallDrawing(position);
             }
