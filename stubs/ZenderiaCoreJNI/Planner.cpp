@@ -911,13 +911,13 @@ EXPORT float getMaxDistToBorderForPlanObject(void*)
     return std::sqrt(s.x * s.x + s.y * s.y);
 }
 
-// From the middle of the object's side (Back -y, Left -x, Right +x, Front +y) outwards to the
-// nearest wall face; maxDist when there is none.
+// From the middle of the object's side (it faces -y: Back +y, Left +x, Right -x, Front -y) outwards
+// to the nearest wall face; maxDist when there is none.
 EXPORT float getDistToNextWallOnSide(void* p, int32_t side, float maxDist)
 {
     Elem& o = el(p);
     V2 x{std::cos(o.rot), std::sin(o.rot)}, y = leftOf(x);
-    V2 d = side == 0 ? y * -1 : side == 1 ? x * -1 : side == 2 ? x : y;
+    V2 d = side == 0 ? y : side == 1 ? x : side == 2 ? x * -1 : y * -1;
     V2 s = xy(&o) + d * ((side == 1 || side == 2 ? o.dims.x : o.dims.y) / 2);
     float best = maxDist;
     for (Elem* w : live(WALL))
@@ -935,7 +935,7 @@ EXPORT float getDistToNextWallOnSide(void* p, int32_t side, float maxDist)
     return best;
 }
 
-// Along the wall from the object's Left (1) or Right (2) edge to the wall's end on wallSide.
+// Along the wall from the object's Left (1, to-end) or Right (2, from-end) edge to the wall's end on wallSide.
 EXPORT float getDistAlongWallOnSide(void* p, int32_t objectSide, int32_t wallSide)
 {
     Elem& o = el(p);
@@ -948,7 +948,7 @@ EXPORT float getDistAlongWallOnSide(void* p, int32_t objectSide, int32_t wallSid
         int s = wallSide == 0 ? 1 : -1;
         lo = dot(corner(w, false, s) - a, d), hi = dot(corner(w, true, s) - a, d);
     }
-    return objectSide == 1 ? o.along - o.dims.x / 2 - lo : objectSide == 2 ? hi - o.along - o.dims.x / 2 : 0;
+    return objectSide == 2 ? o.along - o.dims.x / 2 - lo : objectSide == 1 ? hi - o.along - o.dims.x / 2 : 0;
 }
 
 // ---- units -------------------------------------------------------------------------------------
