@@ -166,7 +166,8 @@ namespace UnityEngine
                     return dict;
             }
             var type = value.GetType();
-            if (engine || type.IsValueType || type == typeof(string) || !JsonUtility.IsSerializable(type)) return value;
+            // an engine field's value is shared unless it is an engine [Serializable] class (EventTrigger.Entry)
+            if (type.IsValueType || type == typeof(string) || (engine ? !type.IsDefined(typeof(SerializableAttribute), false) : !JsonUtility.IsSerializable(type))) return value;
             var copy = JsonUtility.New(type);
             foreach (var f in JsonUtility.Fields(type)) f.SetValue(copy, CopyValue(f.GetValue(value), map, false));
             return copy;
