@@ -22,6 +22,19 @@ public class FirstPersonCameraController : CameraController
         defaultFieldOfView = fieldOfView;
     }
 
+    /// <summary>
+    /// The walker and its joysticks are there only while this controller is.
+    /// </summary>
+    private void OnEnable()
+    {
+        character.gameObject.SetActive(true);
+    }
+
+    private void OnDisable()
+    {
+        character.gameObject.SetActive(false);
+    }
+
     public override void Apply(out Vector3 position, out Quaternion rotation, bool instant)
     {
         position = character.cameraPivot.position;

@@ -64,6 +64,7 @@ public class TouchJoystick : Joystick {
             }
 
             knob.localPosition = direction * maxDistance;
+            moving = direction != Vector2.zero;
         }
     }
 
