@@ -717,7 +717,7 @@ namespace Zenderia
 
             returnBitmap.data = RenderTopView(planObject.objectView.transform, bounds, cam, size.Item1, size.Item2);
             returnBitmap.length = returnBitmap.data.Length;
-            FinalizeRenderComponent(cam, component);
+            FinalizeRenderComponent(cam, component, highlighted);
             return returnBitmap;
         }
 
@@ -745,7 +745,7 @@ namespace Zenderia
             Camera cam = PrepareRender((int)Layer.FurnitureIsolationMask, planObject.viewConfigurable.rootComponent, highlighted);
             returnBitmap.data = RenderComponentPerspectiveView(objectView, id, bounds, cam, size);
             returnBitmap.length = returnBitmap.data.Length;
-            FinalizeRenderComponent(cam, planObject.viewConfigurable.rootComponent);
+            FinalizeRenderComponent(cam, planObject.viewConfigurable.rootComponent, highlighted);
             return returnBitmap;
         }
 
@@ -890,15 +890,23 @@ namespace Zenderia
             return cam;
         }
 
-        private static void FinalizeRenderComponent(Camera camera, ComponentView comp = null)
+        private static void FinalizeRenderComponent(Camera camera, ComponentView comp = null, bool highlighted = false)
         {
             // clean up
             UnityEngine.Object.Destroy(camera.gameObject);
 
-            // turn on highlighter
+            // bring the hidden components back, each highlighter sets its layer again, then turn on highlighter
             if (comp != null)
             {
-                comp.UpdateHighlighter();
+                MeshUtils.MoveToLayerRecursively(comp.transform, Layer.Furniture, Layer.GetMask(Layer.Invisible));
+                foreach (Highlighter highlighter in comp.GetComponentsInChildren<Highlighter>())
+                {
+                    highlighter.UpdateHighlighter();
+                }
+                if (highlighted)
+                {
+                    comp.SetHighlighting(true);
+                }
             }
         }
 
@@ -1011,7 +1019,7 @@ namespace Zenderia
             var oldPerspectiveData = new ByteData();
             oldPerspectiveData.data = RenderComponentPerspectiveView(objectView, id, bounds, camera, perspectiveSize);
             oldPerspectiveData.length = oldPerspectiveData.data.Length;
-            FinalizeRenderComponent(camera, planObject.viewConfigurable.rootComponent);
+            FinalizeRenderComponent(camera, planObject.viewConfigurable.rootComponent, highlighted);
         }
         #endregion
     }
