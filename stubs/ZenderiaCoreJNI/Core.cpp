@@ -116,9 +116,9 @@ EXPORT void uninitUnityConfiguratorInterfaceCallbacks()
 // ---- output ------------------------------------------------------------------------------------
 static std::string logText;
 
-void out(const std::string& line)
+void out(const std::string& line, const std::string& shown)
 {
-    fputs(line.c_str(), stdout);
+    fputs((shown.empty() ? line : shown).c_str(), stdout);
     fputc('\n', stdout);
     fflush(stdout);
     logText += line + "\n";
@@ -280,9 +280,16 @@ EXPORT void onUnityZenderiaPlanLoaded()
     confContentLoaded();
 }
 EXPORT void onUnityCleared() { note("onUnityCleared"); }
-EXPORT void onPlanTopViewRendered(const char* png) { note("onPlanTopViewRendered", png); }
+// A base64 image: the log keeps it whole, stdout shows its start and length.
+static void noteImage(const char* name, const char* image, const std::string& rest = "")
+{
+    std::string s = image ? image : "";
+    out(name + ("(" + fmt(image) + rest + ")"), name + ("(\"" + s.substr(0, 16) + "...\" (" + fmt((int)s.size()) + " chars)" + rest + ")"));
+}
+
+EXPORT void onPlanTopViewRendered(const char* png) { noteImage("onPlanTopViewRendered", png); }
 EXPORT void onPlanTopViewRenderError() { note("onPlanTopViewRenderError"); }
-EXPORT void onPlanTopPrintViewRendered(const char* jpg, int32_t w, int32_t h) { note("onPlanTopPrintViewRendered", jpg, w, h); }
+EXPORT void onPlanTopPrintViewRendered(const char* jpg, int32_t w, int32_t h) { noteImage("onPlanTopPrintViewRendered", jpg, ", " + fmt(w) + ", " + fmt(h)); }
 EXPORT void onPlanTopPrintViewRenderError() { note("onPlanTopPrintViewRenderError"); }
 EXPORT void updateZoomLevel(float zoom) { note("updateZoomLevel", zoom); }
 EXPORT void openConstruction() { note("openConstruction"); }

@@ -26,8 +26,8 @@ template<class... A> void call(const char* name, A... a)
     if (c.fn) ((void (*)(A...))c.fn)(a...);
 }
 
-// Output: one line to stdout (flushed) and to the log standin_take_output returns.
-void out(const std::string& line);
+// Output: one line to stdout (flushed; `shown` instead when given) and to the log standin_take_output returns.
+void out(const std::string& line, const std::string& shown = "");
 std::string fmt(int v);
 std::string fmt(unsigned v);
 std::string fmt(float v);
