@@ -22,6 +22,7 @@ public class AppTests
     /// <summary>The Plan view with the core's sample plan, in the top view.</summary>
     void LoadPlan()
     {
+        host.Run("set_view 0");
         host.Run("set_view 1");
         host.Run("set_plan_xml @plan.xml -1 1");
         host.Run("frames 5");
