@@ -205,7 +205,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         }
     }
 
-    public Vector2? objectIconsPosition { get { return (transform as RectTransform).anchoredPosition; } }
+    public Vector2? objectIconsPosition { get { return MainCamera.Instance.GetScreenPosition(transform.position) * MainController.guiScaleInverse; } }
 
     public ObjectIconsMenu.ObjectIconFeature GetFeatures() {
         return ObjectIconsMenu.ObjectIconFeature.None;

@@ -60,9 +60,18 @@ namespace UnityEngine.EventSystems
             }
             if (lhs.sortingLayer != rhs.sortingLayer) return rhs.sortingLayer.CompareTo(lhs.sortingLayer);
             if (lhs.sortingOrder != rhs.sortingOrder) return rhs.sortingOrder.CompareTo(lhs.sortingOrder);
-            if (lhs.depth != rhs.depth) return rhs.depth.CompareTo(lhs.depth);
+            // Depth only ranks results under the same root raycaster (the outermost one in the parents).
+            if (lhs.depth != rhs.depth && Root(lhs.module) == Root(rhs.module)) return rhs.depth.CompareTo(lhs.depth);
             if (lhs.distance != rhs.distance) return lhs.distance.CompareTo(rhs.distance);
             return lhs.index.CompareTo(rhs.index);
+        }
+
+        static BaseRaycaster Root(BaseRaycaster module)
+        {
+            BaseRaycaster root = module;
+            for (var t = module.transform.parent; t != null; t = t.parent)
+                if (t.GetComponent<BaseRaycaster>() is BaseRaycaster r) root = r;
+            return root;
         }
 
         protected override void OnEnable()
