@@ -43,6 +43,7 @@ namespace Host
                     if (t[3] != "move") Engine.SetMouseButton(0, t[3] == "down");
                     break;
                 case "key": Engine.SetKey(Enum.Parse<KeyCode>(t[1], true), t[2] == "down"); break;
+                case "touch": Engine.SetTouch(int.Parse(t[1]), F(t[2]), F(t[3]), t[4] == "down" ? TouchPhase.Began : t[4] == "up" ? TouchPhase.Ended : TouchPhase.Moved); break;
                 case "screen": Engine.SetScreen(int.Parse(t[1]), int.Parse(t[2])); break;
                 case "send": Send(t[1], t[2], t.Count > 3 ? t[3] : null); break;
                 default:

@@ -6,7 +6,7 @@ namespace Zenderia {
 /// Background image on the plan, loaded from embedded base64 data or from the view model's URL. It
 /// is selectable and draggable when editable.
 /// </summary>
-public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIconsUser, IPointerClickHandler, IBeginDragHandler, IDragHandler {
+public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIconsUser, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler {
     public IPlanImageViewModel viewModel { get; private set; }
     private string base64String = null;
     private GameObject spriteGameObject;
@@ -195,6 +195,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
             // The offset between the image and the pointer is stored at drag start, so the image
             // does not jump to the pointer.
             dragDiff = viewModel.position - gathScreenPosition;
+            MainController.currentAppMain.OnPlanElementDragStart();
         }
     }
 
@@ -202,6 +203,12 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         if (interactive) {
             var gathScreenPosition = MainCamera.Instance.camera.ScreenToWorldPoint(eventData.position);
             viewModel.position = gathScreenPosition + dragDiff;
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData) {
+        if (interactive) {
+            MainController.currentAppMain.OnPlanElementDragEnd();
         }
     }
 

@@ -100,7 +100,7 @@ public class ObjectViewDragRotate : ObjectViewDrag, IPointerDownHandler, IPointe
 		public void OnPointerDown(PointerEventData eventData)
 		{
 			// Select primary touch (including mouse button)
-			if (primTouchId < mouseButtonMin && eventData.currentInputModule.input.touchCount == 1) {
+			if (primTouchId < mouseButtonMin && eventData.currentInputModule.input.touchCount <= 1) {
 				primTouchId = eventData.pointerId;
 			}
 		}

@@ -132,6 +132,8 @@ namespace Zenderia
             MainController.PrepareClearCache();
             context.editable = editable;
             base.SetPlanXml(planXml, objectIdToIsolate, editable);
+            // The node handles take taps and drags in an editable plan, not only while drawing.
+            plan.viewObject.SetNodesActive(editable);
             SetBoundsTarget(plan.boundsTarget, true, defaultCameraPitchTop, defaultCameraYawTop);
             MainController.ClearCache();
             MainController.onUnityZenderiaPlanLoaded();

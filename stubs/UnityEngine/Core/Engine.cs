@@ -68,6 +68,7 @@ namespace UnityEngine
         public static void SetMouse(float x, float y) => Input.s_Mouse = new Vector3(x, y, 0);
         public static void SetMouseButton(int button, bool down) => Input.SetButton(button, down);
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
+        public static void SetTouch(int fingerId, float x, float y, TouchPhase phase) => Input.SetTouch(fingerId, new Vector2(x, y), phase);
         public static void SetDeviceOrientation(DeviceOrientation orientation) => Input.deviceOrientation = orientation;
 
         /// <summary>OnApplicationQuit to every component, then destroys everything and resets the engine's static state.</summary>

@@ -1,4 +1,4 @@
-// Stands for UnityEngine.Input (mouse, keys, axes, no touches), fed by the host through Engine.
+// Stands for UnityEngine.Input (mouse, keys, axes, touches), fed by the host through Engine.
 using System.Collections.Generic;
 using System.Text;
 
@@ -12,7 +12,7 @@ namespace UnityEngine
         Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304,
     }
 
-    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
 
     public enum DeviceOrientation { Portrait = 1, LandscapeLeft = 3 }
 
@@ -33,13 +33,14 @@ namespace UnityEngine
             s_NextKeysDown = new HashSet<KeyCode>(), s_NextKeysUp = new HashSet<KeyCode>();
         static readonly StringBuilder s_NextChars = new StringBuilder();
         static string s_Chars = "";
+        static readonly List<Touch> s_Touches = new List<Touch>(), s_NextTouches = new List<Touch>();
 
         public static Vector3 mousePosition => s_Mouse;
         public static bool mousePresent => true;
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static string inputString => s_Chars;
-        public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
+        public static int touchCount => s_Touches.Count;
+        public static Touch[] touches => s_Touches.ToArray();
         public static Touch GetTouch(int index) => touches[index];
         public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.LandscapeLeft;
 
@@ -84,8 +85,21 @@ namespace UnityEngine
             else if (key == KeyCode.Backspace) s_NextChars.Append('\b');
         }
 
+        /// <summary>A touch that goes down, moves or goes up (Ended) from the next frame on.</summary>
+        internal static void SetTouch(int fingerId, Vector2 position, TouchPhase phase) =>
+            s_NextTouches.Add(new Touch { fingerId = fingerId, position = position, phase = phase });
+
         internal static void BeginFrame()
         {
+            s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < s_Touches.Count; i++) s_Touches[i] = new Touch { fingerId = s_Touches[i].fingerId, position = s_Touches[i].position, phase = TouchPhase.Moved };
+            foreach (var t in s_NextTouches)
+            {
+                int i = s_Touches.FindIndex(x => x.fingerId == t.fingerId);
+                if (i < 0) s_Touches.Add(new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Began });
+                else s_Touches[i] = t;
+            }
+            s_NextTouches.Clear();
             s_MouseDelta = s_Mouse - s_LastMouse;
             s_LastMouse = s_Mouse;
             for (int i = 0; i < 3; i++)
@@ -113,6 +127,7 @@ namespace UnityEngine
             BeginFrame();
             s_Mouse = s_LastMouse = s_MouseDelta = Vector3.zero;
             System.Array.Clear(s_Buttons);
+            s_Touches.Clear();
             s_Keys.Clear();
             deviceOrientation = DeviceOrientation.LandscapeLeft;
         }

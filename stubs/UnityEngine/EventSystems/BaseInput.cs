@@ -11,5 +11,6 @@ namespace UnityEngine.EventSystems
         public virtual bool GetMouseButtonUp(int button) => Input.GetMouseButtonUp(button);
         public virtual bool touchSupported => false;
         public virtual int touchCount => Input.touchCount;
+        public virtual Touch GetTouch(int index) => Input.GetTouch(index);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's input modules: BaseInputModule, PointerInputModule and StandaloneInputModule (left mouse button).
+// Stand-in for Unity's input modules: BaseInputModule, PointerInputModule and StandaloneInputModule (touches, else the left mouse button).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -122,23 +122,51 @@ namespace UnityEngine.EventSystems
 
         public float repeatDelay { get => m_RepeatDelay; set => m_RepeatDelay = value; }
 
+        readonly Dictionary<int, PointerEventData> m_Touches = new Dictionary<int, PointerEventData>();
+
         public override void Process()
         {
-            if (input.mousePresent) ProcessMouseEvent();
+            if (!ProcessTouchEvents() && input.mousePresent) ProcessMouseEvent();
         }
 
         protected void ProcessMouseEvent()
         {
-            Vector2 pos = input.mousePosition;
-            if (m_Mouse == null) m_Mouse = new PointerEventData(eventSystem) { pointerId = kMouseLeftId, position = pos };
-            m_Mouse.delta = pos - m_Mouse.position;
-            m_Mouse.position = pos;
-            eventSystem.RaycastAll(m_Mouse, m_RaycastResultCache);
-            m_Mouse.pointerCurrentRaycast = FindFirstRaycast(m_RaycastResultCache);
-            m_RaycastResultCache.Clear();
-            ProcessMousePress(m_Mouse, input.GetMouseButtonDown(0), input.GetMouseButtonUp(0));
+            if (m_Mouse == null) m_Mouse = new PointerEventData(eventSystem) { pointerId = kMouseLeftId, position = input.mousePosition };
+            ProcessPointer(m_Mouse, input.mousePosition, input.GetMouseButtonDown(0), input.GetMouseButtonUp(0));
             ProcessMove(m_Mouse);
             ProcessDrag(m_Mouse);
+        }
+
+        // Each touch is a pointer with its finger id; a released one leaves the hover chain and is forgotten.
+        bool ProcessTouchEvents()
+        {
+            for (int i = 0; i < input.touchCount; i++)
+            {
+                var touch = input.GetTouch(i);
+                bool pressed = touch.phase == TouchPhase.Began, released = touch.phase is TouchPhase.Ended or TouchPhase.Canceled;
+                if (!m_Touches.TryGetValue(touch.fingerId, out var pointer))
+                    m_Touches[touch.fingerId] = pointer = new PointerEventData(eventSystem) { pointerId = touch.fingerId, position = touch.position };
+                ProcessPointer(pointer, touch.position, pressed, released);
+                if (released)
+                {
+                    HandlePointerExitAndEnter(pointer, null);
+                    m_Touches.Remove(touch.fingerId);
+                    continue;
+                }
+                ProcessMove(pointer);
+                ProcessDrag(pointer);
+            }
+            return input.touchCount > 0;
+        }
+
+        void ProcessPointer(PointerEventData pointer, Vector2 pos, bool pressed, bool released)
+        {
+            pointer.delta = pos - pointer.position;
+            pointer.position = pos;
+            eventSystem.RaycastAll(pointer, m_RaycastResultCache);
+            pointer.pointerCurrentRaycast = FindFirstRaycast(m_RaycastResultCache);
+            m_RaycastResultCache.Clear();
+            ProcessMousePress(pointer, pressed, released);
         }
 
         void ProcessMousePress(PointerEventData pointerEvent, bool pressed, bool released)
