@@ -91,20 +91,22 @@ public class PlanTests
         foreach (var p in new[] { At(0, 0), At(8000, 4000), At(4000, -3250) })
             Assert.True(p.x > -1 && p.x < Screen.width + 1 && p.y > -1 && p.y < Screen.height + 1, p.ToString());
 
-        // In 3D the walls and ceilings are built too.
-        host.Run("set_camera_mode_orbit");
-        host.Run("frames 30");
+        // In 3D the walls, the ceilings and the furniture's models are built too.
+        Assert.DoesNotContain("[E", host.Run("set_camera_mode_orbit") + host.Run("frames 30"));
         Assert.Equal(7, All<WallView>().Count(w => w.GetComponent<MeshFilter>().mesh.vertexCount > 0));
         Assert.Equal(2, All<CeilingView>().Length);
+        Assert.NotNull(PlanObject("chair").transform.Find("chair(Clone)"));
         host.Run("set_camera_mode_ortho");
         host.Run("frames 30");
 
-        // A second plan replaces the first; an empty one shows nothing.
-        output = Load(PlanFile("<node id=\"1\" x=\"0\" y=\"0\"/><node id=\"2\" x=\"3000\" y=\"0\"/><wall id=\"3\" from=\"1\" to=\"2\"/>"));
+        // A second plan replaces the first, even while the first one's image still loads; an empty one shows nothing.
+        output = host.Run($"set_plan_xml {PlanFile("<image id=\"1\" url=\"file://{DATA}/images/../images/sketch.png\" h=\"1000\"/>")} -1 1")
+            + host.Run($"set_plan_xml {PlanFile("<node id=\"1\" x=\"0\" y=\"0\"/><node id=\"2\" x=\"3000\" y=\"0\"/><wall id=\"3\" from=\"1\" to=\"2\"/>")} -1 1") + host.Run("frames 20");
         Assert.Contains("clearPlan()", output);
+        Assert.DoesNotContain("setImageSize", output);
         Assert.Single(All<WallView2d>());
         Assert.Empty(All<ObjectView>());
-        output = Load(PlanFile(""));
+        output = host.Run($"set_plan_xml {PlanFile("")} -1 1") + host.Run("frames 5");
         Assert.DoesNotContain("[E", output);
         Assert.Empty(All<WallView2d>());
         Assert.Empty(All<NodeView>());

@@ -16,6 +16,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
     protected MissingObject missingBox;
 
     private Vector3 dragDiff;
+    private ImageAsset asset;
 
 	public override bool interactive {
 		set {
@@ -109,7 +110,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
     public void Load() {
         string imageUrl = viewModel.imageUrl;
 
-        var asset = new ImageAsset();
+        asset = new ImageAsset();
         // Embedded data takes priority over the URL and completes synchronously.
         if (base64String != null && base64String.Length > 0) {
             byte[] bytes = System.Convert.FromBase64String(base64String);
@@ -173,6 +174,8 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
 
     public override void OnRemove() {
 		base.OnRemove();
+        // A load still under way must not reach the removed view.
+        asset.onImageLoaded -= ImageAssetLoadComplete;
         if (spriteGameObject != null) {
             Destroy(spriteGameObject);
         }
