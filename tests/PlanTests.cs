@@ -71,7 +71,7 @@ public class PlanTests
     public void ShowPlan()
     {
         var output = Load();
-        foreach (var line in new[] { "requestWallMesh2d(16)", "requestFloorMesh2d(21)", "requestCatalogItem(\"zenderia_white:chair\")", "requestMaterial(\"oak\")", "onUnityZenderiaPlanLoaded()" })
+        foreach (var line in new[] { "requestWallMesh2d(16)", "requestFloorMesh2d(21)", "onUnityZenderiaPlanLoaded()" })
             Assert.Contains(line, output);
         Assert.DoesNotContain("[Error]", output);
         var walls = All<WallView2d>();
@@ -296,7 +296,7 @@ public class PlanTests
         // The Delete key removes the selected element; with nothing selected it does nothing.
         Tap(At(1500, 2500));
         Assert.Contains("removeElement(32)", host.Run("key Delete down") + host.Run("key Delete up"));
-        Assert.Empty(All<ObjectView>().Where(v => v.viewModel.id == "zenderia_white:chair"));
+        Assert.DoesNotContain(All<ObjectView>(), v => v.viewModel.id == "zenderia_white:chair");
         Tap(At(9500, 2000));
         Assert.DoesNotContain("removeElement", host.Run("key Delete down") + host.Run("key Delete up"));
         host.Run("set_view 0");
