@@ -169,7 +169,7 @@ namespace Zenderia
             {
                 AddMeasurePoint(position);
             }
-            else if (firstWallWithSingleClick && wallDrawingAllowed)
+            else if (wallDrawingAllowed && firstWallWithSingleClick && plan.wallCount == 0)
             {
                 BeginWallDrawing(position);
             }

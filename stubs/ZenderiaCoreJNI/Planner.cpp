@@ -246,10 +246,12 @@ static void bounds(V3& o, V3& s)
             z1 = std::max(z1, e->pos.z + e->dims.z);
         }
         if (e->type == MEASURE) at(e->p1), at(e->p2);
-        if (e->type == IMAGE) at(xy(e) - V2{e->size.x / 2, e->size.y / 2}), at(xy(e) + V2{e->size.x / 2, e->size.y / 2});
+        if (e->type == IMAGE) // the scripts store an image's y mirrored
+            at(V2{e->pos.x, -e->pos.y} - V2{e->size.x / 2, e->size.y / 2}), at(V2{e->pos.x, -e->pos.y} + V2{e->size.x / 2, e->size.y / 2});
     }
-    o = x0 > x1 ? V3{} : V3{x0, y0, 0};
-    s = x0 > x1 ? V3{} : V3{x1 - x0, y1 - y0, z1};
+    if (x0 > x1) x0 = y0 = -5000, x1 = y1 = 5000; // an empty plan shows 10 m square about the origin
+    o = V3{x0, y0, 0};
+    s = V3{x1 - x0, y1 - y0, z1};
 }
 
 static void sendBounds()
@@ -913,13 +915,13 @@ EXPORT float getMaxDistToBorderForPlanObject(void*)
     return std::sqrt(s.x * s.x + s.y * s.y);
 }
 
-// From the middle of the object's side (Back -y, Left -x, Right +x, Front +y) outwards to the
-// nearest wall face; maxDist when there is none.
+// From the middle of the object's side (it faces -y: Back +y, Left +x, Right -x, Front -y) outwards
+// to the nearest wall face; maxDist when there is none.
 EXPORT float getDistToNextWallOnSide(void* p, int32_t side, float maxDist)
 {
     Elem& o = el(p);
     V2 x{std::cos(o.rot), std::sin(o.rot)}, y = leftOf(x);
-    V2 d = side == 0 ? y * -1 : side == 1 ? x * -1 : side == 2 ? x : y;
+    V2 d = side == 0 ? y : side == 1 ? x : side == 2 ? x * -1 : y * -1;
     V2 s = xy(&o) + d * ((side == 1 || side == 2 ? o.dims.x : o.dims.y) / 2);
     float best = maxDist;
     for (Elem* w : live(WALL))
@@ -937,7 +939,7 @@ EXPORT float getDistToNextWallOnSide(void* p, int32_t side, float maxDist)
     return best;
 }
 
-// Along the wall from the object's Left (1) or Right (2) edge to the wall's end on wallSide.
+// Along the wall from the object's Left (1, to-end) or Right (2, from-end) edge to the wall's end on wallSide.
 EXPORT float getDistAlongWallOnSide(void* p, int32_t objectSide, int32_t wallSide)
 {
     Elem& o = el(p);
@@ -950,7 +952,7 @@ EXPORT float getDistAlongWallOnSide(void* p, int32_t objectSide, int32_t wallSid
         int s = wallSide == 0 ? 1 : -1;
         lo = dot(corner(w, false, s) - a, d), hi = dot(corner(w, true, s) - a, d);
     }
-    return objectSide == 1 ? o.along - o.dims.x / 2 - lo : objectSide == 2 ? hi - o.along - o.dims.x / 2 : 0;
+    return objectSide == 2 ? o.along - o.dims.x / 2 - lo : objectSide == 1 ? hi - o.along - o.dims.x / 2 : 0;
 }
 
 // ---- units -------------------------------------------------------------------------------------
