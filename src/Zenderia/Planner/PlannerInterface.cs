@@ -361,7 +361,7 @@ namespace Zenderia.Planner
             planViewModel.InitPlan(context.editable);
             if (PlanMain.exists)
             {
-                PlanMain.Instance.firstWallWithSingleClick = planViewModel.wallCount == 0;
+                PlanMain.Instance.firstWallWithSingleClick = true; // set on first PlanInit
             }
 
             // Catalog items are loaded once the whole plan is built. The change callbacks below do
