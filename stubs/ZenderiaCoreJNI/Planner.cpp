@@ -13,7 +13,8 @@
 //   <text id="40" x="2500" y="2000">Living room</text>
 //   <measure id="50" x1="0" y1="-600" x2="5000" y2="-600"/>
 //   <image id="60" url="file://{DATA}/images/sketch.png" x="0" y="0" z="0" w="2000" d="1500" h="0" rx="0" ry="0" rz="0"/>
-//                       w/d/h: the image's scale x1000 (ImageView shows a pixel as 1 mm times it, then stores its size)
+//                       w/d/h: the image's scale x1000 (ImageView shows a pixel as 1 mm times it, then stores its size);
+//                       y as the scripts store it, mirrored: y="2500" lies 2.5 m on the plan's -y side
 // </plan>
 // Ids are unique over the plan; an element without one gets the next free id. Doors and windows sit in
 // `wall` (default: the nearest wall), `along` mm from its from-node (default: x/y projected onto it).
@@ -541,16 +542,13 @@ EXPORT void* addMeasure(V2 p1, V2 p2)
     return m;
 }
 
-// The scripts take an image's y mirrored (ImageViewModel.position), so image positions cross in that frame.
-static V3 mirrorY(V3 v) { return {v.x, -v.y, v.z}; }
-
 EXPORT void* addImage(const char* url, V3 center, V3 size, V3 rotation)
 {
     note("addImage", url, center, size, rotation);
     if (!plan) return nullptr;
     Elem* i = add(IMAGE);
     i->text = url ? url : "";
-    i->pos = mirrorY(center), i->size = size, i->rot3 = rotation;
+    i->pos = center, i->size = size, i->rot3 = rotation;
     announce(i);
     sendBounds();
     return i;
@@ -629,7 +627,7 @@ EXPORT void setPlanElementPosition(void* p, V3 pos)
         if (e->wall) e->along = dot(to - xy(e->wall->from), dir(e->wall)), place(e);
     }
     if (e->type == TEXT) e->pos = v3(to);
-    if (e->type == IMAGE) e->pos = mirrorY(pos);
+    if (e->type == IMAGE) e->pos = pos;
     if (e->type == MEASURE)
     {
         V2 d = to - (e->p1 + e->p2) * 0.5f;
@@ -903,7 +901,7 @@ EXPORT char* getTextElementContent(void* p) { return dup(el(p).text); }
 EXPORT void getMeasurePoint1(void* p, V2* out) { *out = el(p).p1; }
 EXPORT void getMeasurePoint2(void* p, V2* out) { *out = el(p).p2; }
 EXPORT char* getImageUrl(void* p) { return dup(el(p).text); }
-EXPORT void getImagePosition(void* p, V3* out) { *out = mirrorY(el(p).pos); }
+EXPORT void getImagePosition(void* p, V3* out) { *out = el(p).pos; }
 EXPORT void getImageSize(void* p, V3* out) { *out = el(p).size; }
 EXPORT void getImageRotation(void* p, V3* out) { *out = el(p).rot3; }
 
