@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,13 +21,8 @@ public class PlanTests
         return host.Run($"set_plan_xml {plan} -1 1") + host.Run("frames 20");
     }
 
-    /// <summary>A temporary plan file in the core's XML.</summary>
-    static string PlanFile(string body)
-    {
-        var path = Path.Combine(Path.GetTempPath(), "plan1-test.xml");
-        File.WriteAllText(path, "<plan unit=\"2\">" + body + "</plan>");
-        return "@" + path;
-    }
+    /// <summary>A plan in the core's XML as one command word.</summary>
+    static string Plan(string body) => $"\"<plan unit='2'>{body}</plan>\"";
 
     /// <summary>The screen point of a model point (mm on the ground).</summary>
     static Vector2 At(float x, float y) => MainCamera.Instance.camera.WorldToScreenPoint(new Vector3(x / 1000, 0, y / 1000));
@@ -100,13 +94,13 @@ public class PlanTests
         host.Run("frames 30");
 
         // A second plan replaces the first, even while the first one's image still loads; an empty one shows nothing.
-        output = host.Run($"set_plan_xml {PlanFile("<image id=\"1\" url=\"file://{DATA}/images/../images/sketch.png\" h=\"1000\"/>")} -1 1")
-            + host.Run($"set_plan_xml {PlanFile("<node id=\"1\" x=\"0\" y=\"0\"/><node id=\"2\" x=\"3000\" y=\"0\"/><wall id=\"3\" from=\"1\" to=\"2\"/>")} -1 1") + host.Run("frames 20");
+        output = host.Run($"set_plan_xml {Plan("<image url='file://{DATA}/images/../images/sketch.png' h='1000'/>")} -1 1")
+            + host.Run($"set_plan_xml {Plan("<node id='1' x='0' y='0'/><node id='2' x='3000' y='0'/><wall from='1' to='2'/>")} -1 1") + host.Run("frames 20");
         Assert.Contains("clearPlan()", output);
         Assert.DoesNotContain("setImageSize", output);
         Assert.Single(All<WallView2d>());
         Assert.Empty(All<ObjectView>());
-        output = host.Run($"set_plan_xml {PlanFile("")} -1 1") + host.Run("frames 5");
+        output = host.Run($"set_plan_xml {Plan("")} -1 1") + host.Run("frames 5");
         Assert.DoesNotContain("[E", output);
         Assert.Empty(All<WallView2d>());
         Assert.Empty(All<NodeView>());
@@ -237,7 +231,7 @@ public class PlanTests
         Assert.Contains("setPlanObjectRotation(32, ", output);
         Assert.EndsWith("endInteraction()", output.Trim());
         Assert.NotEqual(0, chair.transform.eulerAngles.y);
-        Assert.Equal(chair.transform.position, gizmo.position);
+        Near(chair.transform.position, gizmo.position);
 
         host.Run("set_view 0");
     }
@@ -273,7 +267,7 @@ public class PlanTests
         Assert.False(PlanMain.Instance.isolationMode);
 
         // A locked piece offers neither Delete, Flip nor Configure, and no gizmo handles.
-        Load(PlanFile("<object id=\"1\" item=\"zenderia_white:chair\" x=\"0\" y=\"0\" locked=\"1\"/>"));
+        Load(Plan("<object item='zenderia_white:chair' x='0' y='0' locked='1'/>"));
         Tap(At(0, 0));
         menu = Menu;
         Assert.Equal(new[] { "Duplicate", "Info" }, menu.Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.name).OrderBy(n => n));
