@@ -6,7 +6,7 @@ namespace Zenderia {
 /// Background image on the plan, loaded from embedded base64 data or from the view model's URL. It
 /// is selectable and draggable when editable.
 /// </summary>
-public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIconsUser, IPointerClickHandler, IBeginDragHandler, IDragHandler {
+public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIconsUser, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler {
     public IPlanImageViewModel viewModel { get; private set; }
     private string base64String = null;
     private GameObject spriteGameObject;
@@ -16,6 +16,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
     protected MissingObject missingBox;
 
     private Vector3 dragDiff;
+    private ImageAsset asset;
 
 	public override bool interactive {
 		set {
@@ -109,7 +110,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
     public void Load() {
         string imageUrl = viewModel.imageUrl;
 
-        var asset = new ImageAsset();
+        asset = new ImageAsset();
         // Embedded data takes priority over the URL and completes synchronously.
         if (base64String != null && base64String.Length > 0) {
             byte[] bytes = System.Convert.FromBase64String(base64String);
@@ -173,6 +174,8 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
 
     public override void OnRemove() {
 		base.OnRemove();
+        // A load still under way must not reach the removed view.
+        asset.onImageLoaded -= ImageAssetLoadComplete;
         if (spriteGameObject != null) {
             Destroy(spriteGameObject);
         }
@@ -195,6 +198,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
             // The offset between the image and the pointer is stored at drag start, so the image
             // does not jump to the pointer.
             dragDiff = viewModel.position - gathScreenPosition;
+            MainController.currentAppMain.OnPlanElementDragStart();
         }
     }
 
@@ -205,7 +209,13 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         }
     }
 
-    public Vector2? objectIconsPosition { get { return (transform as RectTransform).anchoredPosition; } }
+    public void OnEndDrag(PointerEventData eventData) {
+        if (interactive) {
+            MainController.currentAppMain.OnPlanElementDragEnd();
+        }
+    }
+
+    public Vector2? objectIconsPosition { get { return MainCamera.Instance.GetScreenPosition(transform.position) * MainController.guiScaleInverse; } }
 
     public ObjectIconsMenu.ObjectIconFeature GetFeatures() {
         return ObjectIconsMenu.ObjectIconFeature.None;

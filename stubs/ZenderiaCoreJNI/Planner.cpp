@@ -13,6 +13,8 @@
 //   <text id="40" x="2500" y="2000">Living room</text>
 //   <measure id="50" x1="0" y1="-600" x2="5000" y2="-600"/>
 //   <image id="60" url="file://{DATA}/images/sketch.png" x="0" y="0" z="0" w="2000" d="1500" h="0" rx="0" ry="0" rz="0"/>
+//                       w/d/h: the image's scale x1000 (ImageView shows a pixel as 1 mm times it, then stores its size);
+//                       y as the scripts store it, mirrored: y="2500" lies 2.5 m on the plan's -y side
 // </plan>
 // Ids are unique over the plan; an element without one gets the next free id. Doors and windows sit in
 // `wall` (default: the nearest wall), `along` mm from its from-node (default: x/y projected onto it).
