@@ -44,6 +44,12 @@ public class AppTests
         return new Vector3(v[0], v[1], v[2]);
     }
 
+    float Zoom()
+    {
+        var s = host.Run("get_zoom_level");
+        return float.Parse(s.Substring(s.IndexOf("-> ") + 3).Trim(), CultureInfo.InvariantCulture);
+    }
+
     static void Near(Vector3 expected, Vector3 actual, float mm = 1) => Assert.True((expected - actual).magnitude < mm, $"{expected} != {actual}");
 
     [Fact]
@@ -180,7 +186,7 @@ public class AppTests
         host.Run("frames 30");
         Assert.Equal(start.x - 100 * metresPerPixel, camera.position.x, 2);
         host.Run("set_zoom_level 0.2");
-        Assert.Contains("get_zoom_level -> 0.2", host.Run("get_zoom_level"));
+        Assert.Equal(0.2f, Zoom());
         host.Run("fit_to_screen");
         host.Run("frames 30");
         Near(start, camera.position, 0.01f);
@@ -197,6 +203,10 @@ public class AppTests
         Drag(600, 300, 700, 300);
         host.Run("frames 10");
         Assert.NotEqual(yaw, camera.eulerAngles.y, 1);
+        // Two fingers spreading zoom in.
+        foreach (var t in new[] { "0 600 360 down", "1 680 360 down", "0 560 360 move", "1 720 360 move", "0 560 360 up", "1 720 360 up" })
+            host.Run("touch " + t);
+        Assert.True(Zoom() > 0.6f);
 
         host.Run("set_camera_mode_first_person");
         Assert.IsType<FirstPersonCameraController>(main.currentController);
