@@ -1,8 +1,6 @@
-using System;
 using System.Globalization;
-using System.IO;
-using DownLord;
 using System.Linq;
+using DownLord;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -87,10 +85,9 @@ public class AppTests
     [Fact]
     public void MemoryWarningAndTheObjectThatFailed()
     {
-        var plan = Path.Combine(Path.GetTempPath(), "app-missing-item.xml");
-        File.WriteAllText(plan, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ZenderiaCoreJNI-data", "plan.xml")).Replace("zenderia_white:chair", "none:missing"));
+        // An item the catalog does not know, and a text far off so that the pop-up leaves the item free.
         host.Run("set_view 1");
-        host.Run($"set_plan_xml @{plan} -1 1");
+        host.Run("set_plan_xml \"<plan><object id='1' item='none:missing' x='0' y='0' w='500' d='500' h='900'/><text id='2' x='4000' y='2000'>far</text></plan>\" -1 1");
         host.Run("frames 5");
         var missing = All<ObjectView>().Single(v => v.viewModel.id == "none:missing");
         Assert.True(missing.loadingErrorOccured);
@@ -239,10 +236,8 @@ public class AppTests
         Near(centre, World(0.5f, 0.5f));
 
         host.Run("set_view 0");
-        Assert.Contains("nan", World0());
+        Assert.Contains("nan", host.Run("get_world_position_3d 0.5 0.5"));
     }
-
-    string World0() => host.Run("get_world_position_3d 0.5 0.5");
 
     [Fact]
     public void PlannerSettingsFromTheCore()
