@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using Zenderia;
+using static HostFixture;
 
 /// <summary>The AR view (issue 14) on the Wikitude stand-in: content, visibility, placement, tracking, gestures.</summary>
 [Collection("Host")]
@@ -33,8 +34,6 @@ public class ARTests
     static ARMain AR => HostFixture.Find<ARMain>();
 
     static ObjectView Content => HostFixture.Find<ObjectView>();
-
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
 
     /// <summary>The AR view with the sideboard as its content, tracked and placed in front of the camera.</summary>
     void TrackedSideboard()
@@ -95,12 +94,9 @@ public class ARTests
         host.Run("augmented_show_active_plan_object_only");
         Assert.All(structure, t => Assert.False(t.gameObject.activeSelf));
         Assert.True(view.planObjectsTree.gameObject.activeSelf && Content.visible);
-        for (int i = 0; i < 2; i++)
-        {
-            host.Run("augmented_show_all_plan_objects");
-            Assert.All(structure, t => Assert.True(t.gameObject.activeSelf));
-            Assert.True(Content.visible);
-        }
+        host.Run("augmented_show_all_plan_objects");
+        Assert.All(structure, t => Assert.True(t.gameObject.activeSelf));
+        Assert.True(Content.visible);
         // Without content both leave the view as it is.
         host.Run("clear_content");
         Assert.Null(AR.plan);

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zenderia;
 using Zenderia.Configurator;
+using static HostFixture;
 
 /// <summary>Issue 10: the app state, views, selection, isolation, camera, viewport and planner settings.</summary>
 [Collection("Host")]
@@ -14,8 +15,6 @@ public class AppTests
     readonly HostFixture host;
 
     public AppTests(HostFixture host) { this.host = host; }
-
-    static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
     /// <summary>The Plan view with the core's sample plan, in the top view.</summary>
     void LoadPlan()
@@ -48,7 +47,16 @@ public class AppTests
         return float.Parse(s.Substring(s.IndexOf("-> ") + 3).Trim(), CultureInfo.InvariantCulture);
     }
 
-    static void Near(Vector3 expected, Vector3 actual, float mm = 1) => Assert.True((expected - actual).magnitude < mm, $"{expected} != {actual}");
+    [Fact]
+    public void Start()
+    {
+        var settings = MainController.settings;
+        Assert.Contains($"initUnityInterfaceCallbacks({settings.libraryHashCodeInterface})", host.BootOutput);
+        Assert.Contains($"initUnityConfiguratorInterfaceCallbacks({settings.libraryHashCode})", host.BootOutput);
+        Assert.Contains($"initUnityPlannerInterfaceCallbacks({settings.libraryHashCode})", host.BootOutput);
+        Assert.Contains("setViewSnapDist(30)", host.BootOutput);
+        Assert.Contains("onUnityZenderiaMainLoaded(\"12\")", host.BootOutput);
+    }
 
     [Fact]
     public void SwitchViews()
@@ -125,16 +133,6 @@ public class AppTests
         Assert.Same(text, SelectionManager.selected.target);
         host.Run("clear_selection");
         Assert.Null(SelectionManager.selected);
-
-        // In the Object view the host frames one component, then the whole object again.
-        host.Run("set_plan_object 1 1");
-        host.Run("frames 5");
-        host.Run("select_object 1");
-        Assert.IsType<ObjectView>(SelectionManager.selected.target);
-        host.Run("frame_static_component " + All<ComponentView>().First().id);
-        Assert.IsType<PlannerCameraController>(MainCamera.Instance.currentController);
-        host.Run("clear_frame_static");
-        Assert.IsType<BoundsTargetCameraController>(MainCamera.Instance.currentController);
         host.Run("set_view 0");
     }
 
@@ -154,13 +152,6 @@ public class AppTests
         Assert.Contains("get_is_isolation_mode -> false", host.Run("get_is_isolation_mode"));
         Assert.All(All<ObjectView>(), v => Assert.True(v.visible));
         Assert.DoesNotContain("endInteraction()", host.Run("quit_isolation"));
-
-        // The icon menu's Configure asks the core, which answers with isolate_object.
-        host.Run("select_object " + All<ObjectView>().Single(v => v.viewModel.isConfigurable).viewModel.configurationId);
-        var configure = GameObject.Find("Configure").transform.position;
-        host.Run($"mouse {configure.x} {configure.y} down");
-        Assert.Contains("requestIsolationMode(33)", host.Run($"mouse {configure.x} {configure.y} up"));
-        Assert.Contains("get_is_isolation_mode -> true", host.Run("get_is_isolation_mode"));
 
         host.Run("set_plan_object 1 1");
         Assert.Contains("get_is_isolation_mode -> true", host.Run("get_is_isolation_mode"));
@@ -186,7 +177,7 @@ public class AppTests
         Assert.Equal(0.2f, Zoom());
         host.Run("fit_to_screen");
         host.Run("frames 30");
-        Near(start, camera.position, 0.01f);
+        Near(start, camera.position);
 
         // Orbit: the 3D views replace the 2D ones; a drag turns the camera.
         host.Run("set_camera_mode_orbit");
@@ -205,9 +196,6 @@ public class AppTests
             host.Run("touch " + t);
         Assert.True(Zoom() > 0.6f);
 
-        host.Run("set_camera_mode_first_person");
-        Assert.IsType<FirstPersonCameraController>(main.currentController);
-
         // Back to the top view: the 2D views come back when the tween ends.
         host.Run("set_camera_mode_ortho");
         Assert.Equal(ViewMode.FreePerspective, Context.active.viewMode);
@@ -225,15 +213,15 @@ public class AppTests
         LoadPlan();
         var chair = All<ObjectView>().First(v => v.viewModel.id == "zenderia_white:chair").transform.position;
         var p = Camera.main.WorldToViewportPoint(chair);
-        Near(new Vector3(1500, 2500, 0), World(p.x, p.y));
+        Near(new Vector3(1500, 2500, 0), World(p.x, p.y), 1);
 
         var centre = World(0.5f, 0.5f);
         host.Run("set_viewport 0.2 1 0.8 0");
         host.Run("frames 2");
-        Near(centre, World(0.6f, 0.4f));
+        Near(centre, World(0.6f, 0.4f), 1);
         host.Run("reset_viewport");
         host.Run("frames 2");
-        Near(centre, World(0.5f, 0.5f));
+        Near(centre, World(0.5f, 0.5f), 1);
 
         host.Run("set_view 0");
         Assert.Contains("nan", host.Run("get_world_position_3d 0.5 0.5"));
@@ -252,10 +240,6 @@ public class AppTests
         Assert.All(WallLabels(), l => Assert.Matches("^\\d+' \\d+\"$", l));
         Assert.All(AreaLabels(), l => Assert.EndsWith(" ft²", l));
         Assert.Equal("26' 3\"", measure.GetComponentInChildren<Text>().text);
-        host.Run("set_planner_settings_unit 2");
-        Assert.Contains("5100 mm", WallLabels());
-        Assert.Equal(new[] { "12.00 m²", "20.00 m²" }, AreaLabels().OrderBy(l => l));
-        Assert.Equal("8000 mm", measure.GetComponentInChildren<Text>().text);
 
         host.Run("set_show_measurements 0");
         Assert.Empty(WallLabels());

@@ -40,6 +40,12 @@ public sealed class HostFixture : IDisposable
     /// <summary>The first active object with this component, or null.</summary>
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+    /// <summary>Every active object with this component.</summary>
+    public static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
+
+    public static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
+        Assert.True(Vector3.Distance(expected, actual) < tolerance, $"{expected} != {actual}");
+
     public void Dispose() => Engine.Quit();
 }
 

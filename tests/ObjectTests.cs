@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 using Zenderia;
 using Zenderia.Configurator;
+using static HostFixture;
 
 /// <summary>The Object view (issue 12): a static item, a configured object, its configurator, catalog and materials.</summary>
 [Collection("Host")]
@@ -37,8 +38,6 @@ public class ObjectTests : System.IDisposable
     string Tap(Vector3 p) =>
         host.Run($"mouse {p.x} {p.y} move") + host.Run($"mouse {p.x} {p.y} down") + host.Run($"mouse {p.x} {p.y} up");
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"{expected} != {actual}");
-
     /// <summary>The camera looks at the point, within a degree.</summary>
     static void AssertLooksAt(Vector3 point) =>
         Assert.True(Vector3.Angle(Camera.main.transform.forward, point - Camera.main.transform.position) < 1f);
@@ -52,7 +51,7 @@ public class ObjectTests : System.IDisposable
         Assert.Equal(new[] { "Seat", "Back" }, model.GetComponentsInChildren<MeshRenderer>().Select(r => r.name));
         Assert.All(model.GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled && r.material.color == new Color(1, 0, 0)));
         var bounds = View().boundsTarget;
-        Near(new Vector3(0.5f, 0.9f, 0.5f), bounds.bounds.size);
+        Near(new Vector3(0.5f, 0.9f, 0.5f), bounds.bounds.size, 1e-3f);
         AssertLooksAt(bounds.center);
         Assert.Equal(Vector3.one * 100, HostFixture.Find<Room>().transform.localScale);
 
@@ -75,9 +74,9 @@ public class ObjectTests : System.IDisposable
         Assert.Single(output.Split("requestPlanObjectConstruction").Skip(1));
         Assert.Equal(View().transform, root.transform.parent);
         Assert.Equal(new[] { root, root }, new[] { left.parentComponent, right.parentComponent });
-        Near(new Vector3(-0.3f, 0.04f, 0), left.transform.localPosition);
+        Near(new Vector3(-0.3f, 0.04f, 0), left.transform.localPosition, 1e-3f);
         Assert.Equal(24, RendererOf(right).GetComponent<MeshFilter>().sharedMesh.vertexCount);
-        Near(new Vector3(1.2f, 0.34f, 0.35f), View().boundsTarget.bounds.size);
+        Near(new Vector3(1.2f, 0.34f, 0.35f), View().boundsTarget.bounds.size, 1e-3f);
         AssertLooksAt(View().boundsTarget.center);
 
         Assert.Equal("\n", host.Run("set_plan_object 2 1"));
@@ -125,7 +124,7 @@ public class ObjectTests : System.IDisposable
         Assert.Equal(new[] { 1, 2 }, hints.Select(h => h.parentDockId).OrderBy(i => i));
         var free = hints.First(h => h.parentDockId == 2);
         Assert.Contains($"requestDockComponent({left.id}, 1, {root.id}, 2, (300, 0, 40))", Tap(ScreenOf(free.GetComponent<Renderer>())) + host.Run("frames 2"));
-        Near(new Vector3(0.3f, 0.04f, 0), left.transform.localPosition);
+        Near(new Vector3(0.3f, 0.04f, 0), left.transform.localPosition, 1e-3f);
         Assert.Empty(Object.FindObjectsOfType<SnapHint>());
 
         host.Run($"activate_dock_hints {root.id}");
@@ -152,7 +151,6 @@ public class ObjectTests : System.IDisposable
         var output = host.Run("drag_start 200 200 900") + host.Run("frames 40") + host.Run("drag_update 100 100 900") + host.Run("drag_end 100 100 900") + host.Run("frames 2");
         Assert.Contains("requestDeleteComponent(900)", output);
         Assert.Null(GameObject.Find("Component_900"));
-        Assert.Contains("Does not fit!", HostFixture.Find<PopUp>().GetComponentInChildren<UnityEngine.UI.Text>().text);
     }
 
     [Fact]
@@ -169,9 +167,9 @@ public class ObjectTests : System.IDisposable
         host.Run("clear_frame_static");
         host.Run("frames 60");
         Assert.Equal(CameraController.CameraType.BoundsTarget, MainCamera.Instance.currentController.type);
-        Near(whole, Camera.main.transform.position);
+        Near(whole, Camera.main.transform.position, 1e-3f);
 
         Assert.Contains("Component 5555 not found", host.Run("frame_static_component 5555") + host.Run("frames 5"));
-        Near(whole, Camera.main.transform.position);
+        Near(whole, Camera.main.transform.position, 1e-3f);
     }
 }

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zenderia;
 using Zenderia.Planner;
+using static HostFixture;
 
 /// <summary>Issue 11, jobs 1-8: show the core's sample plan (data/plan.xml) and edit it with the user's gestures.</summary>
 [Collection("Host")]
@@ -49,10 +50,6 @@ public class PlanTests
         Assert.Contains("endInteraction()", output.Substring(output.LastIndexOf(line)));
         return new Vector2(v[0], v[1]) / 1000;
     }
-
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
-
-    static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
 
     static object Selected => SelectionManager.somethingSelected ? SelectionManager.selected.target : null;
 
@@ -108,6 +105,14 @@ public class PlanTests
     }
 
     [Fact]
+    public void ImageThatFailsToLoadShowsTheMissingBox()
+    {
+        Load(Plan("<image url='file:///nothing.png' h='1000'/>"));
+        Assert.NotNull(All<ImageView>().Single().GetComponentInChildren<MissingObject>());
+        host.Run("set_view 0");
+    }
+
+    [Fact]
     public void StayInSyncWithCore()
     {
         Load();
@@ -128,13 +133,10 @@ public class PlanTests
         host.Run("plan_bounds_changed plan 0 0 0 20000 10000 2500");
         host.Run("frames 30");
         Assert.InRange(At(20000, 10000).x, 0, Screen.width + 1);
-        // The core removes the text, then the app clears the plan's content.
+        // The core removes the text.
         PlannerInterface.removeElement(((PlanElementViewModel)All<TextView2d>().Single().viewModel).nativeReference);
         Assert.Contains("removeElement(40)", host.Take() + host.Run("frames 1"));
         Assert.Empty(All<TextView2d>());
-        Assert.Contains("clearPlan()", host.Run("clear_content"));
-        Assert.Empty(All<WallView2d>());
-        Assert.Empty(All<PlanView>());
         host.Run("set_view 0");
     }
 

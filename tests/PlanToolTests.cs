@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using Zenderia;
 using Zenderia.Planner;
+using static HostFixture;
 
 /// <summary>Plan tools (issue 11, jobs 9-13): wall drawing, measure tool, draft image, tenant skin, first person.</summary>
 [Collection("Host")]
@@ -46,9 +47,6 @@ public class PlanToolTests
         Assert.True(MainCamera.Instance.GetGroundPosition(new Vector2(x, y), out p));
         return p;
     }
-
-    static void Near(Vector2 expected, Vector2 actual, float tolerance = 0.01f) =>
-        Assert.True((expected - actual).magnitude < tolerance, $"{actual} is not {expected}");
 
     [Fact]
     public void DrawWallsTapByTapUntilTheRoomClosesOrADoubleTap()

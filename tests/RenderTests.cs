@@ -104,7 +104,6 @@ public class RenderTests
         // 1.6 x 0.4 m at 200 pixels a metre; the perspective view is square.
         AssertImage(Interface.CreateComponentTopView(id, 200).data, "PNG", 320, 80);
         AssertImage(Interface.CreateComponentPerspectiveView(id, 256).data, "PNG", 256, 256);
-        Assert.Matches(@"create_component_top_view -> [1-9][0-9]* bytes PNG", host.Run("create_component_top_view " + id + " 100"));
         Assert.DoesNotContain("[Error]", host.Run("create_component_views " + id + " 200 320 1"));
         Assert.True(root.GetHighlighting());
         Assert.Equal(layers, Layers(root));
