@@ -18,11 +18,9 @@ namespace Host
         [DllImport("ZenderiaCoreJNI")]
         static extern string standin_take_output();
 
-        /// <summary>The project's Assets folder, beside host/ in the source tree.</summary>
-        public static string AssetsFolder =>
-            typeof(Commands).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Assets").Value;
-
-        public static void Boot() => Engine.Boot(AssetsFolder);
+        /// <summary>Boots the engine on the project's Assets folder, beside host/ in the source tree.</summary>
+        public static void Boot() =>
+            Engine.Boot(typeof(Commands).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Assets").Value);
 
         /// <summary>The core's lines since the last call.</summary>
         public static string TakeCoreOutput() => standin_take_output();

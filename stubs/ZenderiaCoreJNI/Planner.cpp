@@ -317,12 +317,10 @@ static void removeTree(Elem* e, std::vector<Elem*>& touched)
         for (Elem* f : live(FLOOR)) if (ringHasEdge(f, e->from, e->to)) remove1(f);
     }
     remove1(e);
-    for (Elem* n : {e->from, e->to})
-    {
-        if (e->type != WALL) break;
-        if (wallsAt(n).empty()) remove1(n);
-        else touched.push_back(n);
-    }
+    if (e->type == WALL)
+        for (Elem* n : {e->from, e->to})
+            if (wallsAt(n).empty()) remove1(n);
+            else touched.push_back(n);
 }
 
 // ---- loading and clearing ----------------------------------------------------------------------
