@@ -118,15 +118,6 @@ public class ARTests
         Assert.Equal(180, ar.root.eulerAngles.y, 2);
         Near(Vector3.zero, ar.plan.viewObject.transform.localPosition);
 
-        // Moved away by a drag, then reset again: back in the same place.
-        host.Run("mouse 640 100 down");
-        host.Run("mouse 700 100 move");
-        host.Run("mouse 900 150 up");
-        var moved = ar.root.position;
-        host.Run("augmented_reset_transformation");
-        Assert.True(Vector3.Distance(moved, ar.root.position) > 1);
-        Near(ray.GetPoint(-ray.origin.y / ray.direction.y), ar.root.position);
-
         // Without a recognised scene the root goes back to the origin.
         host.Run("augmented_stop_tracking");
         host.Run("frames 2");

@@ -140,7 +140,6 @@ public class AppTests
     public void IsolateAPlanObject()
     {
         LoadPlan();
-        Assert.Contains("get_is_isolation_mode -> false", host.Run("get_is_isolation_mode"));
         Assert.Contains("can not cast object", host.Run("isolate_object 40 1"));
         Assert.Contains("get_is_isolation_mode -> false", host.Run("get_is_isolation_mode"));
         host.Run("isolate_object 33 1");

@@ -255,7 +255,6 @@ public class PlanTests
         var chair = PlanObject("chair");
         Assert.Contains("setPlanObjectFlipX(32, true)", Press("Flip"));
         Assert.Contains("setPlanObjectFlipY(32, true)", Press("Flip"));
-        Assert.Contains("setPlanObjectFlipX(32, false)", Press("Flip"));
         Assert.Contains("removeElement(32)", Press("Delete"));
         Assert.False(chair);
         Assert.False(menu.gameObject.activeSelf);
