@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Zenderia;
@@ -13,16 +12,8 @@ public class ARTests
 
     public ARTests(HostFixture host) { this.host = host; }
 
-    /// <summary>A 4 m x 3 m room with the sideboard (configuration 1) in its middle.</summary>
-    static string Room()
-    {
-        var file = Path.Combine(Path.GetTempPath(), "ar-room.xml");
-        var walls = "";
-        for (int i = 0; i < 4; i++) walls += $"<wall id=\"{10 + i}\" from=\"{1 + i}\" to=\"{1 + (i + 1) % 4}\" thickness=\"200\" height=\"2500\"/>";
-        File.WriteAllText(file, "<plan unit=\"2\"><node id=\"1\" x=\"0\" y=\"0\"/><node id=\"2\" x=\"4000\" y=\"0\"/><node id=\"3\" x=\"4000\" y=\"3000\"/>"
-            + "<node id=\"4\" x=\"0\" y=\"3000\"/>" + walls + "<floor id=\"20\" nodes=\"1 2 3 4\" ceiling=\"2500\"/><object id=\"30\" configuration=\"1\" x=\"2000\" y=\"1500\"/></plan>");
-        return "@" + file;
-    }
+    /// <summary>The room with the sideboard (configuration 1) in its middle.</summary>
+    static readonly string SideboardRoom = string.Format(RoomPlan, "<object id='30' configuration='1' x='2000' y='1500'/>");
 
     /// <summary>A fresh AR view, whatever the last test left.</summary>
     void OpenAR()
@@ -53,7 +44,7 @@ public class ARTests
         OpenAR();
         var ar = AR;
         Assert.IsType<ARWikitudeMain>(ar);
-        Assert.Contains("onUnityZenderiaPlanLoaded()", host.Run("set_plan_xml " + Room() + " -1 1"));
+        Assert.Contains("onUnityZenderiaPlanLoaded()", host.Run(SideboardRoom));
         var view = ar.plan.viewObject.transform;
         Assert.Same(ar.root, view.parent);
         var centre = ar.plan.bounds.center;
@@ -88,7 +79,7 @@ public class ARTests
     public void ShowActiveObjectOnlyThenAll()
     {
         OpenAR();
-        host.Run("set_plan_xml " + Room() + " -1 1");
+        host.Run(SideboardRoom);
         var view = AR.plan.viewObject;
         var structure = new[] { view.nodeTree, view.wallTree, view.floorTree, view.ceilingTree };
         host.Run("augmented_show_active_plan_object_only");

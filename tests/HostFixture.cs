@@ -11,6 +11,14 @@ public sealed class HostFixture : IDisposable
 {
     readonly StringWriter console = new StringWriter();
 
+    /// <summary>
+    /// set_plan_xml of a 4 m x 3 m room with {0} in it; in the 1280 x 720 top view its centre (2000, 1500) lies at
+    /// the screen centre.
+    /// </summary>
+    public const string RoomPlan = "set_plan_xml \"<plan unit='2'><node id='1' x='0' y='0'/><node id='2' x='4000' y='0'/><node id='3' x='4000' y='3000'/>"
+        + "<node id='4' x='0' y='3000'/><wall id='10' from='1' to='2' thickness='200' height='2500'/><wall id='11' from='2' to='3' thickness='200' height='2500'/>"
+        + "<wall id='12' from='3' to='4' thickness='200' height='2500'/><wall id='13' from='4' to='1' thickness='200' height='2500'/><floor id='20' nodes='1 2 3 4'/>{0}</plan>\" -1 1";
+
     /// <summary>What the boot printed.</summary>
     public string BootOutput { get; }
 

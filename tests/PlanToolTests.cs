@@ -15,15 +15,10 @@ public class PlanToolTests
 
     public PlanToolTests(HostFixture host) { this.host = host; }
 
-    // A 4 m x 3 m room; in the 1280 x 720 top view its centre (2000, 1500) lies at the screen centre.
-    const string Room = "set_plan_xml \"<plan unit='2'><node id='1' x='0' y='0'/><node id='2' x='4000' y='0'/><node id='3' x='4000' y='3000'/>"
-        + "<node id='4' x='0' y='3000'/><wall id='10' from='1' to='2' thickness='200' height='2500'/><wall id='11' from='2' to='3' thickness='200' height='2500'/>"
-        + "<wall id='12' from='3' to='4' thickness='200' height='2500'/><wall id='13' from='4' to='1' thickness='200' height='2500'/><floor id='20' nodes='1 2 3 4'/>{0}</plan>\" -1 1";
-
     void Open(string elements = "")
     {
         host.Run("set_view 1");
-        host.Run(string.Format(Room, elements));
+        host.Run(string.Format(RoomPlan, elements));
         host.Run("frames 5");
     }
 

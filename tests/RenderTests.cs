@@ -12,12 +12,9 @@ using Zenderia.Configurator;
 public class RenderTests
 {
     // A 4 x 2.5 m room (walls 200 thick) with a sideboard and a sideboard without width.
-    const string Plan = @"<plan unit=""3"">
-  <node id=""1"" x=""0"" y=""0""/><node id=""2"" x=""4000"" y=""0""/><node id=""3"" x=""4000"" y=""2500""/><node id=""4"" x=""0"" y=""2500""/>
-  <wall id=""10"" from=""1"" to=""2""/><wall id=""11"" from=""2"" to=""3""/><wall id=""12"" from=""3"" to=""4""/><wall id=""13"" from=""4"" to=""1""/>
-  <object id=""30"" configuration=""1"" x=""2000"" y=""1200""/>
-  <object id=""31"" configuration=""1"" x=""1000"" y=""1000"" w=""0"" d=""400"" h=""1100""/>
-</plan>";
+    const string Plan = "set_plan_xml \"<plan unit='3'><node id='1' x='0' y='0'/><node id='2' x='4000' y='0'/><node id='3' x='4000' y='2500'/>"
+        + "<node id='4' x='0' y='2500'/><wall id='10' from='1' to='2'/><wall id='11' from='2' to='3'/><wall id='12' from='3' to='4'/><wall id='13' from='4' to='1'/>"
+        + "<object id='30' configuration='1' x='2000' y='1200'/><object id='31' configuration='1' x='1000' y='1000' w='0' d='400' h='1100'/></plan>\" -1 1";
 
     readonly HostFixture host;
 
@@ -25,10 +22,8 @@ public class RenderTests
 
     void OpenPlan()
     {
-        var file = Path.Combine(Path.GetTempPath(), "render-plan.xml");
-        File.WriteAllText(file, Plan);
         host.Run("set_view 1");
-        host.Run("set_plan_xml @" + file + " -1 1");
+        host.Run(Plan);
         host.Run("frames 5");
     }
 
