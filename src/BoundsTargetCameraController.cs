@@ -72,7 +72,7 @@ public class BoundsTargetCameraController : CameraController
         get { return FrameSize(targetBounds.size) * zoom; }
     }
 
-    protected Quaternion viewRotation
+    private Quaternion viewRotation
     {
         get { return Quaternion.Euler(isOrthographic ? 90f : pitch, targetRotation.eulerAngles.y + yaw, 0f); }
     }

@@ -6,5 +6,4 @@ using UnityEngine;
 public interface ICharacterController {
 	void SetPosition(Vector3 position);
 	void SetRotation(float rotation);
-	void SetParent(Transform parent, bool worldPositionStays);
 }
