@@ -16,23 +16,9 @@ public class CompoundBoundsTarget : BoundsTarget
         {
             if (otherBoundsTarget == null) return base.bounds;
 
-            Bounds result = base.bounds;
-            Vector3 extents = otherBoundsTarget.bounds.extents;
-            bool empty = !hasOwnBounds;
-            for (int i = 0; i < 8; i++)
-            {
-                var sign = new Vector3((i & 1) == 0 ? 1 : -1, (i & 2) == 0 ? 1 : -1, (i & 4) == 0 ? 1 : -1);
-                var corner = transform.InverseTransformPoint(otherBoundsTarget.center + otherBoundsTarget.rotation * Vector3.Scale(extents, sign));
-                if (empty)
-                {
-                    result = new Bounds(corner, Vector3.zero);
-                    empty = false;
-                }
-                else
-                {
-                    result.Encapsulate(corner);
-                }
-            }
+            Matrix4x4 otherToLocal = transform.worldToLocalMatrix * Matrix4x4.TRS(otherBoundsTarget.center, otherBoundsTarget.rotation, Vector3.one);
+            Bounds result = MeshUtils.TransformBounds(otherToLocal, new Bounds(Vector3.zero, otherBoundsTarget.bounds.size));
+            if (hasOwnBounds) result.Encapsulate(base.bounds);
             return result;
         }
         set

@@ -51,19 +51,26 @@ public static class MeshUtils
         {
             MeshFilter filter = t.GetComponent<MeshFilter>();
             if (filter == null || filter.sharedMesh == null) return;
-            Bounds b = filter.sharedMesh.bounds;
-            Vector3 c = b.center, e = b.extents;
-            Matrix4x4 m = toLocal * t.localToWorldMatrix;
-            for (int i = 0; i < 8; i++)
-            {
-                Vector3 corner = m.MultiplyPoint3x4(new Vector3(c.x + ((i & 1) == 0 ? -e.x : e.x),
-                    c.y + ((i & 2) == 0 ? -e.y : e.y), c.z + ((i & 4) == 0 ? -e.z : e.z)));
-                Bounds point = new Bounds(corner, Vector3.zero);
-                if (result.HasValue) point.Encapsulate(result.Value);
-                result = point;
-            }
+            Bounds b = TransformBounds(toLocal * t.localToWorldMatrix, filter.sharedMesh.bounds);
+            if (result.HasValue) b.Encapsulate(result.Value);
+            result = b;
         });
         return result ?? new Bounds();
+    }
+
+    /// <summary>
+    /// The axis-aligned bounds of the corners of box carried by matrix.
+    /// </summary>
+    public static Bounds TransformBounds(Matrix4x4 matrix, Bounds box)
+    {
+        Vector3 c = box.center, e = box.extents;
+        var result = new Bounds(matrix.MultiplyPoint3x4(c - e), Vector3.zero);
+        for (int i = 1; i < 8; i++)
+        {
+            result.Encapsulate(matrix.MultiplyPoint3x4(new Vector3(c.x + ((i & 1) == 0 ? -e.x : e.x),
+                c.y + ((i & 2) == 0 ? -e.y : e.y), c.z + ((i & 4) == 0 ? -e.z : e.z))));
+        }
+        return result;
     }
 
     public static void ResetTransform(Transform transform)
