@@ -18,11 +18,6 @@ public class iOSHapticFeedback : MonoBehaviour
 
     public static iOSHapticFeedback Instance => instance ? instance : instance = new GameObject("iOSHapticFeedback").AddComponent<iOSHapticFeedback>();
 
-    void Awake()
-    {
-        instance = this;
-    }
-
     public void Trigger(iOSFeedbackType feedbackType)
     {
         Debug.Log("iOSHapticFeedback.Trigger " + feedbackType);

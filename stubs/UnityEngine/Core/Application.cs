@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         internal static int s_Steps, s_FrameCount;
         public static float deltaTime => 1f / 30;
-        public static float unscaledDeltaTime => deltaTime;
         public static float time => s_Steps / 30f;
         public static float unscaledTime => time;
         public static float realtimeSinceStartup => time;

@@ -18,6 +18,5 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => Write("Error", string.Format(format, args));
         public static void LogException(Exception exception) =>
             Write("Exception", exception.GetType().Name + ": " + exception.Message + " " + exception.StackTrace?.TrimStart().Split('\n')[0].Trim());
-        public static void Assert(bool condition) { if (!condition) Write("Error", "Assertion failed"); }
     }
 }

@@ -69,7 +69,6 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool down) => Input.SetButton(button, down);
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
         public static void SetTouch(int fingerId, float x, float y, TouchPhase phase) => Input.SetTouch(fingerId, new Vector2(x, y), phase);
-        public static void SetDeviceOrientation(DeviceOrientation orientation) => Input.deviceOrientation = orientation;
 
         /// <summary>OnApplicationQuit to every component, then destroys everything and resets the engine's static state.</summary>
         public static void Quit()

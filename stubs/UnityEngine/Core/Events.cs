@@ -47,20 +47,13 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => m_Calls = Delegate.Combine(m_Calls, call);
-        public void RemoveListener(UnityAction call) => m_Calls = Delegate.Remove(m_Calls, call);
-        public void Invoke()
-        {
-            InvokePersistent();
-            ((UnityAction)m_Calls)?.Invoke();
-        }
+        public void Invoke() => InvokePersistent();
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls = Delegate.Combine(m_Calls, call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls = Delegate.Remove(m_Calls, call);
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0);

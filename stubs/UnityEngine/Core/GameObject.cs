@@ -29,7 +29,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => m_Active && !m_Dying && (transform.m_Parent == null || transform.m_Parent.m_GameObject.activeInHierarchy);
 

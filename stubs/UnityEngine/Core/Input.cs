@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Comma = 44, Minus = 45, Period = 46,
+        Backspace = 8, Return = 13, Space = 32, Comma = 44, Minus = 45, Period = 46,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304,
@@ -37,12 +37,11 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => s_Mouse;
         public static bool mousePresent => true;
-        public static Vector2 mouseScrollDelta => Vector2.zero;
         public static string inputString => s_Chars;
         public static int touchCount => s_Touches.Count;
         public static Touch[] touches => s_Touches.ToArray();
         public static Touch GetTouch(int index) => touches[index];
-        public static DeviceOrientation deviceOrientation { get; internal set; } = DeviceOrientation.LandscapeLeft;
+        public static DeviceOrientation deviceOrientation => DeviceOrientation.LandscapeLeft;
 
         public static bool GetMouseButton(int button) => button < 3 && s_Buttons[button];
         public static bool GetMouseButtonDown(int button) => button < 3 && s_Down[button];
@@ -129,7 +128,6 @@ namespace UnityEngine
             System.Array.Clear(s_Buttons);
             s_Touches.Clear();
             s_Keys.Clear();
-            deviceOrientation = DeviceOrientation.LandscapeLeft;
         }
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int s_NextId;
-        int m_InstanceID = ++s_NextId;
         internal string m_Name;
         internal bool m_Destroyed, m_PendingDestroy;
 
@@ -21,8 +19,6 @@ namespace UnityEngine
             get => this is Component c ? c.m_GameObject?.m_Name : m_Name;
             set { if (this is Component c) c.m_GameObject.m_Name = value; else m_Name = value; }
         }
-
-        public int GetInstanceID() => m_InstanceID;
 
         static bool Alive(Object o) => o is not null && !o.m_Destroyed;
 
@@ -71,7 +67,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays);
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
@@ -80,7 +75,6 @@ namespace UnityEngine
             if (source == null)
             {
                 var copy = (Object)original.MemberwiseClone();
-                copy.m_InstanceID = ++s_NextId;
                 copy.m_PendingDestroy = false;
                 copy.m_Name = original.m_Name + "(Clone)";
                 for (var t = copy.GetType(); t != null; t = t.BaseType)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
+    public enum Space { Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -67,8 +67,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
         public Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
@@ -78,14 +76,9 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
 
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) m_LocalRotation *= Quaternion.Euler(eulers);
-            else rotation = Quaternion.Euler(eulers) * rotation;
-        }
+        public void Rotate(Vector3 eulers, Space relativeTo) => m_LocalRotation *= Quaternion.Euler(eulers);
 
-        public void Translate(Vector3 translation, Space relativeTo) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+        public void Translate(Vector3 translation, Space relativeTo) => position += TransformDirection(translation);
 
         public void LookAt(Transform target) => LookAt(target.position);
 
@@ -131,8 +124,6 @@ namespace UnityEngine
                 if (t == parent) return true;
             return false;
         }
-
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
