@@ -38,18 +38,6 @@ namespace UnityEngine
                 this[i, index] = column[i];
         }
 
-        public void SetRow(int index, Vector4 row)
-        {
-            for (int i = 0; i < 4; i++)
-                this[index, i] = row[i];
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1F);
-            return (Vector3)r / r.w;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 point) => new Vector3(
             m00 * point.x + m01 * point.y + m02 * point.z + m03,
             m10 * point.x + m11 * point.y + m12 * point.z + m13,
@@ -115,7 +103,6 @@ namespace UnityEngine
             }
         }
 
-        public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
         public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
 
         public static Matrix4x4 Translate(Vector3 vector)

@@ -17,9 +17,6 @@ namespace UnityEngine
         public float xMax => x + width;
         public float yMax => y + height;
         public Vector2 position => new Vector2(x, y);
-        public Vector2 center => new Vector2(x + width / 2F, y + height / 2F);
-        public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
 
         public Vector2 size
         {

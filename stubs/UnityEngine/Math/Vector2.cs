@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Vector2: a sequential struct of two floats with Unity's math and approximate ==.
 using System;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -14,17 +13,9 @@ namespace UnityEngine
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public float this[int index]
-        {
-            get => MemoryMarshal.CreateSpan(ref x, 2)[index];
-            set => MemoryMarshal.CreateSpan(ref x, 2)[index] = value;
-        }
-
         public static Vector2 zero => new Vector2(0F, 0F);
         public static Vector2 one => new Vector2(1F, 1F);
-        public static Vector2 up => new Vector2(0F, 1F);
         public static Vector2 left => new Vector2(-1F, 0F);
-        public static Vector2 right => new Vector2(1F, 0F);
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
@@ -65,7 +56,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
