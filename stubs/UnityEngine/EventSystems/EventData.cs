@@ -19,8 +19,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         GameObject m_PointerPress;
         public List<GameObject> hovered = new List<GameObject>();
 
@@ -41,7 +39,6 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; }
         public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
-        public InputButton button { get; set; }
 
         public GameObject pointerPress
         {
@@ -54,9 +51,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public Camera enterEventCamera => CameraOf(pointerCurrentRaycast.module);
-        public Camera pressEventCamera => CameraOf(pointerPressRaycast.module);
-        static Camera CameraOf(BaseRaycaster module) => module == null ? null : module.eventCamera;
+        public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
 
         public bool IsPointerMoving() => delta.sqrMagnitude > 0;
     }
@@ -74,6 +69,5 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public bool isValid => module != null && gameObject != null;
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public long responseCode { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public bool isDone => operation != null && operation.isDone;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, new DownloadHandler());
         public static UnityWebRequest GetAssetBundle(string uri) => new UnityWebRequest(uri, new DownloadHandlerAssetBundle());

@@ -51,21 +51,17 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f;
         [SerializeField] float m_Height = 2;
-        [SerializeField] int m_Direction = 1;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public int direction { get => m_Direction; set => m_Direction = value; }
 
-        // Approximated by the capsule's bounding box.
+        // Approximated by the bounding box of the capsule (centred, along y).
         internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
         {
             var size = Vector3.one * 2 * m_Radius;
-            size[m_Direction] = Mathf.Max(m_Height, 2 * m_Radius);
-            return RayBox(m_Center, size, ray, maxDistance, out hit);
+            size.y = Mathf.Max(m_Height, 2 * m_Radius);
+            return RayBox(Vector3.zero, size, ray, maxDistance, out hit);
         }
     }
 

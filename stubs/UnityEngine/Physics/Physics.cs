@@ -30,5 +30,5 @@ namespace UnityEngine
         public Vector3 point, normal;
     }
 
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 }

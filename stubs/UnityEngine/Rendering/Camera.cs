@@ -47,9 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)(pixelRect.width + 0.5f);
-        public int pixelHeight => (int)(pixelRect.height + 0.5f);
-
         public float aspect
         {
             get { var r = pixelRect; return customAspect ?? r.width / r.height; }

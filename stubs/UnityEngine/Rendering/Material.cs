@@ -1,4 +1,4 @@
-// Stand-in for Unity's Material and Shader: one property store reached by name and by id, keywords, tags and render queue.
+// Stand-in for Unity's Material and Shader: one property store reached by name and by id, and the render queue; keywords and tags are not kept.
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 
@@ -35,8 +35,6 @@ namespace UnityEngine
         internal Object owner;
         // values by property id: float, Color, Texture, or Vector4 (scale xy, offset zw) under "<texture>_ST"
         Dictionary<int, object> props = new Dictionary<int, object>();
-        List<string> keywords = new List<string>();
-        Dictionary<string, string> tags = new Dictionary<string, string>();
         int queue = -1;
 
         public Material(Shader shader) { this.shader = shader; }
@@ -46,8 +44,6 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             props = new Dictionary<int, object>(source.props);
-            keywords = new List<string>(source.keywords);
-            tags = new Dictionary<string, string>(source.tags);
             queue = source.queue;
         }
 
@@ -90,12 +86,9 @@ namespace UnityEngine
             props[Shader.PropertyToID(name + "_ST")] = new Vector4(st.x, st.y, value.x, value.y);
         }
 
-        public void EnableKeyword(string keyword) { if (!keywords.Contains(keyword)) keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-
-        public void SetOverrideTag(string tag, string val) => tags[tag] = val;
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") => tags.TryGetValue(tag, out var v) && v != "" ? v : defaultValue;
+        public void EnableKeyword(string keyword) { }
+        public void DisableKeyword(string keyword) { }
+        public void SetOverrideTag(string tag, string val) { }
 
         public bool SetPass(int pass) => true;
     }

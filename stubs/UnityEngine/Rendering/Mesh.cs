@@ -135,18 +135,18 @@ namespace UnityEngine
 
         public void CombineMeshes(CombineInstance[] combine) => CombineMeshes(combine, true, true);
 
-        // each instance brings all its vertices and the triangles of its subMeshIndex
+        // each instance brings all its vertices, through its transform, and the triangles of its subMeshIndex into one
+        // sub-mesh (every caller merges and uses the matrices)
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var vs = new List<Vector3>(); var ns = new List<Vector3>(); var ts = new List<Vector4>();
-            var u0 = new List<Vector2>(); var u1 = new List<Vector2>();
-            var parts = new List<SubMesh>(); var merged = new List<int>();
+            var u0 = new List<Vector2>(); var u1 = new List<Vector2>(); var merged = new List<int>();
             bool hn = false, ht = false, hu0 = false, hu1 = false;
             foreach (var ci in combine)
             {
                 Mesh m = ci.mesh;
                 if (m == null) continue;
-                Matrix4x4 pm = useMatrices ? ci.transform : Matrix4x4.identity, nm = pm.inverse.transpose;
+                Matrix4x4 pm = ci.transform, nm = pm.inverse.transpose;
                 int o = vs.Count;
                 for (int i = 0; i < m.v.Length; i++)
                 {
@@ -159,17 +159,14 @@ namespace UnityEngine
                     u1.Add(i < m.uv1.Length ? m.uv1[i] : Vector2.zero);
                 }
                 hn |= m.n.Length > 0; ht |= m.t.Length > 0; hu0 |= m.uv0.Length > 0; hu1 |= m.uv1.Length > 0;
-                int[] idx = Array.ConvertAll(m.Triangles(ci.subMeshIndex), i => i + o);
-                if (mergeSubMeshes) merged.AddRange(idx);
-                else parts.Add(new SubMesh { indices = idx });
+                merged.AddRange(Array.ConvertAll(m.Triangles(ci.subMeshIndex), i => i + o));
             }
-            if (mergeSubMeshes) parts.Add(new SubMesh { indices = merged.ToArray() });
             v = vs.ToArray();
             n = hn ? ns.ToArray() : Array.Empty<Vector3>();
             t = ht ? ts.ToArray() : Array.Empty<Vector4>();
             uv0 = hu0 ? u0.ToArray() : Array.Empty<Vector2>();
             uv1 = hu1 ? u1.ToArray() : Array.Empty<Vector2>();
-            subs = parts;
+            subs = new List<SubMesh> { new SubMesh { indices = merged.ToArray() } };
             RecalculateBounds();
         }
 

@@ -34,9 +34,7 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField] Texture m_Texture;
         protected RawImage() { }
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
     }
 
     public class Text : MaskableGraphic
@@ -46,7 +44,6 @@ namespace UnityEngine.UI
         protected Text() { }
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 
         // Approximated: the longest line at half the font size per character.
         public virtual float preferredWidth

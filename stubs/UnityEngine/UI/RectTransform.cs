@@ -13,7 +13,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get => m_AnchorMin; set => Edit(() => m_AnchorMin = value); }
         public Vector2 anchorMax { get => m_AnchorMax; set => Edit(() => m_AnchorMax = value); }
         public Vector2 sizeDelta { get => m_SizeDelta; set => Edit(() => m_SizeDelta = value); }
-        public Vector2 pivot { get => m_Pivot; set => Edit(() => m_Pivot = value); }
 
         // The pivot's position relative to the anchor reference point (the anchors' rect lerped by the pivot). The
         // transform keeps (anchoredPosition, z); the local position follows the parent's rect.
