@@ -22,7 +22,7 @@ namespace UnityEngine
                     bundle.m_Assets[asset.Name] = new Resources.Loader(bundle.m_Created).Load(asset.Value, asset.Name);
                 return bundle;
             }
-            catch (Exception e) when (e is JsonException || e is KeyNotFoundException || e is InvalidOperationException)
+            catch (Exception e)
             {
                 Debug.LogError("AssetBundle: " + e.Message);
                 return null;

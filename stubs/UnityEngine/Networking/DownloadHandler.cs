@@ -1,6 +1,5 @@
 // Stand-in for Unity's download handlers: the received bytes, and the texture or asset bundle made from them on first read.
 using System;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
@@ -9,7 +8,6 @@ namespace UnityEngine.Networking
         internal DownloadHandler() { }
 
         public byte[] data { get; internal set; }
-        public string text => data == null ? null : Encoding.UTF8.GetString(data);
 
         public virtual void Dispose() => data = null;
     }
@@ -48,8 +46,7 @@ namespace UnityEngine.Networking
                 if (!decoded && data != null)
                 {
                     decoded = true;
-                    try { made = AssetBundle.LoadFromMemory(data); }
-                    catch (Exception) { }
+                    made = AssetBundle.LoadFromMemory(data);
                 }
                 return made;
             }
