@@ -71,8 +71,7 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
         public override int GetHashCode() => ((Vector4)this).GetHashCode();
-        public override string ToString() => ToString("F3");
-        public string ToString(string format) => "RGBA" + Mathf.Join(format, r, g, b, a);
+        public override string ToString() => "RGBA" + Mathf.Join("F3", r, g, b, a);
     }
 
     public struct Color32

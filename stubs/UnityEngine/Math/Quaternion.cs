@@ -156,7 +156,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => ToString("F1");
-        public string ToString(string format) => Mathf.Join(format, x, y, z, w);
+        public override string ToString() => Mathf.Join("F1", x, y, z, w);
     }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
-        public override string ToString() => ToString("F1");
-        public string ToString(string format) => Mathf.Join(format, x, y);
+        public override string ToString() => Mathf.Join("F1", x, y);
     }
 }

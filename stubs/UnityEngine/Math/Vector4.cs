@@ -37,7 +37,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Vector4 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w);
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        public override string ToString() => ToString("F1");
-        public string ToString(string format) => Mathf.Join(format, x, y, z, w);
+        public override string ToString() => Mathf.Join("F1", x, y, z, w);
     }
 }

@@ -31,7 +31,7 @@ namespace UnityEngine
             get
             {
                 foreach (var c in allCameras)
-                    if (c.CompareTag("MainCamera")) return c;
+                    if (c.tag == "MainCamera") return c;
                 return null;
             }
         }
