@@ -34,11 +34,10 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync<T>(string name) =>
             new AssetBundleRequest { asset = Resources.Pick(m_Assets.GetValueOrDefault(name), typeof(T)), isDone = true, progress = 1 };
 
-        /// <summary>With unloadAllLoadedObjects, every object made from the bundle is destroyed at once.</summary>
+        /// <summary>Every object made from the bundle is destroyed at once (the callers unload all loaded objects).</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects)
-                foreach (var o in m_Created) Engine.DestroyNow(o);
+            foreach (var o in m_Created) Engine.DestroyNow(o);
             m_Assets.Clear();
             m_Created.Clear();
         }

@@ -21,13 +21,13 @@ namespace UnityEngine
             tex.width = img.Width;
             tex.height = img.Height;
             tex.format = data[0] == 0x89 ? TextureFormat.ARGB32 : TextureFormat.RGB24;
-            tex.pixels = Flip(img.Data, img.Width, img.Height, 4, 4);
+            tex.pixels = Flip(img.Data, img.Width, img.Height, 4);
             return true;
         }
 
         static byte[] Encode(Texture2D tex, int comp, int jpgQuality)
         {
-            var rows = Flip(tex.Pixels, tex.width, tex.height, 4, comp);
+            var rows = Flip(tex.Pixels, tex.width, tex.height, comp);
             var cc = comp == 3 ? StbImageWriteSharp.ColorComponents.RedGreenBlue : StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha;
             var s = new MemoryStream();
             if (jpgQuality > 0) new ImageWriter().WriteJpg(rows, tex.width, tex.height, cc, s, jpgQuality);
@@ -35,14 +35,14 @@ namespace UnityEngine
             return s.ToArray();
         }
 
-        // turns the rows upside down (Unity keeps the bottom row first, image files the top row), keeping `to` of `from` channels
-        static byte[] Flip(byte[] src, int w, int h, int from, int to)
+        // turns the RGBA rows upside down (Unity keeps the bottom row first, image files the top row), keeping `to` channels
+        static byte[] Flip(byte[] src, int w, int h, int to)
         {
             var dst = new byte[w * h * to];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                     for (int c = 0; c < to; c++)
-                        dst[((h - 1 - y) * w + x) * to + c] = src[(y * w + x) * from + c];
+                        dst[((h - 1 - y) * w + x) * to + c] = src[(y * w + x) * 4 + c];
             return dst;
         }
     }
