@@ -6,13 +6,13 @@
 //      full name ("Zenderia.MainController"). Members are serialized fields (public or [SerializeField]) or public
 //      settable properties ("orthographic", "sizeDelta", "enabled"), set in the order written. A "Transform" or
 //      "RectTransform" entry is the object's own transform ("localPosition", "localEulerAngles", "localScale").
-//  Asset: {"type":"Material", "shader":"Standard", "color":[r,g,b,a]}, {"type":"Texture2D", "width":4, "height":4},
-//    {"type":"Sprite", "width":4, "height":4} (over a blank texture), {"type":"Mesh"}, {"type":"Zenderia.Settings", ...fields}.
+//  Asset: {"type":"Material", "color":[r,g,b,a]} (shader Standard), {"type":"Texture2D", "width":4, "height":4},
+//    {"type":"Mesh"}, {"type":"Zenderia.Settings", ...fields}.
 //  Values: numbers, strings, bools; [x,y], [x,y,z], [x,y,z,w] for vectors, colors, quaternions and rects (the
 //    type's float constructor); enums by name or number; arrays and lists as arrays; serializable classes and
 //    structs as objects; references as {"ref":"Child/Grandchild", "type":"UnityEngine.UI.Text"} (an object of the
-//    same file, "" is the root; without "type" the member's type picks the GameObject or its component),
-//    {"resource":"Materials/Default"} (another resource) or an inline asset {"type":"Mesh", ...};
+//    same file, "" is the root; without "type" the member's type picks the GameObject or its component) or as
+//    an inline asset {"type":"Mesh", ...};
 //    a UnityEvent as [{"target":{"ref":"", "type":"X"}, "method":"OnY"}, ...] (called with the event's argument
 //    when the method takes one).
 //  Bundle (AssetBundle.LoadFromMemory): {"assets":{"<name>":asset or GameObject, ...}}.
@@ -99,13 +99,12 @@ namespace UnityEngine
                 Object o = type switch
                 {
                     "Texture2D" => new Texture2D(w, h),
-                    "Sprite" => Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f), 100),
-                    "Material" => new Material(Shader.Find(e.TryGetProperty("shader", out var s) ? s.GetString() : "Standard")),
+                    "Material" => new Material(Shader.Find("Standard")),
                     _ => FindType(type) is var t && typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : (Object)JsonUtility.New(t),
                 };
                 o.name = name;
                 m_Created.Add(o);
-                var skip = type switch { "Material" => new[] { "type", "shader" }, "Texture2D" or "Sprite" => new[] { "type", "width", "height" }, _ => new[] { "type" } };
+                var skip = type switch { "Texture2D" => new[] { "type", "width", "height" }, _ => new[] { "type" } };
                 JsonUtility.Fill(o, e, this, skip);
                 return o;
             }
@@ -113,14 +112,9 @@ namespace UnityEngine
             internal object Reference(JsonElement e, Type type)
             {
                 if (e.ValueKind == JsonValueKind.Null) return null;
-                Object o;
-                if (e.TryGetProperty("ref", out var path))
-                {
-                    o = path.GetString() == "" ? m_Root : m_Root.transform.Find(path.GetString())?.gameObject;
-                    if (o == null) Debug.LogWarning("Resources: no object at " + path.GetString() + " in " + m_Root.name);
-                }
-                else if (e.TryGetProperty("resource", out var resource)) o = Resources.Load(resource.GetString());
-                else return Asset(e, "");
+                if (!e.TryGetProperty("ref", out var path)) return Asset(e, "");
+                Object o = path.GetString() == "" ? m_Root : m_Root.transform.Find(path.GetString())?.gameObject;
+                if (o == null) Debug.LogWarning("Resources: no object at " + path.GetString() + " in " + m_Root.name);
                 return Pick(o, e.TryGetProperty("type", out var t) ? FindType(t.GetString()) : type);
             }
 
