@@ -60,8 +60,7 @@ namespace UnityEngine
                 else if (member is PropertyInfo pi)
                 {
                     var current = typeof(UnityEventBase).IsAssignableFrom(pi.PropertyType) ? pi.GetValue(target) : null;
-                    var value = Value(p.Value, pi.PropertyType, current, ctx);
-                    if (pi.CanWrite) pi.SetValue(target, value);
+                    pi.SetValue(target, Value(p.Value, pi.PropertyType, current, ctx));
                 }
                 else if (ctx != null) Debug.LogWarning("Resources: " + target.GetType() + " has no member " + p.Name);
             }
@@ -73,8 +72,7 @@ namespace UnityEngine
             if (s_Members.TryGetValue((type, name, properties), out var m)) return m;
             m = Fields(type).FirstOrDefault(f => f.Name == name);
             if (m == null && properties)
-                m = type.GetProperties(BindingFlags.Instance | BindingFlags.Public)
-                    .FirstOrDefault(p => p.Name == name && (p.CanWrite || typeof(UnityEventBase).IsAssignableFrom(p.PropertyType)));
+                m = type.GetProperties(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(p => p.Name == name && p.CanWrite);
             return s_Members[(type, name, properties)] = m;
         }
 
