@@ -1,7 +1,6 @@
 // Stands for UnityEngine.Component, Behaviour, MonoBehaviour and ScriptableObject.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -1,6 +1,5 @@
 // Stands for UnityEngine.JsonUtility (FromJson by Unity's field rules); also the serialization rules Resources and Instantiate share.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
