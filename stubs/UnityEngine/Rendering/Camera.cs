@@ -31,7 +31,7 @@ namespace UnityEngine
             get
             {
                 foreach (var c in allCameras)
-                    if (c.CompareTag("MainCamera")) return c;
+                    if (c.tag == "MainCamera") return c;
                 return null;
             }
         }
@@ -46,9 +46,6 @@ namespace UnityEngine
                 return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
             }
         }
-
-        public int pixelWidth => (int)(pixelRect.width + 0.5f);
-        public int pixelHeight => (int)(pixelRect.height + 0.5f);
 
         public float aspect
         {
