@@ -63,6 +63,7 @@ public class AppTests
     {
         host.Run("set_view 1");
         var plan = HostFixture.Find<PlanMain>();
+        Assert.NotNull(plan);
         Assert.Equal("", host.Run("set_view 1").Trim());
         Assert.Same(plan, HostFixture.Find<PlanMain>());
         host.Run("set_view 2");
