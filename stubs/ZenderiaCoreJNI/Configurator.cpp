@@ -31,20 +31,24 @@ static int nextComp = 1000, nextObj = 100, nextPreview = 5000, pendingObject = -
 static V3 operator+(V3 a, V3 b) { return {a.x + b.x, a.y + b.y, a.z + b.z}; }
 static V3 operator-(V3 a, V3 b) { return {a.x - b.x, a.y - b.y, a.z - b.z}; }
 
-static bool templates(XNode& root)
+static bool templates(pugi::xml_document& root)
 {
     std::string text;
-    return readData("configurations.xml", text) && parseXml(text, root);
+    return readData("configurations.xml", text) && root.load_string(text.c_str());
 }
 
-static Comp make(const XNode& x, int id)
+static Comp make(pugi::xml_node x, int id)
 {
     Comp c;
     c.id = id;
-    c.dims = {x.f("w", 500), x.f("d", 500), x.f("h", 500)};
-    c.material = x.s("material");
-    for (const XNode& d : x.kids)
-        if (d.name == "socket" || d.name == "plug") c.docks.push_back({d.i("id"), d.s("kind"), d.name == "plug", {d.f("x"), d.f("y"), d.f("z")}});
+    c.dims = {x.attribute("w").as_float(500), x.attribute("d").as_float(500), x.attribute("h").as_float(500)};
+    c.material = x.attribute("material").as_string();
+    for (pugi::xml_node d : x.children())
+    {
+        std::string name = d.name();
+        if (name == "socket" || name == "plug")
+            c.docks.push_back({d.attribute("id").as_int(), d.attribute("kind").as_string(), name == "plug", {d.attribute("x").as_float(), d.attribute("y").as_float(), d.attribute("z").as_float()}});
+    }
     return c;
 }
 
@@ -78,11 +82,11 @@ static V3 rootPos(int id)
 
 int confCreate(const std::string& configuration, int objectId)
 {
-    XNode root;
-    const XNode* conf = nullptr;
+    pugi::xml_document root;
+    pugi::xml_node conf;
     if (templates(root))
-        for (const XNode& k : root.kids)
-            if (k.name == "configuration" && (k.s("id") == configuration || k.s("name") == configuration)) conf = &k;
+        for (pugi::xml_node k : root.document_element().children("configuration"))
+            if (k.attribute("id").as_string() == configuration || k.attribute("name").as_string() == configuration) conf = k;
     if (!conf) return -1;
     if (objectId < 0)
     {
@@ -92,15 +96,14 @@ int confCreate(const std::string& configuration, int objectId)
     Obj o;
     o.id = objectId;
     std::map<int, int> ids;
-    for (const XNode& k : conf->kids)
+    for (pugi::xml_node k : conf.children("component"))
     {
-        if (k.name != "component") continue;
         Comp c = make(k, nextComp++);
-        ids[k.i("id")] = c.id;
+        ids[k.attribute("id").as_int()] = c.id;
         c.object = objectId;
-        if (k.i("parent") && comps.count(ids[k.i("parent")]))
+        if (k.attribute("parent").as_int() && comps.count(ids[k.attribute("parent").as_int()]))
         {
-            c.parent = ids[k.i("parent")], c.dock = k.i("dock");
+            c.parent = ids[k.attribute("parent").as_int()], c.dock = k.attribute("dock").as_int();
             const Dock* s = findDock(comps[c.parent], c.dock, "", false);
             const Dock* p = s ? findDock(c, 0, s->kind, true) : nullptr;
             if (p) c.pos = s->pos - p->pos;
@@ -251,13 +254,13 @@ EXPORT void requestDeleteComponent(int32_t id)
 EXPORT void requestPlanComponentConstruction(int32_t id)
 {
     note("requestPlanComponentConstruction", id);
-    XNode root;
+    pugi::xml_document root;
     if (!comps.count(id) && templates(root))
     {
-        const XNode* free = nullptr;
-        for (const XNode& k : root.kids)
-            if (k.name == "component" && (!free || k.i("id") == id)) free = &k;
-        if (free) comps[id] = make(*free, id);
+        pugi::xml_node free;
+        for (pugi::xml_node k : root.document_element().children("component"))
+            if (!free || k.attribute("id").as_int() == id) free = k;
+        if (free) comps[id] = make(free, id);
     }
     if (!comps.count(id)) return;
     Comp c = comps[id];

@@ -4,6 +4,7 @@
 #include <cmath>
 #include <string>
 #include <vector>
+#include <pugixml.hpp>
 
 #define EXPORT extern "C" __attribute__((visibility("default")))
 
@@ -48,19 +49,6 @@ std::string dataDir();
 bool readFile(const std::string& path, std::string& text);
 bool readData(const std::string& rel, std::string& text); // file in the data folder, {DATA} expanded
 char* dup(const std::string& s);
-
-// A minimal XML tree: elements, attributes, text; no namespaces.
-struct XNode
-{
-    std::string name, text;
-    std::vector<std::pair<std::string, std::string>> attrs;
-    std::vector<XNode> kids;
-    const char* attr(const char* key) const;
-    float f(const char* key, float def = 0) const;
-    int i(const char* key, int def = 0) const;
-    std::string s(const char* key, const char* def = "") const;
-};
-bool parseXml(const std::string& text, XNode& root);
 
 // Planner (Planner.cpp) for the other parts.
 void* planRefOf(const std::string& id); // reference of element `id` or of "plan"; nullptr if unknown

@@ -324,15 +324,15 @@ static void removeTree(Elem* e, std::vector<Elem*>& touched)
 }
 
 // ---- loading and clearing ----------------------------------------------------------------------
-static Mat readMat(const XNode& x, const char* catalog, const char* material, const char* rgb)
+static Mat readMat(pugi::xml_node x, const char* catalog, const char* material, const char* rgb)
 {
     Mat m;
-    m.catalog = x.s(catalog);
-    m.id = x.s(material);
-    m.rgb = x.i(rgb, -1);
-    m.source = !m.catalog.empty() ? 1 : !m.id.empty() ? 2 : x.attr(rgb) ? 3 : 0;
-    m.scale = {x.f("scaleX", 1), x.f("scaleY", 1)};
-    m.rotation = x.f("rotation");
+    m.catalog = x.attribute(catalog).as_string();
+    m.id = x.attribute(material).as_string();
+    m.rgb = x.attribute(rgb).as_int(-1);
+    m.source = !m.catalog.empty() ? 1 : !m.id.empty() ? 2 : x.attribute(rgb) ? 3 : 0;
+    m.scale = {x.attribute("scaleX").as_float(1), x.attribute("scaleY").as_float(1)};
+    m.rotation = x.attribute("rotation").as_float();
     return m;
 }
 
@@ -342,68 +342,68 @@ static std::string trim(const std::string& s)
     return a == std::string::npos ? "" : s.substr(a, s.find_last_not_of(" \t\r\n") - a + 1);
 }
 
-static void build(const XNode& root)
+static void build(pugi::xml_node root)
 {
-    plan->unit = root.i("unit", 2);
-    plan->showMeasurements = root.i("showMeasurements", 1);
-    plan->showArea = root.i("showArea", 1);
-    for (const XNode& k : root.kids) plan->nextId = std::max(plan->nextId, k.i("id") + 1);
+    plan->unit = root.attribute("unit").as_int(2);
+    plan->showMeasurements = root.attribute("showMeasurements").as_int(1);
+    plan->showArea = root.attribute("showArea").as_int(1);
+    for (pugi::xml_node k : root.children()) plan->nextId = std::max(plan->nextId, k.attribute("id").as_int() + 1);
     static const char* names[] = {"node", "wall", "object", "floor", "text", "measure", "image"};
     for (int type : {NODE, WALL, FLOOR, OBJECT, TEXT, MEASURE, IMAGE})
-        for (const XNode& x : root.kids)
+        for (pugi::xml_node x : root.children(names[type]))
         {
-            if (x.name != names[type]) continue;
-            Elem* e = add(type, x.i("id"));
-            e->locked = x.i("locked");
-            e->pos = {x.f("x"), x.f("y"), x.f("z")};
+            Elem* e = add(type, x.attribute("id").as_int());
+            e->locked = x.attribute("locked").as_int();
+            e->pos = {x.attribute("x").as_float(), x.attribute("y").as_float(), x.attribute("z").as_float()};
             if (type == WALL)
             {
-                e->from = byId(x.i("from"));
-                e->to = byId(x.i("to"));
+                e->from = byId(x.attribute("from").as_int());
+                e->to = byId(x.attribute("to").as_int());
                 if (!e->from || !e->to || e->from->type != NODE || e->to->type != NODE) { e->dead = true; continue; }
-                e->thickness = x.f("thickness", 200);
-                e->height = x.f("height", 2500);
-                e->side = x.i("side", 2);
+                e->thickness = x.attribute("thickness").as_float(200);
+                e->height = x.attribute("height").as_float(2500);
+                e->side = x.attribute("side").as_int(2);
                 e->left = readMat(x, "leftCatalog", "leftMaterial", "leftRgb");
                 e->right = readMat(x, "rightCatalog", "rightMaterial", "rightRgb");
             }
             if (type == FLOOR)
             {
-                std::istringstream ids(x.s("nodes"));
+                std::istringstream ids(x.attribute("nodes").as_string());
                 for (int n; ids >> n;) if (Elem* node = byId(n)) e->ring.push_back(node);
-                e->ceiling = x.f("ceiling", 2500);
+                e->ceiling = x.attribute("ceiling").as_float(2500);
                 e->mat = readMat(x, "catalog", "material", "rgb");
             }
             if (type == OBJECT)
             {
-                e->item = x.s("item");
-                e->conf = x.s("configuration");
-                e->kind = x.s("type", "(Null)");
-                e->rot = x.f("rot");
-                e->dims = {x.f("w", 500), x.f("d", 500), x.f("h", 900)};
-                e->flipX = x.i("flipX");
-                e->flipY = x.i("flipY");
-                e->color = x.i("color", -1);
+                e->item = x.attribute("item").as_string();
+                e->conf = x.attribute("configuration").as_string();
+                e->kind = x.attribute("type").as_string("(Null)");
+                e->rot = x.attribute("rot").as_float();
+                e->dims = {x.attribute("w").as_float(500), x.attribute("d").as_float(500), x.attribute("h").as_float(900)};
+                e->flipX = x.attribute("flipX").as_int();
+                e->flipY = x.attribute("flipY").as_int();
+                e->color = x.attribute("color").as_int(-1);
                 if ((e->configurable = !e->conf.empty()))
                 {
                     e->confId = confCreate(e->conf);
-                    if (!x.attr("w") && e->confId >= 0) confDims(e->confId, e->dims);
+                    if (!x.attribute("w") && e->confId >= 0) confDims(e->confId, e->dims);
                 }
                 if (isWallItem(e->kind))
                 {
-                    Elem* w = byId(x.i("wall"));
+                    Elem* w = byId(x.attribute("wall").as_int());
                     e->wall = w && w->type == WALL ? w : nullptr;
                     attach(e);
-                    if (e->wall && x.attr("along")) e->along = x.f("along"), place(e);
+                    if (e->wall && x.attribute("along")) e->along = x.attribute("along").as_float(), place(e);
                 }
             }
-            if (type == TEXT) e->text = trim(x.text);
-            if (type == MEASURE) e->p1 = {x.f("x1"), x.f("y1")}, e->p2 = {x.f("x2"), x.f("y2")};
+            if (type == TEXT) e->text = trim(x.text().get());
+            if (type == MEASURE)
+                e->p1 = {x.attribute("x1").as_float(), x.attribute("y1").as_float()}, e->p2 = {x.attribute("x2").as_float(), x.attribute("y2").as_float()};
             if (type == IMAGE)
             {
-                e->text = x.s("url");
-                e->size = {x.f("w", 1000), x.f("d", 1000), x.f("h")};
-                e->rot3 = {x.f("rx"), x.f("ry"), x.f("rz")};
+                e->text = x.attribute("url").as_string();
+                e->size = {x.attribute("w").as_float(1000), x.attribute("d").as_float(1000), x.attribute("h").as_float()};
+                e->rot3 = {x.attribute("rx").as_float(), x.attribute("ry").as_float(), x.attribute("rz").as_float()};
             }
         }
 }
@@ -426,9 +426,9 @@ EXPORT void* loadPlanXml(const char* xml)
     plan = new Plan;
     std::string text = xml ? xml : "";
     for (size_t p; (p = text.find("{DATA}")) != std::string::npos;) text.replace(p, 6, dataDir());
-    XNode root;
-    if (!text.empty() && !parseXml(text, root)) call("native_log", "loadPlanXml: the plan XML cannot be read", 1);
-    build(root);
+    pugi::xml_document doc;
+    if (!text.empty() && !doc.load_string(text.c_str())) call("native_log", "loadPlanXml: the plan XML cannot be read", 1);
+    build(doc.document_element());
     for (int type : {NODE, WALL, FLOOR, OBJECT, TEXT, MEASURE, IMAGE})
         for (Elem* e : live(type)) announce(e);
     return plan;
