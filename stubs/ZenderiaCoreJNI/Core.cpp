@@ -8,6 +8,7 @@
 #include <cstring>
 #include <dlfcn.h>
 #include <climits>
+#include <nlohmann/json.hpp>
 
 // ---- callbacks, in the order of the init functions' parameters --------------------------------
 static Cb interfaceCbs[] = {
@@ -225,33 +226,15 @@ EXPORT void onMarkerFound() { note("onMarkerFound"); }
 EXPORT void onMarkerLost() { note("onMarkerLost"); }
 EXPORT void setArHelpViewMode(int32_t mode, int32_t enabled) { note("setArHelpViewMode", mode, enabled != 0); }
 
-// data/localization.json: one flat object of "key": "text" (UTF-8; escapes \" \\ \n).
-static bool jsonString(const char*& c, std::string& s)
-{
-    while (isspace((unsigned char)*c)) c++;
-    if (*c++ != '"') return false;
-    for (s.clear(); *c && *c != '"'; c++)
-    {
-        bool escaped = *c == '\\' && c[1] && c++;
-        s += escaped && *c == 'n' ? '\n' : *c;
-    }
-    return *c++ == '"';
-}
-
+// data/localization.json: one flat object of "key": "text".
 EXPORT char* getLocalizedString(const char* key)
 {
     note("getLocalizedString", key);
-    std::string text, k, v;
+    std::string text;
     if (key && readData("localization.json", text))
     {
-        const char* c = strchr(text.c_str(), '{');
-        while (c && *c && jsonString(++c, k))
-        {
-            while (isspace((unsigned char)*c)) c++;
-            if (*c++ != ':' || !jsonString(c, v)) break;
-            if (k == key) return dup(v);
-            while (isspace((unsigned char)*c)) c++;
-        }
+        nlohmann::json j = nlohmann::json::parse(text, nullptr, false);
+        if (j.is_object() && j.contains(key)) return dup(j[key].get<std::string>());
     }
     return dup(key ? key : "");
 }
