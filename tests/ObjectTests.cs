@@ -133,6 +133,7 @@ public class ObjectTests : System.IDisposable
         // A tap on empty space ends the snapping through the core.
         Assert.Contains("requestDeactivateDockHints()", Tap(new Vector3(20, 20)));
         Assert.False(SnapManager.snappingActive);
+        Assert.True(root.visible && root.interactive);
     }
 
     [Fact]

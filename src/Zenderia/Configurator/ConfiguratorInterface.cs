@@ -933,12 +933,18 @@ namespace Zenderia.Configurator
         }
 
         /// <summary>
-        /// The cached dock target and root are cleared first. The app's hint teardown runs only
-        /// while snapping was active, and snapping is then always switched off.
+        /// The cached dock target is shown and made interactive again, then it and the root are
+        /// cleared. The app's hint teardown runs only while snapping was active, and snapping is
+        /// then always switched off.
         /// </summary>
         [ExposeDifferentiated(InStandalone = false, InEditor = false),MonoPInvokeCallback(typeof(Cpp.delegate_V))]
         public static void DeactivateDockHints()
         {
+            if (dockComponent != null)
+            {
+                dockComponent.visible = true;
+                dockComponent.interactive = true;
+            }
             dockComponent = null;
             dockPlanObjectRootComponentView = null;
             if (SnapManager.snappingActive)
