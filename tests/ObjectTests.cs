@@ -157,7 +157,7 @@ public class ObjectTests : System.IDisposable
     [Fact]
     public void FrameOneComponentThenTheWholeObject()
     {
-        var (_, _, left, _) = Shelf();
+        var (_, _, left, right) = Shelf();
         var whole = Camera.main.transform.position;
         host.Run($"frame_static_component {left.id}");
         host.Run("frames 60");
@@ -172,5 +172,11 @@ public class ObjectTests : System.IDisposable
 
         Assert.Contains("Component 5555 not found", host.Run("frame_static_component 5555") + host.Run("frames 5"));
         Near(whole, Camera.main.transform.position, 1e-3f);
+
+        // The framing left behind no longer reacts when its component goes.
+        host.Run($"frame_static_component {right.id}");
+        host.Run($"delete_component {left.id}");
+        host.Run("frames 60");
+        AssertLooksAt(right.center);
     }
 }

@@ -16,6 +16,7 @@ namespace Zenderia
         public Room room;
 
         private ObjectView objectView;
+        private ComponentView framedComponent;
 
         protected override ViewType sceneType { get { return ViewType.Object; } }
 
@@ -300,6 +301,8 @@ namespace Zenderia
             // to the whole object if the framed component goes away.
             if (MainController.Instance.currentViewType == ViewType.Object && ConfiguratorInterface.TryGetComponentView(componentId, out view))
             {
+                UnhookFramedComponent();
+                framedComponent = view;
                 view.destroyed += OnFramedComponentDestroyed;
                 // Both controller switches use the same 0.5 second tween, so the camera moves
                 // smoothly between the component and the whole object.
@@ -311,9 +314,18 @@ namespace Zenderia
 
         public void ClearFrameStatic()
         {
+            UnhookFramedComponent();
             MainCamera.Instance.SetController(CameraController.CameraType.BoundsTarget, 0.5f);
             MainCamera.Instance.TriggerTween(0.5f);
             MainCamera.Instance.SetBoundsTarget(objectView.boundsTarget);
+        }
+
+        private void UnhookFramedComponent()
+        {
+            if (framedComponent != null)
+            {
+                framedComponent.destroyed -= OnFramedComponentDestroyed;
+            }
         }
 
         private void OnFramedComponentDestroyed(IBoundsTarget target)
