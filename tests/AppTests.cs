@@ -82,7 +82,9 @@ public class AppTests
     {
         LoadPlan();
         Assert.NotEmpty(All<WallView2d>());
+        var sideboard = All<ObjectView>().Single(v => v.viewModel.isConfigurable).viewModel.configurationId;
         Assert.Contains("clearPlan()", host.Run("clear_content"));
+        Assert.Contains("SelectObject not found!", host.Run("select_object " + sideboard));
         Assert.Empty(All<WallView2d>());
         Assert.Empty(All<ObjectView>());
         Assert.Empty(All<PlanView>());

@@ -81,6 +81,9 @@ public class ObjectTests : System.IDisposable
 
         Assert.Equal("\n", host.Run("set_plan_object 2 1"));
         Assert.Equal(root, View().GetConfigurable().rootComponent);
+
+        host.Run("clear_content");
+        Assert.Contains("SelectObject not found!", host.Run("select_object 2"));
     }
 
     [Fact]

@@ -1016,6 +1016,11 @@ namespace Zenderia
 				configurableView.configurationUpdated -= OnConfigurationUpdated;
 				configurableView = null;
 			}
+			// A configured object of its own (Object view, AR) goes with its view.
+			if(viewModel is ConfigurableObjectViewModel)
+			{
+				Configurator.ConfiguratorInterface.UnRegisterComponentPlanObject((ConfigurableObjectViewModel)viewModel);
+			}
 		}
 
 		public override void OnRemove()

@@ -499,6 +499,8 @@ namespace Zenderia
                 context.enterIsolationMode -= Context_enterIsolationMode;
                 context.exitIsolationMode -= Context_exitIsolationMode;
             }
+            // Before base cleanup clears the native reference the configuration id is read from.
+            ConfiguratorInterface.UnRegisterComponentPlanObject(this);
             base.Remove();
 			Zenderia.Planner.PlannerInterface.RemoveElementCallback(this, Zenderia.Planner.PlanElementType.Object);
         }
