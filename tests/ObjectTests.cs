@@ -150,6 +150,7 @@ public class ObjectTests : System.IDisposable
         Assert.Contains($"requestDockComponent(910, 1, {right.id}, 2, (0, 0, 300))", host.Run($"drag_end {p.x} {p.y} 910") + host.Run("frames 2"));
         var docked = GameObject.Find("Component_910").GetComponent<ComponentView>();
         Assert.Equal(right, docked.parentComponent);
+        Near(new Vector3(1.2f, 0.64f, 0.35f), View().boundsTarget.bounds.size, 1e-3f);
 
         // The cabinet fits nowhere on the shelf: dropped on nothing it is deleted.
         var output = host.Run("drag_start 200 200 900") + host.Run("frames 40") + host.Run("drag_update 100 100 900") + host.Run("drag_end 100 100 900") + host.Run("frames 2");

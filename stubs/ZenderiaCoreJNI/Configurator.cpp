@@ -229,7 +229,7 @@ EXPORT void requestDockComponent(int32_t child, int32_t childDock, int32_t paren
     int object = comps[parent].object;
     for (int id : ids) comps[id].object = object;
     call("dock_component", child, parent, pos, V3{});
-    if (objs.count(object)) call("plan_object_updated", object);
+    if (objs.count(object)) call("plan_object_updated", object), call("plan_object_configuration_updated", object);
 }
 
 EXPORT void requestDeleteComponent(int32_t id)
@@ -245,7 +245,7 @@ EXPORT void requestDeleteComponent(int32_t id)
         call("delete_component", *it);
     }
     if (objs.count(object) && objs[object].root == id) objs[object].root = 0;
-    if (objs.count(object)) call("plan_object_updated", object);
+    if (objs.count(object)) call("plan_object_updated", object), call("plan_object_configuration_updated", object);
 }
 
 EXPORT void requestPlanComponentConstruction(int32_t id)
