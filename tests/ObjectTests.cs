@@ -94,7 +94,7 @@ public class ObjectTests : System.IDisposable
         Assert.Equal((0.6f, 0.2f, 8), (walnut.GetFloat(MaterialUtils.glossinessPropId), walnut.GetFloat(MaterialUtils.metallicPropId), walnut.mainTexture.width));
         Assert.Equal((0.3f, MaterialUtils.StandardShaderMode.Transparent), (glass.color.a, MaterialUtils.GetStandardShaderMode(glass)));
         Assert.Contains("[Error] OnMaterialLoadedError lacquer", output);
-        Assert.Equal(Resources.Load<Material>("Materials/Default").color, lacquer.color);
+        Assert.Equal(Color.white, lacquer.color);
 
         host.Run("on_material_loaded walnut \"{\\\"basecolor\\\":{\\\"r\\\":1,\\\"g\\\":0,\\\"b\\\":0},\\\"alphaCutoff\\\":0.5}\"");
         Assert.Equal((new Color(1, 0, 0), MaterialUtils.StandardShaderMode.Cutout), (walnut.color, MaterialUtils.GetStandardShaderMode(walnut)));
