@@ -51,6 +51,7 @@ public class ARTests
         Near(new Vector3(2, 1.25f, 1.5f), centre);
         Near(new Vector3(centre.x, 0, centre.z), view.localPosition);
         Assert.Equal(155, view.localEulerAngles.y, 2);
+        Assert.Equal(3, Content.GetComponentsInChildren<Zenderia.Configurator.ComponentView>().Length);
         Assert.True(Content.transform.IsChildOf(ar.root));
 
         var output = host.Run("set_item zenderia_white:chair 500 500 900 1 1 16711680");
