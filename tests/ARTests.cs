@@ -49,7 +49,7 @@ public class ARTests
         Assert.Same(ar.root, view.parent);
         var centre = ar.plan.bounds.center;
         Near(new Vector3(2, 1.25f, 1.5f), centre);
-        Near(new Vector3(centre.x, 0, centre.z), view.localPosition);
+        Near(-(view.localRotation * new Vector3(centre.x, 0, centre.z)), view.localPosition);
         Assert.Equal(155, view.localEulerAngles.y, 2);
         Assert.Equal(3, Content.GetComponentsInChildren<Zenderia.Configurator.ComponentView>().Length);
         Assert.True(Content.transform.IsChildOf(ar.root));

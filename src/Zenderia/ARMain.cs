@@ -330,10 +330,8 @@ namespace Zenderia
         /// </summary>
         void PostSetContent()
         {
-            Vector3 p = plan.bounds.center;
-            p.y = 0;
-            plan.viewObject.transform.localPosition = p;
             plan.viewObject.transform.localEulerAngles = new Vector3(0, rotationOffset, 0);
+            ResetTransformation();
             MainController.ClearCache();
             MainController.onUnityZenderiaPlanLoaded();
         }
