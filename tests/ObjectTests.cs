@@ -81,6 +81,9 @@ public class ObjectTests : System.IDisposable
 
         Assert.Equal("\n", host.Run("set_plan_object 2 1"));
         Assert.Equal(root, View().GetConfigurable().rootComponent);
+
+        host.Run("clear_content");
+        Assert.Contains("SelectObject not found!", host.Run("select_object 2"));
     }
 
     [Fact]
@@ -91,7 +94,7 @@ public class ObjectTests : System.IDisposable
         Assert.Equal((0.6f, 0.2f, 8), (walnut.GetFloat(MaterialUtils.glossinessPropId), walnut.GetFloat(MaterialUtils.metallicPropId), walnut.mainTexture.width));
         Assert.Equal((0.3f, MaterialUtils.StandardShaderMode.Transparent), (glass.color.a, MaterialUtils.GetStandardShaderMode(glass)));
         Assert.Contains("[Error] OnMaterialLoadedError lacquer", output);
-        Assert.Equal(Resources.Load<Material>("Materials/Default").color, lacquer.color);
+        Assert.Equal(Color.white, lacquer.color);
 
         host.Run("on_material_loaded walnut \"{\\\"basecolor\\\":{\\\"r\\\":1,\\\"g\\\":0,\\\"b\\\":0},\\\"alphaCutoff\\\":0.5}\"");
         Assert.Equal((new Color(1, 0, 0), MaterialUtils.StandardShaderMode.Cutout), (walnut.color, MaterialUtils.GetStandardShaderMode(walnut)));
@@ -133,6 +136,7 @@ public class ObjectTests : System.IDisposable
         // A tap on empty space ends the snapping through the core.
         Assert.Contains("requestDeactivateDockHints()", Tap(new Vector3(20, 20)));
         Assert.False(SnapManager.snappingActive);
+        Assert.True(root.visible && root.interactive);
     }
 
     [Fact]
@@ -146,6 +150,7 @@ public class ObjectTests : System.IDisposable
         Assert.Contains($"requestDockComponent(910, 1, {right.id}, 2, (0, 0, 300))", host.Run($"drag_end {p.x} {p.y} 910") + host.Run("frames 2"));
         var docked = GameObject.Find("Component_910").GetComponent<ComponentView>();
         Assert.Equal(right, docked.parentComponent);
+        Near(new Vector3(1.2f, 0.64f, 0.35f), View().boundsTarget.bounds.size, 1e-3f);
 
         // The cabinet fits nowhere on the shelf: dropped on nothing it is deleted.
         var output = host.Run("drag_start 200 200 900") + host.Run("frames 40") + host.Run("drag_update 100 100 900") + host.Run("drag_end 100 100 900") + host.Run("frames 2");
@@ -156,7 +161,7 @@ public class ObjectTests : System.IDisposable
     [Fact]
     public void FrameOneComponentThenTheWholeObject()
     {
-        var (_, _, left, _) = Shelf();
+        var (_, _, left, right) = Shelf();
         var whole = Camera.main.transform.position;
         host.Run($"frame_static_component {left.id}");
         host.Run("frames 60");
@@ -171,5 +176,11 @@ public class ObjectTests : System.IDisposable
 
         Assert.Contains("Component 5555 not found", host.Run("frame_static_component 5555") + host.Run("frames 5"));
         Near(whole, Camera.main.transform.position, 1e-3f);
+
+        // The framing left behind no longer reacts when its component goes.
+        host.Run($"frame_static_component {right.id}");
+        host.Run($"delete_component {left.id}");
+        host.Run("frames 60");
+        AssertLooksAt(right.center);
     }
 }
