@@ -82,6 +82,11 @@ public class PlanToolTests
         host.Run("mouse 700 320 move");
         var measure = PlanMain.Instance.plan.GetLatestMeasure();
         Near(Ground(700, 320), measure.point2);
+        // Out of the room the end stays under the still pointer: the camera waits for the measure.
+        var outside = Ground(1250, 320);
+        host.Run("mouse 1250 320 move");
+        host.Run("frames 5");
+        Near(outside, measure.point2);
         Assert.Contains("endInteraction()", Tap(800, 300));
         Near(Ground(600, 300), measure.point1);
         Near(Ground(800, 300), measure.point2);
@@ -95,6 +100,10 @@ public class PlanToolTests
         Drag(700, 350, 700, 450);
         Near(Ground(600, 300) + shift, measure.point1);
         Near(Ground(800, 400) + shift, measure.point2);
+        // It waits as well for an end handle (now at 800, 475) dragged out of the room.
+        outside = Ground(1250, 475);
+        Drag(800, 475, 1250, 475);
+        Near(outside, measure.point2);
         host.Run("set_view 0");
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Zenderia.Planner;
 
 namespace Zenderia
 {
@@ -94,6 +93,7 @@ namespace Zenderia
 
             // The drag begins with the selection cleared.
             SelectionManager.ClearSelection();
+            MainController.currentAppMain.OnPlanElementDragStart();
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Zenderia
         public void OnEndDrag(PointerEventData eventData)
         {
             // Called once per drag, after the last point update.
-            PlannerInterface.endInteraction();
+            MainController.currentAppMain.OnPlanElementDragEnd();
         }
     }
 }

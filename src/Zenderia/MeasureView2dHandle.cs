@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Zenderia.Planner;
 
 namespace Zenderia
 {
@@ -75,6 +74,7 @@ namespace Zenderia
         {
             // The selection is cleared before the drag moves anything.
             SelectionManager.ClearSelection();
+            MainController.currentAppMain.OnPlanElementDragStart();
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Zenderia
         public void OnEndDrag(PointerEventData eventData)
         {
             // Called once per drag, after the last point update.
-            PlannerInterface.endInteraction();
+            MainController.currentAppMain.OnPlanElementDragEnd();
         }
     }
 }

@@ -276,11 +276,11 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// Plan bounds wait while walls are drawn or an element is dragged.
+        /// Plan bounds wait while walls or a measure are drawn or an element is dragged.
         /// </summary>
         public bool IsInteractionActive()
         {
-            return wallDrawingManager.active || planElementDragged;
+            return wallDrawingManager.active || newMeasure != null || planElementDragged;
         }
         #endregion
 
