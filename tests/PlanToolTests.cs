@@ -138,7 +138,9 @@ public class PlanToolTests
         Near(Ground(640, 360), new Vector2(image.transform.position.x, image.transform.position.z));
         float scale = float.Parse(host.Run("GetDraftScale").Split("-> ")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
         Assert.Equal(0.8f * (Ground(1280, 360).x - Ground(0, 360).x), 0.012f * scale, 2);
-        // The tape spans the image; typing 2000 mm as its length and applying makes the image 2 m wide.
+        // The tape spans the image; its end dragged to the image centre, typing 2000 mm as its length and applying
+        // makes the image 4 m wide.
+        Drag(1152, 360, 640, 360);
         var tape = HostFixture.Find<DraftMeasurementInputField>();
         var label = ((RectTransform)tape.transform).anchoredPosition * MainController.guiScale;
         Tap(label.x, label.y, 2);
@@ -149,7 +151,7 @@ public class PlanToolTests
         }
         Assert.Contains("setImageSize(", host.Run("ApplyDraft"));
         scale = float.Parse(host.Run("GetDraftScale").Split("-> ")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
-        Assert.Equal(2f, 0.012f * scale, 2);
+        Assert.Equal(4f, 0.012f * scale, 2);
         Assert.Equal(scale, image.transform.localScale.x, 2);
         Assert.Contains("removeElement(", host.Run("DeleteDraft"));
         Assert.Null(HostFixture.Find<ImageView>());

@@ -55,7 +55,8 @@ namespace Zenderia
 		{
 			get
 			{
-				return Vector3.Distance(point1, point2);
+				// In the ground plane: a dragged handle takes the pointer at the camera's height.
+				return Vector2.Distance(point1.V3toV2(), point2.V3toV2());
 			}
 		}
 
