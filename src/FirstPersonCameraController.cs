@@ -48,7 +48,9 @@ public class FirstPersonCameraController : CameraController
 
     public override void Panned(Vector2 delta, bool ended)
     {
-        character.Panned(delta);
+        // FpsController takes a rate, as from its joysticks: this frame's pixels go on as screen
+        // heights a second, which turns about 0.3 degrees a pixel, as the orbit camera does.
+        character.Panned(delta / (Screen.height * Time.deltaTime));
     }
 
     public override void TwoPointPanned(Vector2 delta, bool ended)

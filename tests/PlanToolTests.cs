@@ -206,6 +206,10 @@ public class PlanToolTests
         float yaw = walker.transform.eulerAngles.y;
         Drag(1130, 150, 1230, 150, 5);
         Assert.True(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y) > 10);
+        // A drag elsewhere turns the view about as the orbit camera does, 0.3 degrees a pixel.
+        yaw = walker.transform.eulerAngles.y;
+        Drag(640, 500, 720, 500);
+        Assert.InRange(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y), 20, 30);
         host.Run("set_camera_mode_ortho");
         host.Run("frames 20");
         Assert.False(walker.gameObject.activeInHierarchy);
