@@ -117,6 +117,7 @@ namespace Zenderia
 
 		protected virtual void ClearPlan()
 		{
+			QuitIsolation();
 			if (plan != null)
 			{
 				plan.RequestRemove();
