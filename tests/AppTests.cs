@@ -152,6 +152,14 @@ public class AppTests
         Assert.Contains("get_is_isolation_mode -> false", host.Run("get_is_isolation_mode"));
         Assert.All(All<ObjectView>(), v => Assert.True(v.visible));
         Assert.DoesNotContain("endInteraction()", host.Run("quit_isolation"));
+        // Clearing leaves isolation, and the next plan builds its objects; set_plan_xml isolates its object to
+        // configure (the core numbers configured objects on, so the reloaded sideboard is id + 1).
+        int id = All<ObjectView>().Single(v => v.viewModel.isConfigurable).viewModel.configurationId;
+        host.Run("isolate_object 33 1");
+        host.Run("clear_content");
+        Assert.Contains("get_is_isolation_mode -> false", host.Run("get_is_isolation_mode"));
+        Assert.Contains("requestPlanObjectConstruction(", host.Run($"set_plan_xml @plan.xml {id + 1} 1"));
+        Assert.Contains("get_is_isolation_mode -> true", host.Run("get_is_isolation_mode"));
 
         host.Run("set_plan_object 1 1");
         Assert.Contains("get_is_isolation_mode -> true", host.Run("get_is_isolation_mode"));

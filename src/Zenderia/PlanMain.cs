@@ -137,6 +137,11 @@ namespace Zenderia
             SetBoundsTarget(plan.boundsTarget, true, defaultCameraPitchTop, defaultCameraYawTop);
             MainController.ClearCache();
             MainController.onUnityZenderiaPlanLoaded();
+            // The object to configure is isolated as the app's isolate_object does.
+            if (objectIdToIsolate != -1 && Configurator.ConfiguratorInterface.GetPlanObjectByConfigurationId(objectIdToIsolate, out var planObject))
+            {
+                MainController.IsolatePlanObject(planObject.objectView, editable);
+            }
         }
 
         protected override void ClearPlan()
