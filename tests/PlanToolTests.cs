@@ -82,6 +82,11 @@ public class PlanToolTests
         host.Run("mouse 700 320 move");
         var measure = PlanMain.Instance.plan.GetLatestMeasure();
         Near(Ground(700, 320), measure.point2);
+        // Out of the room the end stays under the still pointer: the camera waits for the measure.
+        var outside = Ground(1250, 320);
+        host.Run("mouse 1250 320 move");
+        host.Run("frames 5");
+        Near(outside, measure.point2);
         Assert.Contains("endInteraction()", Tap(800, 300));
         Near(Ground(600, 300), measure.point1);
         Near(Ground(800, 300), measure.point2);
@@ -95,6 +100,10 @@ public class PlanToolTests
         Drag(700, 350, 700, 450);
         Near(Ground(600, 300) + shift, measure.point1);
         Near(Ground(800, 400) + shift, measure.point2);
+        // It waits as well for an end handle (now at 800, 475) dragged out of the room.
+        outside = Ground(1250, 475);
+        Drag(800, 475, 1250, 475);
+        Near(outside, measure.point2);
         host.Run("set_view 0");
     }
 
@@ -129,7 +138,9 @@ public class PlanToolTests
         Near(Ground(640, 360), new Vector2(image.transform.position.x, image.transform.position.z));
         float scale = float.Parse(host.Run("GetDraftScale").Split("-> ")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
         Assert.Equal(0.8f * (Ground(1280, 360).x - Ground(0, 360).x), 0.012f * scale, 2);
-        // The tape spans the image; typing 2000 mm as its length and applying makes the image 2 m wide.
+        // The tape spans the image; its end dragged to the image centre, typing 2000 mm as its length and applying
+        // makes the image 4 m wide.
+        Drag(1152, 360, 640, 360);
         var tape = HostFixture.Find<DraftMeasurementInputField>();
         var label = ((RectTransform)tape.transform).anchoredPosition * MainController.guiScale;
         Tap(label.x, label.y, 2);
@@ -140,7 +151,7 @@ public class PlanToolTests
         }
         Assert.Contains("setImageSize(", host.Run("ApplyDraft"));
         scale = float.Parse(host.Run("GetDraftScale").Split("-> ")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture);
-        Assert.Equal(2f, 0.012f * scale, 2);
+        Assert.Equal(4f, 0.012f * scale, 2);
         Assert.Equal(scale, image.transform.localScale.x, 2);
         Assert.Contains("removeElement(", host.Run("DeleteDraft"));
         Assert.Null(HostFixture.Find<ImageView>());
@@ -195,6 +206,10 @@ public class PlanToolTests
         float yaw = walker.transform.eulerAngles.y;
         Drag(1130, 150, 1230, 150, 5);
         Assert.True(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y) > 10);
+        // A drag elsewhere turns the view about as the orbit camera does, 0.3 degrees a pixel.
+        yaw = walker.transform.eulerAngles.y;
+        Drag(640, 500, 720, 500);
+        Assert.InRange(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y), 20, 30);
         host.Run("set_camera_mode_ortho");
         host.Run("frames 20");
         Assert.False(walker.gameObject.activeInHierarchy);

@@ -137,6 +137,11 @@ namespace Zenderia
             SetBoundsTarget(plan.boundsTarget, true, defaultCameraPitchTop, defaultCameraYawTop);
             MainController.ClearCache();
             MainController.onUnityZenderiaPlanLoaded();
+            // The object to configure is isolated as the app's isolate_object does.
+            if (objectIdToIsolate != -1 && Configurator.ConfiguratorInterface.GetPlanObjectByConfigurationId(objectIdToIsolate, out var planObject))
+            {
+                MainController.IsolatePlanObject(planObject.objectView, editable);
+            }
         }
 
         protected override void ClearPlan()
@@ -276,11 +281,11 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// Plan bounds wait while walls are drawn or an element is dragged.
+        /// Plan bounds wait while walls or a measure are drawn or an element is dragged.
         /// </summary>
         public bool IsInteractionActive()
         {
-            return wallDrawingManager.active || planElementDragged;
+            return wallDrawingManager.active || newMeasure != null || planElementDragged;
         }
         #endregion
 
