@@ -81,6 +81,10 @@ public class ObjectTests : System.IDisposable
 
         Assert.Equal("\n", host.Run("set_plan_object 2 1"));
         Assert.Equal(root, View().GetConfigurable().rootComponent);
+
+        // Clearing destroys every component, also the parts their parents' OnDestroy undocks.
+        host.Run("clear_content");
+        Assert.True(root == null && left == null && right == null);
     }
 
     [Fact]

@@ -131,17 +131,23 @@ namespace UnityEngine
             foreach (var child in go.transform.m_Children.ToArray()) RefreshTree(child.m_GameObject);
         }
 
-        /// <summary>Destroys at once: OnDisable, then OnDestroy (for awoken components), children too.</summary>
+        /// <summary>Destroys at once: OnDisable, then OnDestroy (for awoken components), and the children it has now,
+        /// even those a script moves out meanwhile.</summary>
         internal static void DestroyNow(Object o)
         {
             if (o.m_Destroyed) return;
             if (o is GameObject go)
             {
-                SetDying(go);
-                RefreshTree(go);
-                SendDestroy(go);
-                go.transform.m_Parent?.m_Children.Remove(go.transform);
-                Kill(go);
+                var tree = go.GetComponentsInChildren<Transform>(true).Select(t => t.m_GameObject).ToArray();
+                foreach (var g in tree) g.m_Dying = true;
+                foreach (var g in tree) foreach (var c in g.m_Components.ToArray()) Refresh(c);
+                foreach (var g in tree) foreach (var c in g.m_Components.ToArray()) if (c.m_Awoken) Send(c, Msg.OnDestroy);
+                foreach (var g in tree)
+                {
+                    if (g.transform.m_Parent is Transform p && Array.IndexOf(tree, p.m_GameObject) < 0) p.m_Children.Remove(g.transform);
+                    g.m_Destroyed = true;
+                    foreach (var c in g.m_Components) c.m_Destroyed = true;
+                }
             }
             else if (o is Component c)
             {
@@ -151,24 +157,6 @@ namespace UnityEngine
                 c.m_GameObject.m_Components.Remove(c);
             }
             o.m_Destroyed = true;
-
-            static void SetDying(GameObject go)
-            {
-                go.m_Dying = true;
-                foreach (var child in go.transform.m_Children) SetDying(child.m_GameObject);
-            }
-            static void SendDestroy(GameObject go)
-            {
-                foreach (var c in go.m_Components.ToArray())
-                    if (c.m_Awoken) Send(c, Msg.OnDestroy);
-                foreach (var child in go.transform.m_Children.ToArray()) SendDestroy(child.m_GameObject);
-            }
-            static void Kill(GameObject go)
-            {
-                go.m_Destroyed = true;
-                foreach (var c in go.m_Components) c.m_Destroyed = true;
-                foreach (var child in go.transform.m_Children) Kill(child.m_GameObject);
-            }
         }
 
         static MethodInfo[] Methods(Type type)
