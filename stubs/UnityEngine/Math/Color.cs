@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Color and Color32: sequential r, g, b, a with Unity's HSV conversions and approximate ==.
+// Stand-in for UnityEngine.Color and Color32: r, g, b, a with HSV conversions and approximate ==.
 using System;
 
 namespace UnityEngine
@@ -21,57 +21,46 @@ namespace UnityEngine
         public static Color LerpUnclamped(Color a, Color b, float t) =>
             new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-        public static bool operator ==(Color lhs, Color rhs) => (Vector4)lhs == rhs;
-        public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
-        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        public static bool operator ==(Color x, Color y)
         {
-            if (rgbColor.b > rgbColor.g && rgbColor.b > rgbColor.r)
-                RGBToHSVHelper(4F, rgbColor.b, rgbColor.r, rgbColor.g, out H, out S, out V);
-            else if (rgbColor.g > rgbColor.r)
-                RGBToHSVHelper(2F, rgbColor.g, rgbColor.b, rgbColor.r, out H, out S, out V);
-            else
-                RGBToHSVHelper(0F, rgbColor.r, rgbColor.g, rgbColor.b, out H, out S, out V);
+            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
+            return dr * dr + dg * dg + db * db + da * da < 1e-10F;
         }
 
-        static void RGBToHSVHelper(float offset, float dominant, float one, float two, out float H, out float S, out float V)
+        public static bool operator !=(Color x, Color y) => !(x == y);
+
+        // Hue in [0, 1), 0 for a gray; saturation 0 for black.
+        public static void RGBToHSV(Color c, out float h, out float s, out float v)
         {
-            V = dominant;
-            H = S = 0F;
-            if (V == 0F)
-                return;
-            float diff = V - Math.Min(one, two);
-            S = diff != 0F ? diff / V : 0F;
-            H = (offset + (diff != 0F ? (one - two) / diff : one - two)) / 6F;
-            if (H < 0F)
-                H += 1F;
+            float max = Math.Max(c.r, Math.Max(c.g, c.b)), delta = max - Math.Min(c.r, Math.Min(c.g, c.b));
+            v = max;
+            s = max > 0F ? delta / max : 0F;
+            if (delta == 0F) h = 0F;
+            else if (max == c.r) h = (c.g - c.b) / delta;
+            else if (max == c.g) h = 2F + (c.b - c.r) / delta;
+            else h = 4F + (c.r - c.g) / delta;
+            h /= 6F;
+            if (h < 0F) h += 1F;
         }
 
-        public static Color HSVToRGB(float H, float S, float V)
+        public static Color HSVToRGB(float h, float s, float v)
         {
-            if (S == 0F)
-                return new Color(V, V, V);
-            if (V == 0F)
-                return black;
-            float h = H * 6F;
-            int sector = (int)Math.Floor(h);
-            float t = h - sector, p = V * (1F - S), q = V * (1F - S * t), u = V * (1F - S * (1F - t));
-            switch (sector)
+            float sixth = (h - (float)Math.Floor(h)) * 6F;
+            int part = (int)sixth;
+            float f = sixth - part, lo = v * (1F - s), down = v * (1F - s * f), up = v * (1F - s * (1F - f));
+            switch (part % 6)
             {
-                case 1: return new Color(q, V, p);
-                case 2: return new Color(p, V, u);
-                case 3: return new Color(p, q, V);
-                case 4: return new Color(u, p, V);
-                case 5: case -1: return new Color(V, p, q);
-                case 0: case 6: return new Color(V, u, p);
-                default: return black;
+                case 0: return new Color(v, up, lo);
+                case 1: return new Color(down, v, lo);
+                case 2: return new Color(lo, v, up);
+                case 3: return new Color(lo, down, v);
+                case 4: return new Color(up, lo, v);
+                default: return new Color(v, lo, down);
             }
         }
 
         public override bool Equals(object other) => other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-        public override int GetHashCode() => ((Vector4)this).GetHashCode();
-        public override string ToString() => "RGBA" + Mathf.Join("F3", r, g, b, a);
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     }
 
     public struct Color32
@@ -87,7 +76,5 @@ namespace UnityEngine
         public static implicit operator Color(Color32 c) => new Color(c.r / 255F, c.g / 255F, c.b / 255F, c.a / 255F);
 
         static byte ToByte(float f) => (byte)Mathf.Round(Mathf.Clamp01(f) * 255F);
-
-        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
     }
 }
