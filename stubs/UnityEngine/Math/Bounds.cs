@@ -1,32 +1,25 @@
-// Stand-in for UnityEngine.Bounds: an axis-aligned box kept as center and extents, as in Unity.
+// Stand-in for UnityEngine.Bounds: an axis-aligned box kept as center and extents (half the size).
 namespace UnityEngine
 {
     public struct Bounds
     {
-        Vector3 m_Center;
-        Vector3 m_Extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5F; }
 
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5F; }
+        public Vector3 center { get; set; }
+        public Vector3 extents { get; set; }
+        public Vector3 size { get => extents * 2F; set => extents = value * 0.5F; }
+        Vector3 min => center - extents;
+        Vector3 max => center + extents;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 size { get => m_Extents * 2F; set => m_Extents = value * 0.5F; }
-        public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
+        /// <summary>The box from corner lo to corner hi.</summary>
+        internal static Bounds Span(Vector3 lo, Vector3 hi)
         {
-            m_Extents = (max - min) * 0.5F;
-            m_Center = min + m_Extents;
+            Vector3 half = (hi - lo) * 0.5F;
+            return new Bounds(lo + half, half * 2F);
         }
 
-        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
+        public void Encapsulate(Vector3 point) => this = Span(Vector3.Min(min, point), Vector3.Max(max, point));
+        public void Encapsulate(Bounds bounds) => this = Span(Vector3.Min(min, bounds.min), Vector3.Max(max, bounds.max));
 
         public bool Contains(Vector3 point)
         {
@@ -36,11 +29,10 @@ namespace UnityEngine
 
         public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, min), max);
 
-        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
-        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
+        public static bool operator ==(Bounds x, Bounds y) => x.center == y.center && x.extents == y.extents;
+        public static bool operator !=(Bounds x, Bounds y) => !(x == y);
 
         public override bool Equals(object other) => other is Bounds b && center.Equals(b.center) && extents.Equals(b.extents);
-        public override int GetHashCode() => center.GetHashCode() ^ (extents.GetHashCode() << 2);
-        public override string ToString() => $"Center: {m_Center}, Extents: {m_Extents}";
+        public override int GetHashCode() => System.HashCode.Combine(center, extents);
     }
 }

@@ -3,9 +3,9 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        int m_Mask;
+        int bits;
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static implicit operator int(LayerMask mask) => mask.bits;
+        public static implicit operator LayerMask(int bits) => new LayerMask { bits = bits };
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = 0.0174532924F;
         public const float Rad2Deg = 57.29578F;
-        public const float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
@@ -56,15 +55,15 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0F, 1F);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0F;
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0F, length);
-
+        // the shortest turn from current to target, in (-180, 180]
         public static float DeltaAngle(float current, float target)
         {
-            float delta = Repeat(target - current, 360F);
-            return delta > 180F ? delta - 360F : delta;
+            float turn = (target - current) % 360F;
+            return turn > 180F ? turn - 360F : turn <= -180F ? turn + 360F : turn;
         }
 
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(0.000001F * Max(Abs(a), Abs(b)), Epsilon * 8F);
+        // equal within a millionth of the larger value
+        public static bool Approximately(float a, float b) => Abs(a - b) <= 0.000001F * Max(Abs(a), Abs(b));
 
         public static float GammaToLinearSpace(float value)
         {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Matrix4x4: 16 floats in column-major field order, with Unity's (OpenGL-style) transforms.
 using System;
-using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -146,17 +145,6 @@ namespace UnityEngine
         {
             float cotangent = 1F / (float)Math.Tan(fov * Mathf.Deg2Rad / 2F), deltaZ = zNear - zFar;
             return new Matrix4x4 { m00 = cotangent / aspect, m11 = cotangent, m22 = (zFar + zNear) / deltaZ, m23 = 2F * zNear * zFar / deltaZ, m32 = -1F };
-        }
-
-        public override bool Equals(object other) => other is Matrix4x4 m && GetColumn(0).Equals(m.GetColumn(0)) && GetColumn(1).Equals(m.GetColumn(1)) && GetColumn(2).Equals(m.GetColumn(2)) && GetColumn(3).Equals(m.GetColumn(3));
-        public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-
-        public override string ToString()
-        {
-            string s = "";
-            for (int r = 0; r < 4; r++)
-                s += string.Join("\t", Array.ConvertAll(new[] { this[r, 0], this[r, 1], this[r, 2], this[r, 3] }, v => v.ToString("F5", CultureInfo.InvariantCulture))) + "\n";
-            return s;
         }
     }
 }

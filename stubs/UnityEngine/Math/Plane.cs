@@ -1,52 +1,35 @@
-// Stand-in for UnityEngine.Plane and Ray: a plane as unit normal and distance, a ray with a unit direction.
-using System.Globalization;
-
+// Stand-in for UnityEngine.Plane and Ray: a plane as unit normal and distance (dot(normal, p) + distance = 0 on it), a ray with a unit direction.
 namespace UnityEngine
 {
     public struct Plane
     {
-        Vector3 m_Normal;
-        float m_Distance;
-
         public Plane(Vector3 inNormal, Vector3 inPoint)
         {
-            m_Normal = Vector3.Normalize(inNormal);
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+            normal = inNormal.normalized;
+            distance = -Vector3.Dot(normal, inPoint);
         }
 
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
+        public Vector3 normal { get; }
+        public float distance { get; }
 
-        public bool GetSide(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance > 0F;
+        public bool GetSide(Vector3 point) => Vector3.Dot(normal, point) + distance > 0F;
 
+        // enter: the ray parameter where it meets the plane; a ray parallel to the plane or meeting it behind its origin misses.
         public bool Raycast(Ray ray, out float enter)
         {
-            float vdot = Vector3.Dot(ray.direction, m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-            if (Mathf.Approximately(vdot, 0F))
-            {
-                enter = 0F;
-                return false;
-            }
-            enter = ndot / vdot;
+            float along = Vector3.Dot(ray.direction, normal);
+            enter = along == 0F ? 0F : -(Vector3.Dot(ray.origin, normal) + distance) / along;
             return enter > 0F;
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(normal:({0:F1}, {1:F1}, {2:F1}), distance:{3:F1})", m_Normal.x, m_Normal.y, m_Normal.z, m_Distance);
     }
 
     public struct Ray
     {
-        Vector3 m_Origin;
-        Vector3 m_Direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
 
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
-        public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 }

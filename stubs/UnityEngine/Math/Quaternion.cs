@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public struct Quaternion
     {
-        public const float kEpsilon = 0.000001F;
-
         public float x;
         public float y;
         public float z;
@@ -23,22 +21,23 @@ namespace UnityEngine
             get
             {
                 float mag = (float)Math.Sqrt(Dot(this, this));
-                return mag < Mathf.Epsilon ? identity : new Quaternion(x / mag, y / mag, z / mag, w / mag);
+                return mag < float.Epsilon ? identity : new Quaternion(x / mag, y / mag, z / mag, w / mag);
             }
         }
 
         public static Quaternion Inverse(Quaternion r) => new Quaternion(-r.x, -r.y, -r.z, r.w);
 
+        // Twice the half-angle between them; rotations whose dot is within float noise of 1 are equal.
         public static float Angle(Quaternion a, Quaternion b)
         {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1F);
-            return dot > 1F - kEpsilon ? 0F : (float)Math.Acos(dot) * 2F * Mathf.Rad2Deg;
+            float cos = Math.Abs(Dot(a, b));
+            return cos >= 0.999999F ? 0F : (float)Math.Acos(cos) * 2F * Mathf.Rad2Deg;
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             float mag = axis.magnitude;
-            if (mag < Vector3.kEpsilon)
+            if (mag < 0.00001F)
                 return identity;
             double half = angle * Mathf.Deg2Rad * 0.5;
             Vector3 v = axis * (float)(Math.Sin(half) / mag);
@@ -118,10 +117,10 @@ namespace UnityEngine
         {
             Vector3 from = fromDirection.normalized, to = toDirection.normalized;
             float d = Vector3.Dot(from, to);
-            if (d < -1F + kEpsilon)
+            if (d < -0.999999F)
             {
                 Vector3 axis = Vector3.Cross(Vector3.right, from);
-                return AngleAxis(180F, axis.sqrMagnitude > kEpsilon ? axis : Vector3.Cross(Vector3.up, from));
+                return AngleAxis(180F, axis.sqrMagnitude > 0.000001F ? axis : Vector3.Cross(Vector3.up, from));
             }
             Vector3 c = Vector3.Cross(from, to);
             return new Quaternion(c.x, c.y, c.z, 1F + d).normalized;
@@ -155,7 +154,7 @@ namespace UnityEngine
         public static Vector3 operator *(Quaternion rotation, Vector3 point) => Matrix4x4.Rotate(rotation).MultiplyVector(point);
 
         public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
         public override string ToString() => Mathf.Join("F1", x, y, z, w);
     }
 }

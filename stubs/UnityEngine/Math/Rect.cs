@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Rect: x, y, width, height with Unity's derived edges and half-open Contains.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Rect
@@ -25,7 +23,5 @@ namespace UnityEngine
         }
 
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 }

@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public struct Vector2
     {
-        public const float kEpsilon = 0.00001F;
-        public const float kEpsilonNormalSqrt = 1e-15F;
+        const float Tiny = 0.00001F;
 
         public float x;
         public float y;
@@ -26,7 +25,7 @@ namespace UnityEngine
             get
             {
                 float mag = magnitude;
-                return mag > kEpsilon ? this / mag : zero;
+                return mag > Tiny ? this / mag : zero;
             }
         }
 
@@ -45,12 +44,11 @@ namespace UnityEngine
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
+        // acos of the cosine; 0 when either vector is (nearly) zero
         public static float Angle(Vector2 from, Vector2 to)
         {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt)
-                return 0F;
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1F, 1F)) * Mathf.Rad2Deg;
+            float lengths = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            return lengths < 1e-15F ? 0F : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / lengths, -1F, 1F)) * Mathf.Rad2Deg;
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -59,14 +57,14 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < kEpsilon * kEpsilon;
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < Tiny * Tiny;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0F);
 
         public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => Mathf.Join("F1", x, y);
     }
 }

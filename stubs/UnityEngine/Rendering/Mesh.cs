@@ -111,7 +111,7 @@ namespace UnityEngine
             {
                 Vector3 min = v[0], max = v[0];
                 foreach (var p in v) { min = Vector3.Min(min, p); max = Vector3.Max(max, p); }
-                b.SetMinMax(min, max);
+                b = Bounds.Span(min, max);
             }
             bounds = b;
         }
