@@ -33,9 +33,9 @@ namespace Utils
         public float z;
         public float w;
 
-        public SerializableVector4(float rX, float rY, float rZ, float rW) { x = rX; y = rY; z = rZ; w = rW; }
+        public SerializableVector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public static implicit operator Vector4(SerializableVector4 rValue) => new Vector4(rValue.x, rValue.y, rValue.z, rValue.w);
-        public static implicit operator SerializableVector4(Vector4 rValue) => new SerializableVector4(rValue.x, rValue.y, rValue.z, rValue.w);
+        public static implicit operator Vector4(SerializableVector4 v) => new Vector4(v.x, v.y, v.z, v.w);
+        public static implicit operator SerializableVector4(Vector4 v) => new SerializableVector4(v.x, v.y, v.z, v.w);
     }
 }

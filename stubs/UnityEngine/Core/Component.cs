@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             if (!m_GameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + name + ": the object is inactive, the routine does not run");
                 return null;
             }
             return Coroutine.Start(this, routine);

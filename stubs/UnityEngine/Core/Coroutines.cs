@@ -11,8 +11,8 @@ namespace UnityEngine
 
     public class WaitForSeconds : YieldInstruction
     {
-        internal readonly float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -55,7 +55,7 @@ namespace UnityEngine
                     m_Wait = m_Routine.Current;
                     if (m_Wait is IEnumerator nested) m_Wait = Start(m_Owner, nested);
                     if (m_Wait is Coroutine c) c.m_Waiter = this;
-                    else if (m_Wait is WaitForSeconds w) m_Until = Time.time + w.m_Seconds;
+                    else if (m_Wait is WaitForSeconds w) m_Until = Time.time + w.seconds;
                     return;
                 }
             }

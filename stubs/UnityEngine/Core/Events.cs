@@ -14,23 +14,23 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        List<(Object target, string method)> m_Persistent = new List<(Object, string)>();
-        internal Delegate m_Calls;
+        List<(Object target, string method)> persistent = new List<(Object, string)>();
+        internal Delegate calls;
 
-        internal void AddPersistentListener(Object target, string method) => m_Persistent.Add((target, method));
+        internal void AddPersistentListener(Object target, string method) => persistent.Add((target, method));
 
         /// <summary>A copy for Instantiate: persistent listeners with their targets remapped, no runtime listeners.</summary>
         internal UnityEventBase Clone(Dictionary<Object, Object> map)
         {
             var copy = (UnityEventBase)MemberwiseClone();
-            copy.m_Persistent = m_Persistent.Select(p => (p.target is not null && map.TryGetValue(p.target, out var t) ? t : p.target, p.method)).ToList();
-            copy.m_Calls = null;
+            copy.persistent = persistent.Select(p => (p.target is not null && map.TryGetValue(p.target, out var t) ? t : p.target, p.method)).ToList();
+            copy.calls = null;
             return copy;
         }
 
         protected void InvokePersistent(params object[] args)
         {
-            foreach (var (target, method) in m_Persistent.ToArray())
+            foreach (var (target, method) in persistent.ToArray())
             {
                 if (!target) continue;
                 MethodInfo m = null;
@@ -53,11 +53,11 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => m_Calls = Delegate.Combine(m_Calls, call);
+        public void AddListener(UnityAction<T0> call) => calls = Delegate.Combine(calls, call);
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0);
-            ((UnityAction<T0>)m_Calls)?.Invoke(arg0);
+            ((UnityAction<T0>)calls)?.Invoke(arg0);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace UnityEngine
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
-            if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!Alive(original)) throw new ArgumentException("Instantiate: no original (null or destroyed)");
             var source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {

@@ -56,14 +56,14 @@ namespace UnityEngine.Networking
                     using var response = await client.GetAsync(uri, cancel.Token);
                     responseCode = (long)response.StatusCode;
                     data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-                    if (isHttpError) error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
+                    if (isHttpError) error = $"{url}: {responseCode} {response.ReasonPhrase}";
                 }
                 if (downloadHandler != null) downloadHandler.data = data;
             }
             catch (Exception e)
             {
                 isNetworkError = true;
-                error = e is OperationCanceledException ? "Request aborted" : e.Message;
+                error = e is OperationCanceledException ? url + ": aborted" : e.Message;
             }
             operation.progress = 1f;
             operation.isDone = true;
