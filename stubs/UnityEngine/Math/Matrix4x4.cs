@@ -113,16 +113,17 @@ namespace UnityEngine
 
         public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1F };
 
+        // the rotation matrix of a unit quaternion
         public static Matrix4x4 Rotate(Quaternion q)
         {
-            float x = q.x * 2F, y = q.y * 2F, z = q.z * 2F;
-            float xx = q.x * x, yy = q.y * y, zz = q.z * z, xy = q.x * y, xz = q.x * z, yz = q.y * z;
-            float wx = q.w * x, wy = q.w * y, wz = q.w * z;
-            return new Matrix4x4(
-                new Vector4(1F - (yy + zz), xy + wz, xz - wy, 0F),
-                new Vector4(xy - wz, 1F - (xx + zz), yz + wx, 0F),
-                new Vector4(xz + wy, yz - wx, 1F - (xx + yy), 0F),
-                new Vector4(0F, 0F, 0F, 1F));
+            float x = q.x, y = q.y, z = q.z, w = q.w;
+            return new Matrix4x4
+            {
+                m00 = 1F - 2F * (y * y + z * z), m01 = 2F * (x * y - w * z), m02 = 2F * (x * z + w * y),
+                m10 = 2F * (x * y + w * z), m11 = 1F - 2F * (x * x + z * z), m12 = 2F * (y * z - w * x),
+                m20 = 2F * (x * z - w * y), m21 = 2F * (y * z + w * x), m22 = 1F - 2F * (x * x + y * y),
+                m33 = 1F,
+            };
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
