@@ -82,7 +82,9 @@ public class ObjectTests : System.IDisposable
         Assert.Equal("\n", host.Run("set_plan_object 2 1"));
         Assert.Equal(root, View().GetConfigurable().rootComponent);
 
+        // Clearing destroys every component, also the parts their parents' OnDestroy undocks.
         host.Run("clear_content");
+        Assert.True(root == null && left == null && right == null);
         Assert.Contains("SelectObject not found!", host.Run("select_object 2"));
     }
 

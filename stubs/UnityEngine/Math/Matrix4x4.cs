@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Matrix4x4: 16 floats in column-major field order, with Unity's (OpenGL-style) transforms.
 using System;
-using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -114,16 +113,17 @@ namespace UnityEngine
 
         public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1F };
 
+        // the rotation matrix of a unit quaternion
         public static Matrix4x4 Rotate(Quaternion q)
         {
-            float x = q.x * 2F, y = q.y * 2F, z = q.z * 2F;
-            float xx = q.x * x, yy = q.y * y, zz = q.z * z, xy = q.x * y, xz = q.x * z, yz = q.y * z;
-            float wx = q.w * x, wy = q.w * y, wz = q.w * z;
-            return new Matrix4x4(
-                new Vector4(1F - (yy + zz), xy + wz, xz - wy, 0F),
-                new Vector4(xy - wz, 1F - (xx + zz), yz + wx, 0F),
-                new Vector4(xz + wy, yz - wx, 1F - (xx + yy), 0F),
-                new Vector4(0F, 0F, 0F, 1F));
+            float x = q.x, y = q.y, z = q.z, w = q.w;
+            return new Matrix4x4
+            {
+                m00 = 1F - 2F * (y * y + z * z), m01 = 2F * (x * y - w * z), m02 = 2F * (x * z + w * y),
+                m10 = 2F * (x * y + w * z), m11 = 1F - 2F * (x * x + z * z), m12 = 2F * (y * z - w * x),
+                m20 = 2F * (x * z - w * y), m21 = 2F * (y * z + w * x), m22 = 1F - 2F * (x * x + y * y),
+                m33 = 1F,
+            };
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -146,17 +146,6 @@ namespace UnityEngine
         {
             float cotangent = 1F / (float)Math.Tan(fov * Mathf.Deg2Rad / 2F), deltaZ = zNear - zFar;
             return new Matrix4x4 { m00 = cotangent / aspect, m11 = cotangent, m22 = (zFar + zNear) / deltaZ, m23 = 2F * zNear * zFar / deltaZ, m32 = -1F };
-        }
-
-        public override bool Equals(object other) => other is Matrix4x4 m && GetColumn(0).Equals(m.GetColumn(0)) && GetColumn(1).Equals(m.GetColumn(1)) && GetColumn(2).Equals(m.GetColumn(2)) && GetColumn(3).Equals(m.GetColumn(3));
-        public override int GetHashCode() => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-
-        public override string ToString()
-        {
-            string s = "";
-            for (int r = 0; r < 4; r++)
-                s += string.Join("\t", Array.ConvertAll(new[] { this[r, 0], this[r, 1], this[r, 2], this[r, 3] }, v => v.ToString("F5", CultureInfo.InvariantCulture))) + "\n";
-            return s;
         }
     }
 }
