@@ -1,37 +1,33 @@
-// Stand-in for Unity's EventTrigger: the entries for the pointer and drag events the scene data wires, called with the event.
+// Stand-in for EventTrigger: the pointer and drag events the scene data wires to the scripts, passed on with the event.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public enum EventTriggerType { PointerDown = 2, PointerUp = 3, Drag = 5, BeginDrag = 13, EndDrag = 14 }
+    public enum EventTriggerType { PointerDown, PointerUp, BeginDrag, Drag, EndDrag }
 
     public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
-
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerDown;
-            public TriggerEvent callback = new TriggerEvent();
+            public EventTriggerType eventID;
+            public UnityEvent<BaseEventData> callback = new UnityEvent<BaseEventData>();
         }
 
-        [SerializeField] List<Entry> m_Delegates;
+        public List<Entry> triggers { get; set; } = new List<Entry>();
 
-        public List<Entry> triggers { get => m_Delegates ??= new List<Entry>(); set => m_Delegates = value; }
-
-        void Execute(EventTriggerType id, BaseEventData eventData)
+        void Fire(EventTriggerType type, BaseEventData eventData)
         {
             foreach (var entry in triggers)
-                if (entry.eventID == id) entry.callback?.Invoke(eventData);
+                if (entry.eventID == type) entry.callback?.Invoke(eventData);
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
+        public void OnPointerDown(PointerEventData eventData) => Fire(EventTriggerType.PointerDown, eventData);
+        public void OnPointerUp(PointerEventData eventData) => Fire(EventTriggerType.PointerUp, eventData);
+        public void OnBeginDrag(PointerEventData eventData) => Fire(EventTriggerType.BeginDrag, eventData);
+        public void OnDrag(PointerEventData eventData) => Fire(EventTriggerType.Drag, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Fire(EventTriggerType.EndDrag, eventData);
     }
 }
