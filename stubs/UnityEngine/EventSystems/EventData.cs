@@ -1,73 +1,56 @@
-// Stand-in for Unity's event data: BaseEventData, PointerEventData and RaycastResult.
+// Stand-in for the event data: BaseEventData (the event system behind an event), PointerEventData (one pointer as
+// the input module follows it) and RaycastResult (one hit).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class AbstractEventData { }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
-        readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public BaseInputModule currentInputModule => m_EventSystem.currentInputModule;
+        readonly EventSystem system;
+
+        public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
+
+        public BaseInputModule currentInputModule => system.currentInputModule;
+
+        // Setting it selects the object.
         public GameObject selectedObject
         {
-            get => m_EventSystem.currentSelectedGameObject;
-            set => m_EventSystem.SetSelectedGameObject(value, this);
+            get => system.selected;
+            set => system.Select(value, this);
         }
     }
 
     public class PointerEventData : BaseEventData
     {
-        GameObject m_PointerPress;
-        public List<GameObject> hovered = new List<GameObject>();
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public GameObject pointerEnter { get; set; }
-        public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public bool eligibleForClick { get; set; }
+        // The finger's id; -1 for the mouse.
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public float clickTime { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        // The hit where the button went down, and its camera.
+        public RaycastResult pointerPressRaycast { get; set; }
+        public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
         public int clickCount { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
 
-        public GameObject pointerPress
-        {
-            get => m_PointerPress;
-            set
-            {
-                if (m_PointerPress == value) return;
-                lastPress = m_PointerPress;
-                m_PointerPress = value;
-            }
-        }
-
-        public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
-
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0;
+        // The input module's record: what is hovered (the object under the pointer, then its parents), what the
+        // press went to, what it drags, where and when the button went down.
+        internal GameObject hoverTarget, pressed, lastPressed, dragTarget;
+        internal List<GameObject> hovered = new List<GameObject>();
+        internal bool clickable;
+        internal Vector2 pressedAt;
+        internal float pressedTime;
     }
 
     public struct RaycastResult
     {
-        GameObject m_GameObject;
-        public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
+        public GameObject gameObject;
         public BaseRaycaster module;
         public float distance;
-        public float index;
+        // Set by the scripts' raycasters; the event system orders hits without them.
         public int depth;
-        public int sortingLayer;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
+        public int index;
     }
 }

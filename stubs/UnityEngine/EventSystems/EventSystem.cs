@@ -1,102 +1,87 @@
-// Stand-in for Unity's EventSystem: the current input module, raycasting through every raycaster, selection.
+// Stand-in for EventSystem: runs its input module, gathers the hits of all raycasters best first, keeps the selected object.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
-        static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
-        public static EventSystem current => s_EventSystems.Count > 0 ? s_EventSystems[0] : null;
+        static readonly List<EventSystem> enabledSystems = new List<EventSystem>();
+        bool changingSelection;
 
-        [SerializeField] int m_DragThreshold = 10;
-        BaseInputModule m_CurrentInputModule;
-        GameObject m_CurrentSelected;
-        bool m_SelectionGuard;
+        // The first one enabled.
+        public static EventSystem current => enabledSystems.Count > 0 ? enabledSystems[0] : null;
 
-        protected EventSystem() { }
+        public int pixelDragThreshold { get; set; } = 10;
+        public BaseInputModule currentInputModule { get; private set; }
+        internal GameObject selected { get; private set; }
 
-        public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
-        public BaseInputModule currentInputModule => m_CurrentInputModule;
-        public GameObject currentSelectedGameObject => m_CurrentSelected;
-        public bool alreadySelecting => m_SelectionGuard;
-
-        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        // The old object hears of its deselection, the new one of its selection; a change asked for meanwhile (by
+        // those handlers) is dropped.
+        internal void Select(GameObject go, BaseEventData eventData = null)
         {
-            if (m_SelectionGuard)
-            {
-                Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
-                return;
-            }
-            if (selected == m_CurrentSelected) return;
-            m_SelectionGuard = true;
-            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
-            m_CurrentSelected = selected;
-            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
-            m_SelectionGuard = false;
+            if (changingSelection || go == selected) return;
+            changingSelection = true;
+            eventData ??= new BaseEventData(this);
+            ExecuteEvents.Execute(selected, eventData, ExecuteEvents.deselectHandler);
+            selected = go;
+            ExecuteEvents.Execute(go, eventData, ExecuteEvents.selectHandler);
+            changingSelection = false;
         }
 
+        // Each active raycaster lists its hits in its own order (a canvas topmost first, a camera ray nearest first).
+        // The lists are merged: hits of raycasters with a higher sortOrderPriority, then renderOrderPriority, come
+        // first; among raycasters that rank alike the nearer hit does (the catch-all GlobalRaycaster, at the
+        // greatest distance, last), at equal distance the earlier raycaster's.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
-            raycastResults.Clear();
-            foreach (var module in BaseRaycaster.s_Raycasters.ToArray())
-                if (module != null && module.IsActive())
-                    module.Raycast(eventData, raycastResults);
-            raycastResults.Sort(RaycastComparer);
-        }
-
-        static int RaycastComparer(RaycastResult lhs, RaycastResult rhs)
-        {
-            if (lhs.module != rhs.module)
+            var lists = new List<List<RaycastResult>>();
+            foreach (var raycaster in BaseRaycaster.enabledRaycasters.ToArray())
             {
-                Camera lc = lhs.module.eventCamera, rc = rhs.module.eventCamera;
-                if (lc != null && rc != null && lc.depth != rc.depth)
-                    return rc.depth.CompareTo(lc.depth);
-                if (lhs.module.sortOrderPriority != rhs.module.sortOrderPriority)
-                    return rhs.module.sortOrderPriority.CompareTo(lhs.module.sortOrderPriority);
-                if (lhs.module.renderOrderPriority != rhs.module.renderOrderPriority)
-                    return rhs.module.renderOrderPriority.CompareTo(lhs.module.renderOrderPriority);
+                if (raycaster == null || !raycaster.IsActive()) continue;
+                var hits = new List<RaycastResult>();
+                raycaster.Raycast(eventData, hits);
+                if (hits.Count > 0) lists.Add(hits);
             }
-            if (lhs.sortingLayer != rhs.sortingLayer) return rhs.sortingLayer.CompareTo(lhs.sortingLayer);
-            if (lhs.sortingOrder != rhs.sortingOrder) return rhs.sortingOrder.CompareTo(lhs.sortingOrder);
-            if (lhs.depth != rhs.depth && RootRaycaster(lhs.module) == RootRaycaster(rhs.module)) return rhs.depth.CompareTo(lhs.depth);
-            if (lhs.distance != rhs.distance) return lhs.distance.CompareTo(rhs.distance);
-            return lhs.index.CompareTo(rhs.index);
+            raycastResults.Clear();
+            while (lists.Count > 0)
+            {
+                var best = lists[0];
+                foreach (var list in lists)
+                    if (Before(list[0], best[0])) best = list;
+                raycastResults.Add(best[0]);
+                best.RemoveAt(0);
+                if (best.Count == 0) lists.Remove(best);
+            }
         }
 
-        /// <summary>As Unity's BaseRaycaster.rootRaycaster: the topmost raycaster above the module, or itself; depth ranks results under one root only.</summary>
-        static BaseRaycaster RootRaycaster(BaseRaycaster module)
+        static bool Before(RaycastResult a, RaycastResult b)
         {
-            var root = module;
-            for (var t = module.transform.parent; t != null; t = t.parent)
-                if (t.GetComponent<BaseRaycaster>() is BaseRaycaster r) root = r;
-            return root;
+            BaseRaycaster x = a.module, y = b.module;
+            if (x.sortOrderPriority != y.sortOrderPriority) return x.sortOrderPriority > y.sortOrderPriority;
+            if (x.renderOrderPriority != y.renderOrderPriority) return x.renderOrderPriority > y.renderOrderPriority;
+            return a.distance < b.distance;
         }
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            s_EventSystems.Add(this);
+            enabledSystems.Add(this);
         }
 
         protected override void OnDisable()
         {
-            s_EventSystems.Remove(this);
+            enabledSystems.Remove(this);
             base.OnDisable();
         }
 
-        // The first enabled input module on this object becomes current; it processes from the next frame on.
-        protected virtual void Update()
+        // The first active input module here becomes current in one frame and processes the input from the next on.
+        void Update()
         {
             if (current != this) return;
-            BaseInputModule module = null;
-            foreach (var m in GetComponents<BaseInputModule>())
-                if (m.IsActive()) { module = m; break; }
-            if (module != m_CurrentInputModule)
-                m_CurrentInputModule = module;
-            else if (module != null)
-                module.Process();
+            var module = GetComponents<BaseInputModule>().FirstOrDefault(m => m.IsActive());
+            if (module != currentInputModule) currentInputModule = module;
+            else if (module != null) module.Process();
         }
     }
 }

@@ -1,219 +1,176 @@
-// Stand-in for Unity's input modules: BaseInputModule, PointerInputModule and StandaloneInputModule (touches, else the left mouse button).
+// Stand-in for the input modules: BaseInputModule (the input read, the event system served) and
+// StandaloneInputModule (the fingers while any touch the screen, else the mouse with its left button).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
     [RequireComponent(typeof(EventSystem))]
     public abstract class BaseInputModule : UIBehaviour
     {
+        // The list a module raycasts into.
         protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
+        // Read instead of the own input while set.
         protected BaseInput m_InputOverride;
-        BaseInput m_DefaultInput;
-        EventSystem m_EventSystem;
+        BaseInput ownInput;
 
-        protected EventSystem eventSystem => m_EventSystem;
+        // Known from OnEnable on.
+        protected EventSystem eventSystem { get; private set; }
 
-        // The override if set, else a plain BaseInput on this object (added when missing).
+        // The override if set, else the plain BaseInput on this object (added when missing).
         public BaseInput input
         {
             get
             {
                 if (m_InputOverride != null) return m_InputOverride;
-                if (m_DefaultInput == null)
-                {
-                    foreach (var i in GetComponents<BaseInput>())
-                        if (i.GetType() == typeof(BaseInput)) { m_DefaultInput = i; break; }
-                    if (m_DefaultInput == null) m_DefaultInput = gameObject.AddComponent<BaseInput>();
-                }
-                return m_DefaultInput;
+                if (ownInput == null)
+                    ownInput = GetComponents<BaseInput>().FirstOrDefault(i => i.GetType() == typeof(BaseInput)) ?? gameObject.AddComponent<BaseInput>();
+                return ownInput;
             }
         }
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            m_EventSystem = GetComponent<EventSystem>();
+            eventSystem = GetComponent<EventSystem>();
         }
 
         public abstract void Process();
-
-        protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
-        {
-            foreach (var r in candidates)
-                if (r.gameObject != null) return r;
-            return new RaycastResult();
-        }
-
-        protected static GameObject FindCommonRoot(GameObject g1, GameObject g2)
-        {
-            if (g1 == null || g2 == null) return null;
-            for (var t1 = g1.transform; t1 != null; t1 = t1.parent)
-                for (var t2 = g2.transform; t2 != null; t2 = t2.parent)
-                    if (t1 == t2) return t1.gameObject;
-            return null;
-        }
-
-        // Exit to the old hover chain up to the common root, enter to the new one.
-        protected void HandlePointerExitAndEnter(PointerEventData currentPointerData, GameObject newEnterTarget)
-        {
-            if (newEnterTarget == null || currentPointerData.pointerEnter == null)
-            {
-                foreach (var h in currentPointerData.hovered.ToArray())
-                    ExecuteEvents.Execute(h, currentPointerData, ExecuteEvents.pointerExitHandler);
-                currentPointerData.hovered.Clear();
-                if (newEnterTarget == null)
-                {
-                    currentPointerData.pointerEnter = null;
-                    return;
-                }
-            }
-            if (currentPointerData.pointerEnter == newEnterTarget) return;
-            var commonRoot = FindCommonRoot(currentPointerData.pointerEnter, newEnterTarget);
-            if (currentPointerData.pointerEnter != null)
-                for (var t = currentPointerData.pointerEnter.transform; t != null; t = t.parent)
-                {
-                    if (commonRoot != null && commonRoot.transform == t) break;
-                    ExecuteEvents.Execute(t.gameObject, currentPointerData, ExecuteEvents.pointerExitHandler);
-                    currentPointerData.hovered.Remove(t.gameObject);
-                }
-            currentPointerData.pointerEnter = newEnterTarget;
-            for (var t = newEnterTarget.transform; t != null && t.gameObject != commonRoot; t = t.parent)
-            {
-                ExecuteEvents.Execute(t.gameObject, currentPointerData, ExecuteEvents.pointerEnterHandler);
-                currentPointerData.hovered.Add(t.gameObject);
-            }
-        }
     }
 
-    public abstract class PointerInputModule : BaseInputModule
+    public class StandaloneInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
+        PointerEventData mouse;
+        readonly Dictionary<int, PointerEventData> fingers = new Dictionary<int, PointerEventData>();
 
-        protected virtual void ProcessMove(PointerEventData pointerEvent) =>
-            HandlePointerExitAndEnter(pointerEvent, pointerEvent.pointerCurrentRaycast.gameObject);
-
-        protected virtual void ProcessDrag(PointerEventData pointerEvent)
-        {
-            if (!pointerEvent.IsPointerMoving() || pointerEvent.pointerDrag == null) return;
-            if (!pointerEvent.dragging && (!pointerEvent.useDragThreshold ||
-                (pointerEvent.pressPosition - pointerEvent.position).sqrMagnitude >= eventSystem.pixelDragThreshold * eventSystem.pixelDragThreshold))
-            {
-                ExecuteEvents.Execute(pointerEvent.pointerDrag, pointerEvent, ExecuteEvents.beginDragHandler);
-                pointerEvent.dragging = true;
-            }
-            if (!pointerEvent.dragging) return;
-            if (pointerEvent.pointerPress != pointerEvent.pointerDrag)
-            {
-                ExecuteEvents.Execute(pointerEvent.pointerPress, pointerEvent, ExecuteEvents.pointerUpHandler);
-                pointerEvent.eligibleForClick = false;
-                pointerEvent.pointerPress = null;
-                pointerEvent.rawPointerPress = null;
-            }
-            ExecuteEvents.Execute(pointerEvent.pointerDrag, pointerEvent, ExecuteEvents.dragHandler);
-        }
-    }
-
-    public class StandaloneInputModule : PointerInputModule
-    {
-        [SerializeField] float m_RepeatDelay = 0.5f;
-        PointerEventData m_Mouse;
-
-        protected StandaloneInputModule() { }
-
-        public float repeatDelay { get => m_RepeatDelay; set => m_RepeatDelay = value; }
-
-        readonly Dictionary<int, PointerEventData> m_Touches = new Dictionary<int, PointerEventData>();
+        public float repeatDelay { get; set; } = 0.5f;
 
         public override void Process()
         {
-            if (!ProcessTouchEvents() && input.mousePresent) ProcessMouseEvent();
+            if (input.touchCount > 0) ProcessFingers();
+            else if (input.mousePresent) ProcessMouse();
         }
 
-        protected void ProcessMouseEvent()
+        void ProcessMouse()
         {
-            if (m_Mouse == null) m_Mouse = new PointerEventData(eventSystem) { pointerId = kMouseLeftId, position = input.mousePosition };
-            ProcessPointer(m_Mouse, input.mousePosition, input.GetMouseButtonDown(0), input.GetMouseButtonUp(0));
-            ProcessMove(m_Mouse);
-            ProcessDrag(m_Mouse);
+            if (mouse == null) mouse = new PointerEventData(eventSystem) { position = input.mousePosition };
+            Step(mouse, input.mousePosition, input.GetMouseButtonDown(0), input.GetMouseButtonUp(0));
+            Hover(mouse, mouse.pointerCurrentRaycast.gameObject);
+            Drag(mouse);
         }
 
-        // Each touch is a pointer with its finger id; a released one leaves the hover chain and is forgotten.
-        bool ProcessTouchEvents()
+        // A finger is a pointer from the frame it goes down to the one it lifts, when it leaves what it hovered.
+        void ProcessFingers()
         {
             for (int i = 0; i < input.touchCount; i++)
             {
                 var touch = input.GetTouch(i);
-                bool pressed = touch.phase == TouchPhase.Began, released = touch.phase is TouchPhase.Ended or TouchPhase.Canceled;
-                if (!m_Touches.TryGetValue(touch.fingerId, out var pointer))
-                    m_Touches[touch.fingerId] = pointer = new PointerEventData(eventSystem) { pointerId = touch.fingerId, position = touch.position };
-                ProcessPointer(pointer, touch.position, pressed, released);
-                if (released)
+                if (!fingers.TryGetValue(touch.fingerId, out var finger))
+                    fingers[touch.fingerId] = finger = new PointerEventData(eventSystem) { pointerId = touch.fingerId, position = touch.position };
+                bool lifted = touch.phase is TouchPhase.Ended or TouchPhase.Canceled;
+                Step(finger, touch.position, touch.phase == TouchPhase.Began, lifted);
+                if (lifted)
                 {
-                    HandlePointerExitAndEnter(pointer, null);
-                    m_Touches.Remove(touch.fingerId);
+                    Hover(finger, null);
+                    fingers.Remove(touch.fingerId);
                     continue;
                 }
-                ProcessMove(pointer);
-                ProcessDrag(pointer);
+                Hover(finger, finger.pointerCurrentRaycast.gameObject);
+                Drag(finger);
             }
-            return input.touchCount > 0;
         }
 
-        void ProcessPointer(PointerEventData pointer, Vector2 pos, bool pressed, bool released)
+        // Moves the pointer, finds the first hit under it, then handles the button going down or up.
+        void Step(PointerEventData p, Vector2 position, bool down, bool up)
         {
-            pointer.delta = pos - pointer.position;
-            pointer.position = pos;
-            eventSystem.RaycastAll(pointer, m_RaycastResultCache);
-            pointer.pointerCurrentRaycast = FindFirstRaycast(m_RaycastResultCache);
+            p.delta = position - p.position;
+            p.position = position;
+            eventSystem.RaycastAll(p, m_RaycastResultCache);
+            p.pointerCurrentRaycast = m_RaycastResultCache.FirstOrDefault(r => r.gameObject != null);
             m_RaycastResultCache.Clear();
-            ProcessMousePress(pointer, pressed, released);
+            if (down) Press(p);
+            if (up) Release(p);
         }
 
-        void ProcessMousePress(PointerEventData pointerEvent, bool pressed, bool released)
+        // Pointer down goes to the nearest object (the hit or a parent) that takes it, else the press is the nearest
+        // click taker's. A press anywhere but on the selected object first clears the selection. The same object
+        // pressed again within 0.3 s of the last press counts one click more.
+        void Press(PointerEventData p)
         {
-            var currentOverGo = pointerEvent.pointerCurrentRaycast.gameObject;
-            if (pressed)
-            {
-                pointerEvent.eligibleForClick = true;
-                pointerEvent.delta = Vector2.zero;
-                pointerEvent.dragging = false;
-                pointerEvent.useDragThreshold = true;
-                pointerEvent.pressPosition = pointerEvent.position;
-                pointerEvent.pointerPressRaycast = pointerEvent.pointerCurrentRaycast;
-                if (ExecuteEvents.GetEventHandler<ISelectHandler>(currentOverGo) != eventSystem.currentSelectedGameObject)
-                    eventSystem.SetSelectedGameObject(null, pointerEvent);
+            var hit = p.pointerCurrentRaycast.gameObject;
+            p.delta = Vector2.zero;
+            p.dragging = false;
+            p.clickable = true;
+            p.pressedAt = p.position;
+            p.pointerPressRaycast = p.pointerCurrentRaycast;
+            if (ExecuteEvents.Taker<ISelectHandler>(hit) != eventSystem.selected) eventSystem.Select(null, p);
 
-                var newPressed = ExecuteEvents.ExecuteHierarchy(currentOverGo, pointerEvent, ExecuteEvents.pointerDownHandler);
-                if (newPressed == null) newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
-                float time = Time.unscaledTime;
-                if (newPressed == pointerEvent.lastPress && time - pointerEvent.clickTime < 0.3f)
-                    ++pointerEvent.clickCount;
-                else
-                    pointerEvent.clickCount = 1;
-                pointerEvent.pointerPress = newPressed;
-                pointerEvent.rawPointerPress = currentOverGo;
-                pointerEvent.clickTime = time;
-                pointerEvent.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(currentOverGo);
-            }
-            if (released)
+            var pressed = ExecuteEvents.Taker<IPointerDownHandler>(hit);
+            ExecuteEvents.Execute(pressed, p, ExecuteEvents.pointerDownHandler);
+            if (pressed == null) pressed = ExecuteEvents.Taker<IPointerClickHandler>(hit);
+            float now = Time.unscaledTime;
+            p.clickCount = pressed == p.lastPressed && now - p.pressedTime < 0.3f ? p.clickCount + 1 : 1;
+            p.pressedTime = now;
+            p.pressed = pressed;
+            if (pressed != null) p.lastPressed = pressed;
+            p.dragTarget = ExecuteEvents.Taker<IDragHandler>(hit);
+        }
+
+        // Pointer up to the pressed object, a click if it is still the click taker under the pointer, the end of a
+        // drag. Released over another object than hovered, the pointer leaves all it hovered and enters anew.
+        void Release(PointerEventData p)
+        {
+            var hit = p.pointerCurrentRaycast.gameObject;
+            ExecuteEvents.Execute(p.pressed, p, ExecuteEvents.pointerUpHandler);
+            if (p.clickable && p.pressed == ExecuteEvents.Taker<IPointerClickHandler>(hit))
+                ExecuteEvents.Execute(p.pressed, p, ExecuteEvents.pointerClickHandler);
+            p.clickable = false;
+            p.pressed = null;
+            if (p.dragging) ExecuteEvents.Execute(p.dragTarget, p, ExecuteEvents.endDragHandler);
+            p.dragging = false;
+            p.dragTarget = null;
+            if (hit != p.hoverTarget)
             {
-                ExecuteEvents.Execute(pointerEvent.pointerPress, pointerEvent, ExecuteEvents.pointerUpHandler);
-                var pointerUpHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
-                if (pointerEvent.pointerPress == pointerUpHandler && pointerEvent.eligibleForClick)
-                    ExecuteEvents.Execute(pointerEvent.pointerPress, pointerEvent, ExecuteEvents.pointerClickHandler);
-                pointerEvent.eligibleForClick = false;
-                pointerEvent.pointerPress = null;
-                pointerEvent.rawPointerPress = null;
-                if (pointerEvent.pointerDrag != null && pointerEvent.dragging)
-                    ExecuteEvents.Execute(pointerEvent.pointerDrag, pointerEvent, ExecuteEvents.endDragHandler);
-                pointerEvent.dragging = false;
-                pointerEvent.pointerDrag = null;
-                if (currentOverGo != pointerEvent.pointerEnter)
-                {
-                    HandlePointerExitAndEnter(pointerEvent, null);
-                    HandlePointerExitAndEnter(pointerEvent, currentOverGo);
-                }
+                Hover(p, null);
+                Hover(p, hit);
             }
+        }
+
+        // The target and its parents are hovered: the objects no longer hovered hear of the exit (lowest first), then
+        // the newly hovered of the enter. With no target before (or a destroyed one), all is left and entered anew.
+        static void Hover(PointerEventData p, GameObject target)
+        {
+            if (target != null && target == p.hoverTarget) return;
+            var now = new List<GameObject>();
+            for (var t = target == null ? null : target.transform; t != null; t = t.parent) now.Add(t.gameObject);
+            bool anew = p.hoverTarget == null;
+            foreach (var go in p.hovered)
+                if (anew || !now.Contains(go)) ExecuteEvents.Execute(go, p, ExecuteEvents.pointerExitHandler);
+            foreach (var go in now)
+                if (anew || !p.hovered.Contains(go)) ExecuteEvents.Execute(go, p, ExecuteEvents.pointerEnterHandler);
+            p.hovered = now;
+            p.hoverTarget = target;
+        }
+
+        // A drag starts once the pointer moved pixelDragThreshold from where it went down. While it drags, each move
+        // is a drag event; a pressed object that is not the one dragged gets its pointer up and no click.
+        void Drag(PointerEventData p)
+        {
+            if (p.delta.sqrMagnitude == 0 || p.dragTarget == null) return;
+            int threshold = eventSystem.pixelDragThreshold;
+            if (!p.dragging && (p.pressedAt - p.position).sqrMagnitude >= threshold * threshold)
+            {
+                ExecuteEvents.Execute(p.dragTarget, p, ExecuteEvents.beginDragHandler);
+                p.dragging = true;
+            }
+            if (!p.dragging) return;
+            if (p.pressed != p.dragTarget)
+            {
+                ExecuteEvents.Execute(p.pressed, p, ExecuteEvents.pointerUpHandler);
+                p.clickable = false;
+                p.pressed = null;
+            }
+            ExecuteEvents.Execute(p.dragTarget, p, ExecuteEvents.dragHandler);
         }
     }
 }

@@ -1,26 +1,30 @@
-// Stand-in for Unity's BaseRaycaster (registered while enabled) and PhysicsRaycaster (camera ray against the colliders).
+// Stand-in for BaseRaycaster (a source of hits for the event system while enabled) and PhysicsRaycaster (its
+// camera's ray against the colliders).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
     public abstract class BaseRaycaster : UIBehaviour
     {
-        internal static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();
+        // In the order they were enabled.
+        internal static readonly List<BaseRaycaster> enabledRaycasters = new List<BaseRaycaster>();
 
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
+
+        // How the event system ranks this raycaster's hits against others' (see EventSystem.RaycastAll); lowest by default.
         public virtual int sortOrderPriority => int.MinValue;
         public virtual int renderOrderPriority => int.MinValue;
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            if (!s_Raycasters.Contains(this)) s_Raycasters.Add(this);
+            if (!enabledRaycasters.Contains(this)) enabledRaycasters.Add(this);
         }
 
         protected override void OnDisable()
         {
-            s_Raycasters.Remove(this);
+            enabledRaycasters.Remove(this);
             base.OnDisable();
         }
     }
@@ -28,35 +32,26 @@ namespace UnityEngine.EventSystems
     [RequireComponent(typeof(Camera))]
     public class PhysicsRaycaster : BaseRaycaster
     {
-        protected const int kNoEventMaskSet = -1;
-        Camera m_EventCamera;
-        [SerializeField] protected LayerMask m_EventMask = kNoEventMaskSet;
-
-        protected PhysicsRaycaster() { }
+        // The layers it hits, of those its camera shows.
+        public LayerMask eventMask { get; set; } = -1;
 
         public override Camera eventCamera
         {
             get
             {
-                if (m_EventCamera == null) m_EventCamera = GetComponent<Camera>();
-                return m_EventCamera != null ? m_EventCamera : Camera.main;
+                var own = GetComponent<Camera>();
+                return own != null ? own : Camera.main;
             }
         }
 
-        public LayerMask eventMask { get => m_EventMask; set => m_EventMask = value; }
-        public int finalEventMask => eventCamera != null ? eventCamera.cullingMask & m_EventMask : kNoEventMaskSet;
-
+        // The colliders on the pointer's ray from the near clip plane, nearest first, as deep as the view goes.
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var cam = eventCamera;
             if (cam == null || !cam.pixelRect.Contains(eventData.position)) return;
             var ray = cam.ScreenPointToRay(eventData.position);
-            foreach (var hit in Physics.RaycastAll(ray, cam.farClipPlane - cam.nearClipPlane, finalEventMask))
-                resultAppendList.Add(new RaycastResult
-                {
-                    gameObject = hit.collider.gameObject, module = this, distance = hit.distance, worldPosition = hit.point,
-                    worldNormal = hit.normal, screenPosition = eventData.position, index = resultAppendList.Count
-                });
+            foreach (var hit in Physics.RaycastAll(ray, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask & eventMask))
+                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, module = this, distance = hit.distance });
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's GraphicRaycaster: the screen point against the rects of its canvas's graphics, topmost first.
+// Stand-in for GraphicRaycaster: the graphics of its canvas whose rect holds the screen point, topmost first.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -7,58 +7,53 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        protected GraphicRaycaster() { }
-
         Canvas canvas => GetComponent<Canvas>();
 
+        bool Overlay => canvas.renderMode == RenderMode.ScreenSpaceOverlay;
+
+        // None for an overlay (nor in camera mode without a camera); in world space the canvas's camera or the main one.
         public override Camera eventCamera
         {
             get
             {
                 var c = canvas;
-                if (c.renderMode == RenderMode.ScreenSpaceOverlay || (c.renderMode == RenderMode.ScreenSpaceCamera && c.worldCamera == null))
-                    return null;
-                return c.worldCamera != null ? c.worldCamera : Camera.main;
+                var own = c.worldCamera != null ? c.worldCamera : null;
+                if (c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
+                return c.renderMode == RenderMode.WorldSpace && own == null ? Camera.main : own;
             }
         }
 
-        public override int sortOrderPriority => canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;
-        public override int renderOrderPriority => canvas.renderMode == RenderMode.ScreenSpaceOverlay ? 0 : base.renderOrderPriority;
+        // An overlay ranks by its canvas's sortingOrder, and above the raycasters that see through a camera.
+        public override int sortOrderPriority => Overlay ? canvas.sortingOrder : base.sortOrderPriority;
+        public override int renderOrderPriority => Overlay ? 0 : base.renderOrderPriority;
 
+        // Later graphics are drawn over earlier ones, so the hits go from the last in the hierarchy up. Seen through a
+        // camera, a hit's distance is along the ray to the graphic's plane; graphics behind the camera or beyond its
+        // far plane are missed.
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var c = canvas;
             var cam = eventCamera;
             var pos = eventData.position;
-            Vector2 view = cam == null ? new Vector2(pos.x / Screen.width, pos.y / Screen.height) : (Vector2)cam.ScreenToViewportPoint(pos);
+            var view = cam == null ? new Vector2(pos.x / Screen.width, pos.y / Screen.height) : (Vector2)cam.ScreenToViewportPoint(pos);
             if (view.x < 0 || view.x > 1 || view.y < 0 || view.y > 1) return;
+            var ray = cam != null ? cam.ScreenPointToRay(pos) : default;
             var graphics = c.GetComponentsInChildren<Graphic>();
-            var hits = new List<(Graphic g, int depth)>();
-            for (int i = 0; i < graphics.Length; i++)
+            for (int i = graphics.Length - 1; i >= 0; i--)
             {
                 var g = graphics[i];
                 if (g.canvas != c || !g.raycastTarget || !RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, pos, cam)
-                    || (cam != null && cam.WorldToScreenPoint(g.rectTransform.position).z > cam.farClipPlane)
                     || !CanvasGroup.Allows(g.transform, group => group.blocksRaycasts) || !g.Raycast(pos, cam))
                     continue;
-                hits.Add((g, i));
-            }
-            hits.Sort((a, b) => b.depth.CompareTo(a.depth));
-            var ray = cam != null ? cam.ScreenPointToRay(pos) : default;
-            foreach (var (g, depth) in hits)
-            {
                 float distance = 0;
-                if (cam != null && c.renderMode != RenderMode.ScreenSpaceOverlay)
+                if (cam != null)
                 {
                     var t = g.transform;
+                    if (cam.WorldToScreenPoint(t.position).z > cam.farClipPlane) continue;
                     distance = Vector3.Dot(t.forward, t.position - cam.transform.position) / Vector3.Dot(t.forward, ray.direction);
                     if (distance < 0) continue;
                 }
-                resultAppendList.Add(new RaycastResult
-                {
-                    gameObject = g.gameObject, module = this, distance = distance, screenPosition = pos,
-                    index = resultAppendList.Count, depth = depth, sortingOrder = c.sortingOrder
-                });
+                resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this, distance = distance });
             }
         }
     }
