@@ -1,4 +1,4 @@
-// Stand-in for Unity's CanvasScaler (constant pixel size): applies its scale factor to the canvas.
+// Stand-in for CanvasScaler at a constant pixel size: its scale factor is its canvas's, kept so every frame.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,26 +6,23 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        [SerializeField] float m_ScaleFactor = 1;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100;
+        float scale = 1;
 
-        protected CanvasScaler() { }
-
-        public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = value; Handle(); } }
-        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
+        public float scaleFactor { get => scale; set { scale = value; Apply(); } }
+        public float referencePixelsPerUnit { get; set; } = 100;
 
         protected override void OnEnable()
         {
             base.OnEnable();
-            Handle();
+            Apply();
         }
 
-        protected virtual void Update() => Handle();
+        void Update() => Apply();
 
-        void Handle()
+        void Apply()
         {
             var canvas = GetComponent<Canvas>();
-            if (canvas != null && isActiveAndEnabled && canvas.scaleFactor != m_ScaleFactor) canvas.scaleFactor = m_ScaleFactor;
+            if (canvas != null && isActiveAndEnabled && canvas.scaleFactor != scale) canvas.scaleFactor = scale;
         }
     }
 }
