@@ -1,4 +1,5 @@
-// Stand-in for Unity's Graphic and its kinds (Image, RawImage, Text): colour, raycast target and rect; nothing is drawn.
+// Stand-in for Graphic and its kinds (Image, RawImage, Text): colour, raycast target and rect; nothing is drawn.
+using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,55 +7,35 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
-
-        protected Graphic() { }
-
-        public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
 
         // The nearest canvas among this object and its parents.
         public Canvas canvas => GetComponentInParent<Canvas>();
 
+        // Whether a hit on its rect counts.
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled;
 
         protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        [SerializeField] Sprite m_Sprite;
-        protected Image() { }
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Sprite sprite { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        protected RawImage() { }
-    }
+    public class RawImage : Graphic { }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
-        [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
-        protected Text() { }
+        const int fontSize = 14;
+        string content = "";
 
-        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public string text { get => content; set => content = value ?? ""; }
 
         // Approximated: the longest line at half the font size per character.
-        public virtual float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in m_Text.Split('\n')) longest = Mathf.Max(longest, line.Length);
-                return longest * m_FontSize * 0.5f;
-            }
-        }
+        public float preferredWidth => content.Split('\n').Max(line => line.Length) * fontSize * 0.5f;
     }
 
     public class VertexHelper

@@ -1,4 +1,4 @@
-// Stand-in for Unity's layout types: the controller interfaces, LayoutElement as plain data, no rebuild pass.
+// Stand-in for the layout types the scripts use: the controller interfaces, LayoutElement as plain data, no rebuild pass.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,9 +13,7 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        [SerializeField] float m_PreferredWidth = -1;
-        protected LayoutElement() { }
-        public virtual float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
+        public float preferredWidth { get; set; } = -1;
     }
 
     public static class LayoutRebuilder
