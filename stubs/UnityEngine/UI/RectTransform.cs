@@ -5,14 +5,13 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
-        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        // The anchors' corners in fractions of the parent's rect, the size beyond the anchors' rect, the pivot in
+        // fractions of the own rect.
+        Vector2 min = new Vector2(0.5f, 0.5f), max = new Vector2(0.5f, 0.5f), extra = new Vector2(100, 100), pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get => m_AnchorMin; set => Edit(() => m_AnchorMin = value); }
-        public Vector2 anchorMax { get => m_AnchorMax; set => Edit(() => m_AnchorMax = value); }
-        public Vector2 sizeDelta { get => m_SizeDelta; set => Edit(() => m_SizeDelta = value); }
+        public Vector2 anchorMin { get => min; set => Edit(() => min = value); }
+        public Vector2 anchorMax { get => max; set => Edit(() => max = value); }
+        public Vector2 sizeDelta { get => extra; set => Edit(() => extra = value); }
 
         // The pivot's position relative to the anchor reference point (the anchors' rect lerped by the pivot). The
         // transform keeps (anchoredPosition, z); the local position follows the parent's rect.
@@ -42,11 +41,11 @@ namespace UnityEngine
 
         Rect RectIn(Rect p)
         {
-            var size = Vector2.Scale(p.size, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
-            return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            var size = Vector2.Scale(p.size, max - min) + extra;
+            return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
         }
 
-        Vector2 AnchorPoint(Rect p) => p.position + Vector2.Scale(p.size, m_AnchorMin + Vector2.Scale(m_AnchorMax - m_AnchorMin, m_Pivot));
+        Vector2 AnchorPoint(Rect p) => p.position + Vector2.Scale(p.size, min + Vector2.Scale(max - min, pivot));
 
         void Edit(System.Action change)
         {
@@ -57,8 +56,8 @@ namespace UnityEngine
         }
 
         // Sets the whole layout at once (a root canvas over the screen).
-        internal void SetLayout(Vector2 anchor, Vector2 sizeDelta, Vector2 pivot) =>
-            Edit(() => { m_AnchorMin = m_AnchorMax = anchor; m_SizeDelta = sizeDelta; m_Pivot = pivot; });
+        internal void SetLayout(Vector2 anchor, Vector2 size, Vector2 center) =>
+            Edit(() => { min = max = anchor; extra = size; pivot = center; });
 
         // The components on this rect and on every rect below whose rect changed hear of their new dimensions.
         void Changed(Rect old, Rect now)
@@ -73,37 +72,37 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        // Without a camera the screen point is a ray along +z (screen space overlay), else the camera's ray.
-        static Ray ScreenPointToRay(Camera cam, Vector2 screenPos) =>
-            cam != null ? cam.ScreenPointToRay(screenPos) : new Ray(new Vector3(screenPos.x, screenPos.y, -100f), Vector3.forward);
-
-        static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = Vector3.zero;
-            var ray = ScreenPointToRay(cam, screenPoint);
-            float dist;
-            if (!new Plane(rect.rotation * Vector3.back, rect.position).Raycast(ray, out dist)) return false;
-            worldPoint = ray.GetPoint(dist);
-            return true;
-        }
-
+        // The screen point on the rect's plane, in the rect's local space: along the camera's ray, or without a camera
+        // (an overlay, laid out in screen pixels) straight along z.
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             localPoint = Vector2.zero;
-            Vector3 world;
-            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world)) return false;
+            var plane = new Plane(rect.rotation * Vector3.forward, rect.position);
+            var world = new Vector3(screenPoint.x, screenPoint.y, 0);
+            if (cam != null)
+            {
+                var ray = cam.ScreenPointToRay(screenPoint);
+                if (!plane.Raycast(ray, out float along)) return false;
+                world = ray.GetPoint(along);
+            }
+            else
+            {
+                var n = plane.normal;
+                if (Mathf.Approximately(n.z, 0)) return false;
+                world.z = -(Vector3.Dot(n, world) + plane.distance) / n.z;
+            }
             localPoint = rect.InverseTransformPoint(world);
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        internal static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
-            var r = rect.rect;
-            Vector2 local;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && r.Contains(local);
+            var area = rect.rect; // read first: it lays out the root canvas, which may move the rect
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && area.Contains(local);
         }
     }
 
+    // The scripts' layout controllers mark what they drive; nothing here holds it.
     public struct DrivenRectTransformTracker
     {
         public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
@@ -111,5 +110,5 @@ namespace UnityEngine
     }
 
     [System.Flags]
-    public enum DrivenTransformProperties { Anchors = 3840, SizeDelta = 12288 }
+    public enum DrivenTransformProperties { Anchors = 1, SizeDelta = 2 }
 }
