@@ -16,10 +16,10 @@ namespace UnityEngine.UI
         {
             get
             {
+                if (Overlay) return null;
                 var c = canvas;
                 var own = c.worldCamera != null ? c.worldCamera : null;
-                if (c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
-                return c.renderMode == RenderMode.WorldSpace && own == null ? Camera.main : own;
+                return own == null && c.renderMode == RenderMode.WorldSpace ? Camera.main : own;
             }
         }
 
