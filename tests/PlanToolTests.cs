@@ -182,16 +182,18 @@ public class PlanToolTests
         Assert.InRange(start.z, 0, 3);
         Assert.Equal(1f, start.y, 2);
         Assert.Equal(1.6f, MainCamera.Instance.transform.position.y, 2);
-        // W walks forward: 7 m/s for 15 frames of 1/30 s.
+        // W walks forward (7 m/s, so 3.5 m in 15 frames of 1/30 s) towards a corner and stops short of its walls.
         var forward = walker.transform.forward;
         host.Run("key W down");
         host.Run("frames 15");
         host.Run("key W up");
-        Near(new Vector2(start.x + forward.x * 3.5f, start.z + forward.z * 3.5f), new Vector2(walker.transform.position.x, walker.transform.position.z), 0.3f);
-        // The left joystick pushed up walks forward too; the right one pushed right turns.
-        start = walker.transform.position;
-        Drag(150, 150, 150, 250, 10);
-        Assert.True(Vector3.Dot(walker.transform.position - start, forward) > 0.5f);
+        var end = walker.transform.position;
+        Assert.True(Vector3.Dot(end - start, forward) > 0.5f);
+        Assert.InRange(end.x, 0.3f, 3.7f);
+        Assert.InRange(end.z, 0.3f, 2.7f);
+        // The left joystick pushed down walks back; the right one pushed right turns.
+        Drag(150, 150, 150, 50, 10);
+        Assert.True(Vector3.Dot(walker.transform.position - end, forward) < -0.5f);
         float yaw = walker.transform.eulerAngles.y;
         Drag(1130, 150, 1230, 150, 5);
         Assert.True(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y) > 10);

@@ -29,6 +29,4 @@ namespace UnityEngine
         public float distance;
         public Vector3 point, normal;
     }
-
-    public enum CollisionFlags { None = 0, Below = 4 }
 }
