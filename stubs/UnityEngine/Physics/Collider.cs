@@ -3,10 +3,8 @@ namespace UnityEngine
 {
     public abstract class Collider : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        [SerializeField] bool m_IsTrigger;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
 
         internal abstract bool Raycast(Ray ray, float maxDistance, out RaycastHit hit);
 
@@ -41,46 +39,41 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        [SerializeField] Vector3 m_Center;
-        [SerializeField] Vector3 m_Size = Vector3.one;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Size; set => m_Size = value; }
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
 
-        internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit) => RayBox(m_Center, m_Size, ray, maxDistance, out hit);
+        internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit) => RayBox(center, size, ray, maxDistance, out hit);
     }
 
     public class CapsuleCollider : Collider
     {
-        [SerializeField] float m_Radius = 0.5f;
-        [SerializeField] float m_Height = 2;
-        public float radius { get => m_Radius; set => m_Radius = value; }
-        public float height { get => m_Height; set => m_Height = value; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2;
 
         // Approximated by the bounding box of the capsule (centred, along y).
         internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
         {
-            var size = Vector3.one * 2 * m_Radius;
-            size.y = Mathf.Max(m_Height, 2 * m_Radius);
+            var size = Vector3.one * 2 * radius;
+            size.y = Mathf.Max(height, 2 * radius);
             return RayBox(Vector3.zero, size, ray, maxDistance, out hit);
         }
     }
 
     public class MeshCollider : Collider
     {
-        [SerializeField] Mesh m_Mesh;
-        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
+        public Mesh sharedMesh { get; set; }
 
         // Front faces only (clockwise winding as seen along the ray), as Unity's default queries.
         internal override bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
         {
             hit = default;
-            if (m_Mesh == null) return false;
+            if (sharedMesh == null) return false;
             var w2l = transform.worldToLocalMatrix;
             var l2w = transform.localToWorldMatrix;
             Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
             bool mirrored = Vector3.Dot(Vector3.Cross(l2w.GetColumn(0), l2w.GetColumn(1)), l2w.GetColumn(2)) < 0;
-            Vector3[] v = m_Mesh.vertices;
-            int[] tri = m_Mesh.triangles;
+            Vector3[] v = sharedMesh.vertices;
+            int[] tri = sharedMesh.triangles;
             float best = maxDistance;
             int found = -1;
             for (int i = 0; i + 2 < tri.Length; i += 3)
