@@ -258,6 +258,8 @@ public class PlanTests
         Assert.Contains("removeElement(32)", Press("Delete"));
         Assert.False(chair);
         Assert.False(menu.gameObject.activeSelf);
+        Tap(At(1000, 50));
+        Assert.Contains("requestInspector(10)", Press("Info"));
 
         // Configure isolates the configured sideboard.
         Tap(At(6500, 3700));
@@ -287,6 +289,10 @@ public class PlanTests
         Assert.Contains("setTextElementContent(40, \"Living room a\")", output);
         Assert.EndsWith("endInteraction()", output.Trim());
         Assert.Equal("Living room a", ((TextViewModel)All<TextView2d>().Single().viewModel).textContent);
+        // A text left blank becomes "Enter text" when deselected.
+        Tap(At(2500, 2000));
+        for (int i = 0; i < 13; i++) { host.Run("key Backspace down"); host.Run("key Backspace up"); }
+        Assert.Contains("setTextElementContent(40, \"Enter text\")", Tap(At(9500, 2000)));
 
         // The Delete key removes the selected element; with nothing selected it does nothing.
         Tap(At(1500, 2500));

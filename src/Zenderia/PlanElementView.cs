@@ -4,7 +4,7 @@ namespace Zenderia
 	/// Base of the views of native plan elements, the counterpart of PlanElementViewModel. Init hands
 	/// it the plan view it belongs to; the selection callbacks do nothing unless a view overrides them.
 	/// </summary>
-	public abstract class PlanElementView : ViewBase
+	public abstract class PlanElementView : ViewBase, ISelectable, IInspectable
 	{
 		public PlanView planView { get; private set; }
 

@@ -111,12 +111,12 @@ namespace Zenderia
 		/// </summary>
 		public override void Deselected()
 		{
-			SetPointerOver(false);
-			SetSelected(false);
-
 			string trimmed = textContent.text.RemoveWhitespace();
 			if (trimmed.Length < 1)
 				textContent.text = "Enter text";
+
+			SetPointerOver(false);
+			SetSelected(false);
 		}
 
 		public override void DeselectImminent()
