@@ -207,7 +207,8 @@ public class PlanTests
         Near(At(p.x * 1000, p.y * 1000), ((RectTransform)All<TextView2d>().Single().transform).anchoredPosition);
         p = DragEnd(Drag(At(4000, -2500), At(3000, -2000)), 60, 3000, 2000);
         Near(new Vector3(p.x, -0.05f, -p.y), All<ImageView>().Single().transform.position);
-        DragEnd(Drag(At(1000, 0), At(2500, -500)), 10, 2500, -500);
+        // Wall 10, grabbed 1500 mm left of its centre, keeps that offset.
+        DragEnd(Drag(At(1000, 0), At(2500, -500)), 10, 4000, -500);
         p = DragEnd(Drag(At(8000, 0), At(8500, 0)), 5, 8500, 0);
         Near(new Vector3(p.x, 0, p.y), All<NodeView>().Single(n => n.transform.position.x > 8.2f).transform.position);
         host.Run("set_view 0");

@@ -347,7 +347,6 @@ namespace Zenderia
         {
             var position = eventData.pointerPressRaycast.module.eventCamera.ScreenToWorldPoint(eventData.position);
 
-            // The offset is stored here, but OnDrag places the center directly at the pointer.
             dragOffset = position - this.transform.position;
 
             MainController.currentAppMain.OnPlanElementDragStart();
@@ -357,7 +356,7 @@ namespace Zenderia
         public void OnDrag(PointerEventData eventData)
         {
             var position = eventData.pointerPressRaycast.module.eventCamera.ScreenToWorldPoint(eventData.position);
-            viewModel.center = MeshUtils.V3toV2(position);
+            viewModel.center = MeshUtils.V3toV2(position - dragOffset);
         }
 
         public void OnEndDrag(PointerEventData eventData)
