@@ -209,6 +209,9 @@ public class PlanTests
         Near(new Vector3(p.x, -0.05f, -p.y), All<ImageView>().Single().transform.position);
         // Wall 10, grabbed 1500 mm left of its centre, keeps that offset.
         DragEnd(Drag(At(1000, 0), At(2500, -500)), 10, 4000, -500);
+        // Double taps on the ground begin a wall drawing and cancel it; the nodes take drags again after it.
+        var g = At(9500, 2000);
+        Assert.Contains("cancelDrawing()", Tap(g, 1) + Tap(g, 20) + Tap(g, 1) + Tap(g));
         p = DragEnd(Drag(At(8000, 0), At(8500, 0)), 5, 8500, 0);
         Near(new Vector3(p.x, 0, p.y), All<NodeView>().Single(n => n.transform.position.x > 8.2f).transform.position);
         host.Run("set_view 0");

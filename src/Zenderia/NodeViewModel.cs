@@ -116,7 +116,7 @@ namespace Zenderia
         {
             if (viewObject != null)
             {
-                viewObject.visible = context.wallDrawingActive;
+                viewObject.visible = context.wallDrawingActive || context.viewMode == ViewMode.TopOrthogonal;
             }
         }
 

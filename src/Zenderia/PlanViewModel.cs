@@ -179,7 +179,7 @@ namespace Zenderia
 
         void OnWallDrawingActiveChanged(IContext context)
         {
-            viewObject.SetNodesActive(context.wallDrawingActive);
+            viewObject.SetNodesActive(context.wallDrawingActive || editable);
         }
 
 
