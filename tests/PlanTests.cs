@@ -286,11 +286,12 @@ public class PlanTests
     public void DeleteKeyAndTextEdit()
     {
         Load();
-        // Typing into the selected text and submitting stores it in the core.
+        // Typing into the selected text and submitting stores it in the core; the Delete key meanwhile removes nothing.
         var output = Tap(At(2500, 2000));
-        foreach (var key in new[] { "Space", "A", "Return" })
+        foreach (var key in new[] { "Space", "A", "Delete", "Return" })
             output += host.Run($"key {key} down") + host.Run($"key {key} up");
         Assert.Contains("setTextElementContent(40, \"Living room a\")", output);
+        Assert.DoesNotContain("removeElement", output);
         Assert.EndsWith("endInteraction()", output.Trim());
         Assert.Equal("Living room a", ((TextViewModel)All<TextView2d>().Single().viewModel).textContent);
         // A text left blank becomes "Enter text" when deselected.

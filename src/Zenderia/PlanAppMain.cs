@@ -28,7 +28,7 @@ namespace Zenderia
 		protected override void Update()
 		{
 			base.Update();
-			if (Input.GetKeyDown(KeyCode.Delete))
+			if (Input.GetKeyDown(KeyCode.Delete) && !MainController.textInputActive)
 			{
 				if (SelectionManager.somethingSelected && SelectionManager.selected.target is ViewBase)
 				{
