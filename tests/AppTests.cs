@@ -108,11 +108,18 @@ public class AppTests
             return HostFixture.Find<PopUp>()?.GetComponentInChildren<Text>().text;
         }
         Assert.Equal("The object could not be loaded.", Tap());
+        // Its close button takes it off the screen; the next message brings it back.
+        var popUp = (RectTransform)HostFixture.Find<PopUp>().transform;
+        var close = popUp.Find("Close").position;
+        host.Run($"mouse {close.x} {close.y} down");
+        host.Run($"mouse {close.x} {close.y} up");
+        Assert.True(popUp.position.x - popUp.rect.width / 2 > Screen.width);
 
         Assert.Contains("ApplicationDidReceiveMemoryWarning", host.Run("application_did_receive_memory_warning_wrapper"));
         Assert.True(MainController.memoryShortage);
         Assert.True(DownloadManager.Instance.memoryShortage);
         Assert.Equal("The device is running low on memory. Some objects may not be shown.", Tap());
+        Assert.InRange(popUp.position.x, 0, Screen.width);
 
         host.Run("revoke_memory_warning_wrapper");
         Assert.False(MainController.memoryShortage);

@@ -680,6 +680,7 @@ namespace Zenderia
                     memoryWarningPopUp = go.GetComponent<PopUp>();
                 }
                 memoryWarningPopUp.gameObject.SetActive(true);
+                memoryWarningPopUp.Reclaim();
                 if (!string.IsNullOrEmpty(message)) {
                     memoryWarningPopUp.SetMessage(message);
                 }
