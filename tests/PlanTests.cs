@@ -207,7 +207,11 @@ public class PlanTests
         Near(At(p.x * 1000, p.y * 1000), ((RectTransform)All<TextView2d>().Single().transform).anchoredPosition);
         p = DragEnd(Drag(At(4000, -2500), At(3000, -2000)), 60, 3000, 2000);
         Near(new Vector3(p.x, -0.05f, -p.y), All<ImageView>().Single().transform.position);
-        DragEnd(Drag(At(1000, 0), At(2500, -500)), 10, 2500, -500);
+        // Wall 10, grabbed 1500 mm left of its centre, keeps that offset.
+        DragEnd(Drag(At(1000, 0), At(2500, -500)), 10, 4000, -500);
+        // Double taps on the ground begin a wall drawing and cancel it; the nodes take drags again after it.
+        var g = At(9500, 2000);
+        Assert.Contains("cancelDrawing()", Tap(g, 1) + Tap(g, 20) + Tap(g, 1) + Tap(g));
         p = DragEnd(Drag(At(8000, 0), At(8500, 0)), 5, 8500, 0);
         Near(new Vector3(p.x, 0, p.y), All<NodeView>().Single(n => n.transform.position.x > 8.2f).transform.position);
         host.Run("set_view 0");
@@ -258,6 +262,8 @@ public class PlanTests
         Assert.Contains("removeElement(32)", Press("Delete"));
         Assert.False(chair);
         Assert.False(menu.gameObject.activeSelf);
+        Tap(At(1000, 50));
+        Assert.Contains("requestInspector(10)", Press("Info"));
 
         // Configure isolates the configured sideboard.
         Tap(At(6500, 3700));
@@ -280,13 +286,18 @@ public class PlanTests
     public void DeleteKeyAndTextEdit()
     {
         Load();
-        // Typing into the selected text and submitting stores it in the core.
+        // Typing into the selected text and submitting stores it in the core; the Delete key meanwhile removes nothing.
         var output = Tap(At(2500, 2000));
-        foreach (var key in new[] { "Space", "A", "Return" })
+        foreach (var key in new[] { "Space", "A", "Delete", "Return" })
             output += host.Run($"key {key} down") + host.Run($"key {key} up");
         Assert.Contains("setTextElementContent(40, \"Living room a\")", output);
+        Assert.DoesNotContain("removeElement", output);
         Assert.EndsWith("endInteraction()", output.Trim());
         Assert.Equal("Living room a", ((TextViewModel)All<TextView2d>().Single().viewModel).textContent);
+        // A text left blank becomes "Enter text" when deselected.
+        Tap(At(2500, 2000));
+        for (int i = 0; i < 13; i++) { host.Run("key Backspace down"); host.Run("key Backspace up"); }
+        Assert.Contains("setTextElementContent(40, \"Enter text\")", Tap(At(9500, 2000)));
 
         // The Delete key removes the selected element; with nothing selected it does nothing.
         Tap(At(1500, 2500));
