@@ -65,7 +65,8 @@ public class CoroutineScheduler : MonoBehaviour
 
     void Awake()
     {
-        StartCoroutine(CoroutineSchedulerMainLoop());
+        // The engine's StartCoroutine: this class's own one would only queue the main loop as a fiber.
+        base.StartCoroutine(CoroutineSchedulerMainLoop());
     }
 
     IEnumerator CoroutineSchedulerMainLoop()

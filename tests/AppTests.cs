@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Globalization;
 using System.Linq;
 using DownLord;
@@ -281,5 +282,16 @@ public class AppTests
         Assert.Equal(0, QualitySettings.vSyncCount);
         Assert.Contains("[Warning] OnCameraPermissionGranted True", host.Run("send MainController OnCameraPermissionGranted 1"));
         Assert.Contains("[Warning] OnCameraPermissionGranted False", host.Run("send MainController OnCameraPermissionGranted"));
+    }
+
+    [Fact]
+    public void CoroutineSchedulerRunsItsTasks()
+    {
+        int steps = 0;
+        IEnumerator Task() { steps++; yield return null; steps++; }
+        CoroutineScheduler.Instance.StartCoroutine(Task());
+        host.Run("frames 20");
+        Assert.Equal(2, steps);
+        Assert.False(CoroutineScheduler.Instance.busy);
     }
 }
