@@ -19,16 +19,16 @@ public class EventSystemConfigurator : MonoBehaviour
         EventSystem eventSystem = GetComponent<EventSystem>();
         if (eventSystem != null)
         {
-            // Scales the drag threshold by dpi over 90, e.g. 10 px at 180 dpi becomes 20 px. It
-            // runs on each frame without a module, so the threshold compounds.
-            if (Screen.dpi >= 70)
-            {
-                eventSystem.pixelDragThreshold = Mathf.FloorToInt(eventSystem.pixelDragThreshold * Screen.dpi / 90f);
-            }
             // A direct cast throws if the current module is not a StandaloneInputModule.
             StandaloneInputModule inputModule = (StandaloneInputModule)eventSystem.currentInputModule;
             if (inputModule != null)
             {
+                // Scales the drag threshold by dpi over 90, once, e.g. 10 px at 180 dpi becomes
+                // 20 px.
+                if (Screen.dpi >= 70)
+                {
+                    eventSystem.pixelDragThreshold = Mathf.FloorToInt(eventSystem.pixelDragThreshold * Screen.dpi / 90f);
+                }
                 repeatDelay = (eventSystem.currentInputModule as StandaloneInputModule).repeatDelay;
                 Destroy(this);
             }
