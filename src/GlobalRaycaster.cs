@@ -24,7 +24,7 @@ public class GlobalRaycaster : BaseRaycaster
 
         // The result is built once here; depth and distance at their maximums keep it behind any
         // real hit when results are sorted.
-        result.gameObject = gameObject;
+        result.gameObject = target.gameObject;
         result.module = this;
         result.depth = int.MaxValue;
         result.distance = float.MaxValue;
