@@ -77,7 +77,7 @@ public static class LinearAlgebraUtils
         if (distance > 1.0f)
         {
             var direction = line1Point2 - line1Point1;
-            intersection = line1Point2 + direction * Mathf.Abs(distance);
+            intersection = line1Point1 + direction * Mathf.Abs(distance);
             return true;
         }
         else if (distance < 0.0f)
