@@ -17,7 +17,7 @@ public class MainCamera : MonoBehaviour
                 MainCamera camera = FindObjectOfType(typeof(MainCamera)) as MainCamera;
                 if (camera == null)
                 {
-                    camera = Camera.main.gameObject.GetComponent<MainCamera>();
+                    camera = Camera.main != null ? Camera.main.gameObject.GetComponent<MainCamera>() : null;
                     if (camera == null)
                         Debug.LogError("MainCamera not found!");
                 }
