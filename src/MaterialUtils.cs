@@ -42,24 +42,32 @@ public class MaterialUtils {
 
 	/// <summary>
 	/// The _Mode values 0 to 3 follow the enum order and are what GetStandardShaderMode reads back.
-	/// Each case sets only the properties and keywords listed in it.
+	/// Each case sets every blend, depth write and keyword the mode uses, whatever mode was set before.
 	/// </summary>
 	public static void SetStandardShaderMode(Material material, StandardShaderMode mode) {
         switch (mode)
         {
             case StandardShaderMode.Cutout:
                 material.SetFloat(modePropId, 1);
+                material.SetFloat(srcBlendPropId, 1);
+                material.SetFloat(dstBlendPropId, 0);
+                material.SetFloat(zWritePropId, 1);
                 material.SetOverrideTag("RenderType", "TransparentCutout");
                 material.EnableKeyword("_ALPHATEST_ON");
+                material.DisableKeyword("_ALPHABLEND_ON");
+                material.DisableKeyword("_ALPHAPREMULTIPLY_ON");
                 material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.AlphaTest;
                 break;
             case StandardShaderMode.Transparent:
-                // Blend value 10 is OneMinusSrcAlpha in UnityEngine.Rendering.BlendMode. The
-                // colour is premultiplied via _ALPHAPREMULTIPLY_ON.
+                // Blend values: One (1) and OneMinusSrcAlpha (10), as the colour is premultiplied
+                // via _ALPHAPREMULTIPLY_ON. Depth writes are off.
                 material.SetFloat(modePropId, 3);
+                material.SetFloat(srcBlendPropId, 1);
                 material.SetFloat(dstBlendPropId, 10);
+                material.SetFloat(zWritePropId, 0);
                 material.SetOverrideTag("RenderType", "Transparent");
                 material.DisableKeyword("_ALPHATEST_ON");
+                material.DisableKeyword("_ALPHABLEND_ON");
                 material.EnableKeyword("_ALPHAPREMULTIPLY_ON");
                 material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.Transparent;
                 break;
@@ -73,6 +81,7 @@ public class MaterialUtils {
                 material.SetOverrideTag("RenderType", "Transparent");
                 material.DisableKeyword("_ALPHATEST_ON");
                 material.EnableKeyword("_ALPHABLEND_ON");
+                material.DisableKeyword("_ALPHAPREMULTIPLY_ON");
                 material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.Transparent;
                 break;
             case StandardShaderMode.Opaque:

@@ -95,6 +95,10 @@ public class ObjectTests : System.IDisposable
         Material walnut = RendererOf(root).sharedMaterial, glass = RendererOf(left).sharedMaterial, lacquer = RendererOf(right).sharedMaterial;
         Assert.Equal((0.6f, 0.2f, 8), (walnut.GetFloat(MaterialUtils.glossinessPropId), walnut.GetFloat(MaterialUtils.metallicPropId), walnut.mainTexture.width));
         Assert.Equal((0.3f, MaterialUtils.StandardShaderMode.Transparent), (glass.color.a, MaterialUtils.GetStandardShaderMode(glass)));
+        // Premultiplied: source blend One, no depth writes; cut out later, it blends nothing and writes depth again.
+        Assert.Equal((1f, 0f), (glass.GetFloat(MaterialUtils.srcBlendPropId), glass.GetFloat(MaterialUtils.zWritePropId)));
+        host.Run("on_material_loaded glass \"{\\\"alpha\\\":0.3,\\\"alphaCutoff\\\":0.5}\"");
+        Assert.Equal((MaterialUtils.StandardShaderMode.Cutout, 0f, 1f), (MaterialUtils.GetStandardShaderMode(glass), glass.GetFloat(MaterialUtils.dstBlendPropId), glass.GetFloat(MaterialUtils.zWritePropId)));
         Assert.Contains("[Error] OnMaterialLoadedError lacquer", output);
         Assert.Equal(Color.white, lacquer.color);
 
