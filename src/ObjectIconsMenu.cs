@@ -81,6 +81,12 @@ public class ObjectIconsMenu : MonoBehaviour
     /// <param name="user">User.</param>
     public void SetUser(IObjectIconsUser user)
     {
+        // The previous user no longer calls back.
+        if (userExists)
+        {
+            this.user.removed -= OnUserDeleted;
+            this.user.changed -= OnUserChanged;
+        }
         this.user = user;
         // A null or destroyed user is stored but not subscribed to, and the buttons keep their
         // previous layout.

@@ -264,10 +264,15 @@ public class PlanTests
         Assert.False(menu.gameObject.activeSelf);
         Tap(At(1000, 50));
         Assert.Contains("requestInspector(10)", Press("Info"));
+        var wall = (PlanElementViewModel)((WallView2d)Selected).viewModel;
 
         // Configure isolates the configured sideboard.
         Tap(At(6500, 3700));
         Assert.Equal(new[] { "Configure", "Delete", "Duplicate" }, menu.Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.name).OrderBy(n => n));
+        // The wall selected before no longer hides the sideboard's menu when the core removes it.
+        PlannerInterface.removeElement(wall.nativeReference);
+        host.Run("frames 1");
+        Assert.True(menu.gameObject.activeSelf);
         Assert.Contains("requestIsolationMode(33)", Press("Configure"));
         Assert.True(PlanMain.Instance.isolationMode);
         host.Run("quit_isolation");
