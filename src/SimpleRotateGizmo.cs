@@ -56,6 +56,10 @@ public class SimpleRotateGizmo : UIBehaviour, IBeginDragHandler, IDragHandler, I
 	}
 
 	public void SetTarget(IRotatable newTarget, IGizmoTarget newPositionTarget) {
+		// A fade-out still running would hide the handle and drop the new target when it ends.
+		if (fadeoutRoutine != null) StopCoroutine(fadeoutRoutine);
+		// The previous target's removal no longer unsets the new one.
+		if (positionTarget != null) positionTarget.removed -= OnPositionTargetRemoved;
 		target = newTarget;
 		positionTarget = newPositionTarget;
 		positionTarget.removed += OnPositionTargetRemoved;
