@@ -16,9 +16,16 @@ public class Timeout : MonoBehaviour
 
 	bool paused = false;
 	
-	void Awake()
+	Coroutine timer;
+
+	/// <summary>
+	/// Deactivating the object stops the timer, so each enabling starts it again (stopping the one a
+	/// disabled component left running).
+	/// </summary>
+	void OnEnable()
 	{
-		StartCoroutine(Timer());
+		if (timer != null) StopCoroutine(timer);
+		timer = StartCoroutine(Timer());
 	}
 	
 	public void Start()
@@ -31,7 +38,7 @@ public class Timeout : MonoBehaviour
 		while(true)
 		{
 			yield return null;
-			// Counting starts a frame after Awake, and the event fires once per Reset, because
+			// Counting starts a frame after OnEnable, and the event fires once per Reset, because
 			// time drops to zero or below and then stops counting.
 			if (!paused && time > 0f)
 			{

@@ -163,6 +163,12 @@ public class ARTests
         Assert.True(SelectionManager.somethingSelected);
         Assert.Contains("clearSelection()", host.Run("frames 20"));
         Assert.False(SelectionManager.somethingSelected || highlighter.enabled);
+        // So it is once the view was deactivated and active again.
+        ar.gameObject.SetActive(false);
+        ar.gameObject.SetActive(true);
+        host.Run($"mouse {tap.x} {tap.y} down");
+        host.Run($"mouse {tap.x} {tap.y} up");
+        Assert.Contains("clearSelection()", host.Run("frames 100"));
 
         // A tap on the floor clears the selection.
         host.Run($"mouse {tap.x} {tap.y} down");
