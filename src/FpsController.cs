@@ -47,12 +47,11 @@ public class FpsController : MonoBehaviour, ICharacterController
 			movement = new Vector3(pos.x, 0, pos.y);
 		}
 
-		movement = thisTransform.TransformDirection(movement);
-		// Gravity is added before scaling, so it is multiplied by speed as well.
-		movement += Physics.gravity; // Add gravity
 		// The joystick gives direction; speed is in units per second, e.g. 7 * 0.02 s = 0.14 per
-		// frame at full tilt.
-		movement *= Time.deltaTime * speed;
+		// frame at full tilt. Gravity is added after, so speed does not scale it.
+		movement = thisTransform.TransformDirection(movement) * speed;
+		movement += Physics.gravity; // Add gravity
+		movement *= Time.deltaTime;
 
 		// Move the controller
 		character.Move(movement);
