@@ -107,6 +107,7 @@ public class AdvancedShadowGenerator : MonoBehaviour
         {
             myCamera = null;
             renderTexture.DiscardContents();
+            Destroy(renderTexture);
             renderTexture = null;
             depthMaterial = null;
             _instance = null;
@@ -192,6 +193,7 @@ public class AdvancedShadowGenerator : MonoBehaviour
         // between 128 and 512.
         if (renderTexture == null || renderTexture.width != imageWidth)
         {
+            if (renderTexture != null) Destroy(renderTexture);
             renderTexture = new RenderTexture(imageWidth, imageWidth, 16);
             myCamera.targetTexture = renderTexture;
         }
