@@ -90,6 +90,7 @@ public class PlanObjectGizmo : UIBehaviour
 	/// </summary>
 	public void SetTarget(IObjectViewModel target)
 	{
+		UnsetTarget();
 		this.target = target;
 		transform.position = target.position;
 		bool isGizmoVisibile = !target.isLocked;

@@ -239,6 +239,15 @@ public class PlanTests
         Assert.NotEqual(0, chair.transform.eulerAngles.y);
         Near(chair.transform.position, gizmo.position);
 
+        // Dragging the selected chair places the gizmo on it again; once on the sideboard, the chair's removal leaves it there.
+        Vector2 c = MainCamera.Instance.camera.WorldToScreenPoint(chair.transform.position);
+        Drag(c, c + new Vector2(20, 0));
+        Tap(At(6500, 3700));
+        PlannerInterface.removeElement(((PlanElementViewModel)chair.viewModel).nativeReference);
+        host.Run("frames 1");
+        Assert.True(gizmo.gameObject.activeSelf);
+        Near(PlanObject(null).transform.position, gizmo.position);
+
         host.Run("set_view 0");
     }
 
