@@ -110,7 +110,7 @@ public class TouchJoystick : Joystick {
         {
             float distance = Mathf.Sqrt(distanceSqr);
             // instead of moving the knob we move the base-jst to elimanate the "tap should move player" 
-            Vector2 newPosition = (Vector2)transform.position + offset * ( 1.0f - (maxDistance/distance)  );
+            Vector2 newPosition = (Vector2)transform.position + (Vector2)(knob.position - transform.position) * ( 1.0f - (maxDistance/distance)  );
             newPosition.x = Mathf.Round(newPosition.x);
             newPosition.y = Mathf.Round(newPosition.y);
             transform.position = newPosition;

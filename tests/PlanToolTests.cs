@@ -212,6 +212,13 @@ public class PlanToolTests
         yaw = walker.transform.eulerAngles.y;
         Drag(640, 500, 720, 500);
         Assert.InRange(Mathf.DeltaAngle(yaw, walker.transform.eulerAngles.y), 20, 30);
+        // On a canvas scaled 2 (the left joystick's base at pixel 300, 300), a finger 400 pixels away takes the base along, the knob on its rim.
+        var knob = walker.transform.Find("Joysticks/Move/Knob");
+        knob.parent.parent.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>().scaleFactor = 2;
+        host.Run("frames 1");
+        foreach (var step in new[] { "300 300 move", "300 300 down", "500 300 move", "700 300 move" }) host.Run("mouse " + step);
+        Assert.Equal(150, knob.localPosition.magnitude, 0);
+        host.Run("mouse 700 300 up");
         host.Run("set_camera_mode_ortho");
         host.Run("frames 20");
         Assert.False(walker.gameObject.activeInHierarchy);
