@@ -133,7 +133,7 @@ public class ExternInputModule : StandaloneInputModule
     {
         externInput.enabled = enableExtern;
         // The first input seen is stored once, so later calls restore that same input.
-        if(originalInput == null && enableExtern)
+        if(originalInput == null)
         {
             originalInput = this.input;
         }

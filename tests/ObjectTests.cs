@@ -145,6 +145,8 @@ public class ObjectTests : System.IDisposable
     public void ExternalDragDocksOrDeletes()
     {
         var (_, root, left, right) = Shelf();
+        // The app's first drop, with no drag begun, does nothing; the drag after it goes as usual.
+        Assert.DoesNotContain("request", host.Run("drag_end 200 200 0"));
         Assert.Contains("requestPreviewGeometry(910, ", host.Run("drag_start 200 200 910") + host.Run("frames 40"));
         var hint = Object.FindObjectsOfType<SnapHint>().First(h => h.parentComponent == right);
         var p = ScreenOf(hint.GetComponent<Renderer>());
