@@ -119,10 +119,9 @@ public class LightingManager : MonoBehaviour
             instance = this;
             if (settings.Length > 0)
             {
-                // Keeps currentSettingId a valid index; the setting applied at start is always
-                // settings[0].
+                // Keeps currentSettingId a valid index, and applies that setting at start.
                 currentSettingId = Mathf.Min(settings.Length - 1, currentSettingId);
-                SetSetting(settings[0]);
+                SetSetting(settings[currentSettingId]);
             }
             // Runs for the object's lifetime, checking every 0.5 s. It renders only while the
             // dynamic probe is on.
