@@ -272,7 +272,7 @@ public class LightingManager : MonoBehaviour
         // Does not change currentSettingId. Apply sets the reflection source itself, so calling
         // this with the dynamic probe on replaces the live cubemap until InitLightProbe runs
         // again.
-        newSettings.Apply();
+        newSettings.Apply(setSkybox);
         sun.transform.eulerAngles = newSettings.sunDirection;
         sun.color = newSettings.sunColor;
         sun.intensity = newSettings.sunIntensity;
