@@ -46,6 +46,7 @@ public class DimensionsMeasurement : MonoBehaviour
     void OnDestroy()
     {
         PlannerInterface.unitChanged -= OnUnitChanged;
+        UnsetUser();
 
 
 
