@@ -50,6 +50,7 @@ public class DistanceMeasurement : MonoBehaviour {
     void OnDestroy()
     {
         PlannerInterface.unitChanged -= OnUnitChanged;
+        UnsetUser();
 
         for (int i = 0; i < LinesQuantity; i++)
         {
