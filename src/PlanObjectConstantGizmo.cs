@@ -45,6 +45,7 @@ public class PlanObjectConstantGizmo : UIBehaviour
 		{
 			_cameraController.changed -= UpdateView;
 		}
+		UnsetTarget();
 	}
 
 	#region ApperanceConsntant
@@ -126,11 +127,11 @@ public class PlanObjectConstantGizmo : UIBehaviour
 
 	/// <summary>
 	/// The view is updated before the handlers are attached, so the gizmo is positioned even if no
-	/// change event ever fires. SetTarget does not unsubscribe from a previous target; callers
-	/// disable first.
+	/// change event ever fires. A previous target is unhooked first.
 	/// </summary>
 	public void SetTarget(IObjectViewModel target)
 	{
+		UnsetTarget();
 		this.target = target;
 		gameObject.SetActive(true);
 		TargetUpdated();
