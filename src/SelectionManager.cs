@@ -132,6 +132,7 @@ public class SelectionManager {
             selectedCandidate.Deselect();
         }
 
+        SelectionManager.selectedImminentCandidate = null;
         // Set before Select(), so handlers see themselves as selected and selectionChanged has
         // already fired.
         SelectionManager.selected = newSelection;
