@@ -181,10 +181,10 @@ public static class VectorExtension {
 
     public static string ToScriptString(this Vector2 vector) {
         // Produces C# source text, e.g. (1.5,2) becomes new Vector2(1.5f,2f).
-        return string.Format("new Vector2({0}f,{1}f)", vector.x, vector.y);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "new Vector2({0}f,{1}f)", vector.x, vector.y);
     }
 
     public static string ToScriptString(this Vector3 vector) {
-        return string.Format("new Vector3({0}f,{1}f,{2}f)", vector.x, vector.y, vector.z);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "new Vector3({0}f,{1}f,{2}f)", vector.x, vector.y, vector.z);
     }
 }
