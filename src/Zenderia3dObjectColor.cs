@@ -5,8 +5,9 @@ public class Zenderia3dObjectColor : MonoBehaviour
     public Renderer[] colorTargets;
 
     /// <summary>
-    /// An empty target list is filled once from child renderers. Each slot gets a new material
-    /// copy, so only the RGB values change and the existing alpha is kept.
+    /// An empty target list is filled once from child renderers. Each slot's own material instance
+    /// (Renderer.materials copies a shared one once) is tinted: only the RGB values change and the
+    /// existing alpha is kept.
     /// </summary>
     public virtual void SetColor(Color color)
     {
@@ -19,8 +20,7 @@ public class Zenderia3dObjectColor : MonoBehaviour
             Material[] materials = new Material[colorTargets[i].materials.Length];
             
             for (int m = 0; m < colorTargets[i].materials.Length; ++m) {
-                Material material = colorTargets[i].materials[m];
-                Material instanceMaterial = new Material(material);
+                Material instanceMaterial = colorTargets[i].materials[m];
                 
                 //apply only the RGB color, preserve alpha
                 Color instanceColor = instanceMaterial.color;
