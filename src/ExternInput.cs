@@ -75,14 +75,14 @@ public class ExternInput : BaseInput
 
 	/// <summary>
 	/// Edges are set only on a real change, so repeated calls with the same value do not retrigger
-	/// the down or up edge.
+	/// the down or up edge. A down edge not yet cleared by Process stays when the button goes up again.
 	/// </summary>
 	public void SetButtonDown(bool down)
 	{
 		if (buttonDown ^ down)
 		{
 			buttonWentUp = !down;
-			buttonWentDown = down;
+			buttonWentDown = buttonWentDown || down;
 			buttonDown = down;
 		}
 	}
