@@ -86,6 +86,11 @@ public class ObjectTests : System.IDisposable
         host.Run("clear_content");
         Assert.True(root == null && left == null && right == null);
         Assert.Contains("SelectObject not found!", host.Run("select_object 2"));
+
+        // Content the app marks read-only stays so through its bounds updates.
+        host.Run("set_plan_object 2 0");
+        host.Run("frames 60");
+        Assert.False(View().editable);
     }
 
     [Fact]

@@ -16,6 +16,7 @@ namespace Zenderia
         public Room room;
 
         private ObjectView objectView;
+        private bool objectEditable = true;
         private ComponentView framedComponent;
 
         protected override ViewType sceneType { get { return ViewType.Object; } }
@@ -142,6 +143,7 @@ namespace Zenderia
         {
             PreSetObject();
 
+            objectEditable = true;
             var vm = new StaticObjectViewModel(item);
             // Isolation mode and the camera framing are set up afterwards in SetPlanObjectObject.
             var newObject = (ObjectView)vm.CreateViewObject(context, null);
@@ -154,6 +156,7 @@ namespace Zenderia
         {
             PreSetObject();
 
+            objectEditable = editable;
             var vm = new ConfigurableObjectViewModel(configurationId);
             var newObject = (ObjectView)vm.CreateViewObject(context, null);
             ObjectViewConfigurable objectViewConfigurable = newObject.GetConfigurable();
@@ -224,7 +227,7 @@ namespace Zenderia
                 cameraController.Reset();
             } else
             {
-                objectView.editable = true;
+                objectView.editable = objectEditable;
             }
 
             // The room's half-size is the larger of 2 and the object's width and height, halved.
