@@ -91,6 +91,12 @@ public class ObjectTests : System.IDisposable
         host.Run("set_plan_object 2 0");
         host.Run("frames 60");
         Assert.False(View().editable);
+
+        // Tearing the root down with its children undocks each of them (the view change after the test destroys them).
+        root = View().GetConfigurable().rootComponent;
+        var parts = root.GetComponentsInChildren<ComponentView>();
+        root.UnInit(true);
+        Assert.All(parts, c => Assert.True(c.parentComponent == null && c.transform.parent == null));
     }
 
     [Fact]

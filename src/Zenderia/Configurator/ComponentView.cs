@@ -832,9 +832,8 @@ namespace Zenderia.Configurator {
 			Undock();
 
 			if ( recursive ) {
-				// Children undock themselves from this list during UnInit, so iterating it
-				// directly may change it.
-				foreach ( var c in children ) {
+				// Children undock themselves from this list during UnInit, so a copy is iterated.
+				foreach ( var c in children.ToArray() ) {
 					if ( c != null ) { // when stuff goes wrong there might be broken references
 						c.UnInit( recursive );
 					}
