@@ -176,6 +176,21 @@ public class AppTests
     }
 
     [Fact]
+    public void ConfiguredObjectsAddedInIsolation()
+    {
+        LoadPlan();
+        host.Run("isolate_object 33 1");
+        // They get no view until isolation ends; their configurations load, fail and update meanwhile.
+        var shelf = Zenderia.Planner.PlannerInterface.AddPlanObjectConfiguration("shelf");
+        var unknown = Zenderia.Planner.PlannerInterface.AddPlanObjectConfiguration("nothing");
+        Assert.False(shelf.viewCreated || unknown.viewCreated);
+        host.Run($"plan_object_configuration_updated {shelf.configurationId}");
+        Assert.Contains($"requestPlanObjectConstruction({shelf.configurationId})", host.Run("quit_isolation"));
+        Assert.True(shelf.viewCreated && unknown.viewCreated);
+        host.Run("set_view 0");
+    }
+
+    [Fact]
     public void CameraModesZoomAndGestures()
     {
         LoadPlan();

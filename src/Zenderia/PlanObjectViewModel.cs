@@ -368,9 +368,11 @@ namespace Zenderia
 
         public void ConfigurationUpdated()
         {
-            // Throws when no configurable view exists yet, unlike OnConfigurationLoaded, which
-            // checks for null.
-            viewConfigurable.ConfigurationUpdated();
+            // An object without a view (one added in isolation mode) has nothing to update.
+            if (viewConfigurable != null)
+            {
+                viewConfigurable.ConfigurationUpdated();
+            }
         }
 
         public void ConstructionDone()
@@ -387,9 +389,9 @@ namespace Zenderia
                     viewConfigurable.OnConfigurationLoaded();
                 }
             }
-            else
+            else if (viewCreated)
             {
-                // A failed load is shown on the view, which must exist at this point.
+                // A failed load is shown on the view, if it has one.
                 view.OnLoadingError();
             }
         }
