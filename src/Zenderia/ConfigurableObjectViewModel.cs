@@ -56,7 +56,10 @@ namespace Zenderia
 
         public void OnComponentLoadingError()
         {
-            view.OnLoadingError();
+            if (objectView != null)
+            {
+                view.OnLoadingError();
+            }
         }
 
         public void OnPlanObjectCreated(int objectId)
