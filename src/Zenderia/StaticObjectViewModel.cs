@@ -99,7 +99,10 @@ namespace Zenderia
                 Debug.LogErrorFormat("plan object ({0}): type mismatch {1}!={2}", catalogItem.id, objectType.ToString(), objType.ToString());
             objectType = objType;
 
-            view.UpdateDimensions(dims);
+            if (view as UnityEngine.Object != null)
+            {
+                view.UpdateDimensions(dims);
+            }
         }
 
         public void OnCatalogItemLoadError()
