@@ -596,11 +596,11 @@ namespace Zenderia.Configurator
             ObjectView objectView = viewModel.objectView;
             ObjectViewConfigurable viewConfigurable = viewModel.viewConfigurable;
             
-            // The prefab is already instantiated at this point, so an early return leaves an
-            // unparented, unregistered instance in the scene.
+            // The prefab is already instantiated at this point, so an early return destroys it.
             if (objectView == null)
             {
                 Debug.LogError("ObjectView not initialized");
+                UnityEngine.Object.Destroy(instance);
                 return;
             }
             instance.transform.SetParent(objectView.contentRoot, false);
