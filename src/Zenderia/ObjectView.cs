@@ -944,7 +944,7 @@ namespace Zenderia
 				// Icons go at the collider's top right front corner, so a collider must exist.
 				Vector3 pos = boxCollider.size * 0.5f;
 				pos.z *= -1;
-				return MainCamera.Instance.GetScreenPosition(transform.localPosition + pos) * MainController.guiScaleInverse;
+				return MainCamera.Instance.GetScreenPosition(transform.localPosition + boxCollider.center + pos) * MainController.guiScaleInverse;
 			}
 		}
 
