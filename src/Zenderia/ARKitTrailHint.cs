@@ -40,12 +40,13 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// After two seconds the trail moves on even if the pointer never came near the start.
+        /// After two seconds the trail moves on even if the pointer never came near the start,
+        /// unless it is finishing.
         /// </summary>
         IEnumerator LeaveStartPosition()
         {
             yield return new WaitForSeconds(2);
-            if (index == 0)
+            if (index == 0 && !finalize)
             {
                 NextPos();
             }
