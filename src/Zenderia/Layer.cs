@@ -59,10 +59,9 @@ namespace Zenderia
         /// </summary>
         public static UnityEngine.LayerMask Invert(UnityEngine.LayerMask mask)
         {
-            // Only bits 0–30 are flipped; bit 31 (Background) keeps its input state. Example:
-            // InvertedFloorMask is 0x7FFFFFFF ^ 0x800 = 0x7FFFF7FF, every layer except Floor and
-            // Background.
-            return int.MaxValue ^ mask;
+            // All 32 bits are flipped. Example: InvertedFloorMask is ~0x800 = 0xFFFFF7FF, every
+            // layer except Floor.
+            return ~mask;
         }
 
         #region Common Masks
