@@ -34,8 +34,7 @@ namespace Zenderia
             }
             else
             {
-                // An empty path hides the element; GameObject.Find only sees active objects, so it
-                // stays hidden and is not found again.
+                // An empty path hides the element until a later path loads it.
                 GameObject skinLogo = GameObject.Find("SkinLogo");
                 if (skinLogo != null) skinLogo.gameObject.SetActive(false);
             }
@@ -73,9 +72,11 @@ namespace Zenderia
             if (success)
             {
                 // On a failed load nothing is changed, so any earlier sprite and size remain.
-                GameObject skinLogo = GameObject.Find("SkinLogo");
+                // Found through the canvas, as an element hidden by an empty path is inactive.
+                Transform skinLogo = tenantSkinCanvas == null ? null : tenantSkinCanvas.transform.Find("SkinLogo");
                 if (skinLogo != null)
                 {
+                    skinLogo.gameObject.SetActive(true);
                     // Logo is drawn at half its pixel size times guiScale, and its offset scales
                     // with it.
                     float scaleFactor = 0.5f * MainController.guiScale;
@@ -91,9 +92,10 @@ namespace Zenderia
             asset.onImageLoaded -= TenantSkinNoteLoadComplete;
             if (success)
             {
-                GameObject skinNote = GameObject.Find("SkinNote");
+                Transform skinNote = tenantSkinCanvas == null ? null : tenantSkinCanvas.transform.Find("SkinNote");
                 if (skinNote != null)
                 {
+                    skinNote.gameObject.SetActive(true);
                     skinNote.GetComponent<Image>().sprite = asset.loadedSprite;
                     (skinNote.transform as RectTransform).sizeDelta = asset.dimensions * MainController.guiScale;
                 }
@@ -105,9 +107,10 @@ namespace Zenderia
             asset.onImageLoaded -= TenantSkinZenderiaLogoLoadComplete;
             if (success)
             {
-                GameObject skinZenderiaLogo = GameObject.Find("SkinZenderiaLogo");
+                Transform skinZenderiaLogo = tenantSkinCanvas == null ? null : tenantSkinCanvas.transform.Find("SkinZenderiaLogo");
                 if (skinZenderiaLogo != null)
                 {
+                    skinZenderiaLogo.gameObject.SetActive(true);
                     skinZenderiaLogo.GetComponent<Image>().sprite = asset.loadedSprite;
                     (skinZenderiaLogo.transform as RectTransform).sizeDelta = asset.dimensions * 0.4f * MainController.guiScale;
                 }
