@@ -99,7 +99,11 @@ public class RenderTests
         // 1.6 x 0.4 m at 200 pixels a metre; the perspective view is square.
         AssertImage(Interface.CreateComponentTopView(id, 200).data, "PNG", 320, 80);
         AssertImage(Interface.CreateComponentPerspectiveView(id, 256).data, "PNG", 256, 256);
+        // Each render's target texture is released with its camera at the end of the frame.
+        var targets = HostFixture.All<Camera>().Where(c => c.name == "RenderCamera").Select(c => c.targetTexture).ToArray();
+        Assert.Equal(2, targets.Length);
         Assert.DoesNotContain("[Error]", host.Run("create_component_views " + id + " 200 320 1"));
+        Assert.All(targets, t => Assert.True(t == null));
         Assert.True(root.GetHighlighting());
         Assert.Equal(layers, Layers(root));
         host.Run("set_view 0");

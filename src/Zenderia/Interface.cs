@@ -660,6 +660,7 @@ namespace Zenderia
 
             RenderTexture.active = activeRenderTexture;
             returnBitmap.data = texture.EncodeToJPG();
+            UnityEngine.Object.Destroy(texture);
 
             //Set Camera to normal config
             printCam.targetTexture = null;
@@ -947,6 +948,8 @@ namespace Zenderia
             RenderTexture.active = activeRenderTexture;
             
             var bytes = texture.EncodeToPNG();
+            UnityEngine.Object.Destroy(texture);
+            UnityEngine.Object.Destroy(r);
             return bytes;
         }
 
@@ -976,6 +979,8 @@ namespace Zenderia
             RenderTexture.active = activeRenderTexture;
 
             var bytes = texture.EncodeToPNG();
+            UnityEngine.Object.Destroy(texture);
+            UnityEngine.Object.Destroy(r);
             return bytes;
         }
         #endregion
