@@ -142,6 +142,24 @@ public class ObjectTests : System.IDisposable
     }
 
     [Fact]
+    public void DockHintsTurnWithTheObject()
+    {
+        var (_, root, left, _) = Shelf();
+        host.Run($"update_plan_object_rotation {View().viewModel.configurationId} 0 0 1.5708");
+        host.Run($"activate_dock_hints {left.id}");
+        host.Run("frames 40");
+        var preview = Object.FindObjectsOfType<SnapHint>().First().preview.previewComponent.id;
+        // A point and a line dock pair turned a quarter about the model's x axis (the view's -x): their hints turn so in the turned object.
+        host.Run($"set_preview_point_associations {preview} \"{root.id} 2 {left.id} 1 0 0 0 1.5708 0 0\"");
+        host.Run($"set_preview_line_associations {preview} \"{root.id} 2 {left.id} 1 0 0 0 1.5708 0 0 0 0 0 100 0 0 0 0 0 100 0 0\"");
+        var turned = root.transform.rotation * Quaternion.Euler(-90, 0, 0);
+        var hints = Object.FindObjectsOfType<SnapHint>().Where(h => Quaternion.Angle(h.transform.rotation, root.transform.rotation) > 1).ToArray();
+        Assert.Equal(2, hints.Length);
+        Assert.All(hints, h => Assert.True(Quaternion.Angle(turned, h.transform.rotation) < 0.1f, h.transform.rotation.eulerAngles.ToString()));
+        Tap(new Vector3(20, 20));
+    }
+
+    [Fact]
     public void ExternalDragDocksOrDeletes()
     {
         var (_, root, left, right) = Shelf();

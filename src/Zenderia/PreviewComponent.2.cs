@@ -52,7 +52,7 @@ namespace Zenderia
                 lineTo = localToWorld.MultiplyPoint3x4(lineTo);
                 Quaternion quatM = LinearAlgebraUtils.QuaternionFromMatrix(localToWorld);
                 // The result is in Unity Euler degrees, each angle in 0..360.
-                rotation = (Quaternion.Euler(rotation) * quatM).eulerAngles;
+                rotation = (quatM * Quaternion.Euler(rotation)).eulerAngles;
             }
 
             public override string ToString()
@@ -88,7 +88,7 @@ namespace Zenderia
             {
                 position = localToWorld.MultiplyPoint3x4(position);
                 Quaternion quatM = LinearAlgebraUtils.QuaternionFromMatrix(localToWorld);
-                rotation = (Quaternion.Euler(rotation) * quatM).eulerAngles;
+                rotation = (quatM * Quaternion.Euler(rotation)).eulerAngles;
             }
 
             public override string ToString()
