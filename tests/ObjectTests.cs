@@ -64,6 +64,16 @@ public class ObjectTests : System.IDisposable
         output = host.Run("set_item zenderia_white:nothing 500 500 900 0 0 -1") + host.Run("frames 60");
         Assert.Contains("[Error] Loading CatalogItem failed!", output);
         Assert.NotNull(View().GetComponent<ObjectViewMissingBox>());
+
+        // An item whose model fails to load shows the missing box, also when it is set again.
+        host.Run("set_item zenderia_white:lamp 500 500 900 0 0 -1");
+        host.Run("on_catalog_item_loaded zenderia_white:lamp \"{\\\"threeDimensionalAssetIOS\\\":\\\"file:///nothing.bundle\\\"}\"");
+        foreach (var item in new[] { "chair", "lamp", "chair", "lamp" })
+        {
+            host.Run($"set_item zenderia_white:{item} 500 500 900 0 0 -1");
+            host.Run("frames 20");
+            Assert.Equal(item == "lamp", View().GetComponent<ObjectViewMissingBox>() != null);
+        }
     }
 
     [Fact]

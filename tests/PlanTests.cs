@@ -107,8 +107,12 @@ public class PlanTests
     [Fact]
     public void ImageThatFailsToLoadShowsTheMissingBox()
     {
-        Load(Plan("<image url='file:///nothing.png' h='1000'/>"));
-        Assert.NotNull(All<ImageView>().Single().GetComponentInChildren<MissingObject>());
+        // Also the second time, when its download has failed before.
+        foreach (var _ in new[] { 1, 2 })
+        {
+            Load(Plan("<image url='file:///nothing.png' h='1000'/>"));
+            Assert.NotNull(All<ImageView>().Single().GetComponentInChildren<MissingObject>());
+        }
         host.Run("set_view 0");
     }
 

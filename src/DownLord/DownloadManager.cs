@@ -151,6 +151,12 @@ namespace DownLord
                 {
                     AssetBundleDownload dl = download as AssetBundleDownload;
                     dl.distributor.Add(listener);
+                    // The distributor hands a loaded bundle to the late listener; a failed
+                    // download tells it here.
+                    if (dl.state == DownloadBase.State.Error)
+                    {
+                        listener.OnError();
+                    }
                     // The listener has been added, but a download that was dropped under memory
                     // shortage must be queued again to run.
                     CheckReEnqueue(download);
@@ -184,6 +190,10 @@ namespace DownLord
                 {
                     TextureDownload dl = download as TextureDownload;
                     dl.distributor.Add(listener);
+                    if (dl.state == DownloadBase.State.Error)
+                    {
+                        listener.OnError();
+                    }
                     CheckReEnqueue(download);
                 }
                 else
