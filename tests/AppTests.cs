@@ -122,6 +122,13 @@ public class AppTests
         Assert.True(DownloadManager.Instance.memoryShortage);
         Assert.Equal("The device is running low on memory. Some objects may not be shown.", Tap());
         Assert.InRange(popUp.position.x, 0, Screen.width);
+        // Images asked for now are not all loaded, but each gets its answer, also when asked for again: shown or missing.
+        foreach (var _ in new[] { 1, 2 })
+        {
+            host.Run("set_plan_xml \"<plan><image url='file://{DATA}/images/./sketch.png' h='1000'/><image url='file://{DATA}/textures/./walnut.png' h='1000'/></plan>\" -1 1");
+            host.Run("frames 20");
+            Assert.Equal(2, All<ImageView>().Count(v => v.viewModel.isLoaded || v.GetComponentInChildren<MissingObject>() != null));
+        }
 
         host.Run("revoke_memory_warning_wrapper");
         Assert.False(MainController.memoryShortage);

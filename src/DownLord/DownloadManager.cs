@@ -214,9 +214,9 @@ namespace DownLord
 
         private void CheckReEnqueue(DownloadBase download)
         {
-            // The Contains check keeps a download from being queued twice. Nothing is queued
-            // during memory shortage, because the scheduler would drop it again.
-            if(!memoryShortage && download.state == DownloadBase.State.New && !queue.Contains(download))
+            // The Contains check keeps a download from being queued twice. During memory shortage
+            // the scheduler drops it again and tells its listeners of the error.
+            if(download.state == DownloadBase.State.New && !queue.Contains(download))
             {
                 queue.Enqueue(download);
                 download.Enqueued();
