@@ -117,6 +117,21 @@ public class PlanTests
     }
 
     [Fact]
+    public void ImageDownloadClearedWhileLoadingTakesNothing()
+    {
+        // Two images asked for at once load in the same frame; the first one's answer clears the downloads (as leaving
+        // a view under memory shortage does) while the second is under way: that one is not loaded after all.
+        var first = new ImageAsset();
+        var second = new ImageAsset();
+        first.onImageLoaded += (a, ok) => DownLord.DownloadManager.Instance.Clear();
+        var data = System.IO.Path.Combine(System.AppContext.BaseDirectory, "ZenderiaCoreJNI-data");
+        first.Load($"file://{data}/images/./chair_top.png");
+        second.Load($"file://{data}/textures/./oak.png");
+        host.Run("frames 20");
+        Assert.Null(second.loadedSprite);
+    }
+
+    [Fact]
     public void StayInSyncWithCore()
     {
         Load();

@@ -163,7 +163,8 @@ namespace DownLord
                 Debug.LogError(string.Format("{0} ERROR: {1}", this, webRequest.error));
             }
 
-            if (state != State.Error)
+            // A download destroyed meanwhile takes nothing from its request.
+            if (state == State.Loading)
             {
                 AssignLoadee(downloadHandler, webRequest);
 
