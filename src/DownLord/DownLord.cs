@@ -208,11 +208,12 @@ namespace DownLord
         {
             loadee = null;
 
-            // Destroying an unfinished download marks it Error first; only a Loaded download
-            // notifies listeners of destruction.
+            // Destroying an unfinished download reports an error to its listeners; only a Loaded
+            // download notifies them of destruction.
             if (state <= State.Loading)
             {
                 state = State.Error;
+                distributor.OnError();
             }
             else if (state == State.Loaded)
             {
