@@ -64,6 +64,16 @@ public class ObjectTests : System.IDisposable
         output = host.Run("set_item zenderia_white:nothing 500 500 900 0 0 -1") + host.Run("frames 60");
         Assert.Contains("[Error] Loading CatalogItem failed!", output);
         Assert.NotNull(View().GetComponent<ObjectViewMissingBox>());
+
+        // An item whose model fails to load shows the missing box, also when it is set again.
+        host.Run("set_item zenderia_white:lamp 500 500 900 0 0 -1");
+        host.Run("on_catalog_item_loaded zenderia_white:lamp \"{\\\"threeDimensionalAssetIOS\\\":\\\"file:///nothing.bundle\\\"}\"");
+        foreach (var item in new[] { "chair", "lamp", "chair", "lamp" })
+        {
+            host.Run($"set_item zenderia_white:{item} 500 500 900 0 0 -1");
+            host.Run("frames 20");
+            Assert.Equal(item == "lamp", View().GetComponent<ObjectViewMissingBox>() != null);
+        }
     }
 
     [Fact]
@@ -154,6 +164,24 @@ public class ObjectTests : System.IDisposable
         Assert.Contains("requestDeactivateDockHints()", Tap(new Vector3(20, 20)));
         Assert.False(SnapManager.snappingActive);
         Assert.True(root.visible && root.interactive);
+    }
+
+    [Fact]
+    public void DockHintsTurnWithTheObject()
+    {
+        var (_, root, left, _) = Shelf();
+        host.Run($"update_plan_object_rotation {View().viewModel.configurationId} 0 0 1.5708");
+        host.Run($"activate_dock_hints {left.id}");
+        host.Run("frames 40");
+        var preview = Object.FindObjectsOfType<SnapHint>().First().preview.previewComponent.id;
+        // A point and a line dock pair turned a quarter about the model's x axis (the view's -x): their hints turn so in the turned object.
+        host.Run($"set_preview_point_associations {preview} \"{root.id} 2 {left.id} 1 0 0 0 1.5708 0 0\"");
+        host.Run($"set_preview_line_associations {preview} \"{root.id} 2 {left.id} 1 0 0 0 1.5708 0 0 0 0 0 100 0 0 0 0 0 100 0 0\"");
+        var turned = root.transform.rotation * Quaternion.Euler(-90, 0, 0);
+        var hints = Object.FindObjectsOfType<SnapHint>().Where(h => Quaternion.Angle(h.transform.rotation, root.transform.rotation) > 1).ToArray();
+        Assert.Equal(2, hints.Length);
+        Assert.All(hints, h => Assert.True(Quaternion.Angle(turned, h.transform.rotation) < 0.1f, h.transform.rotation.eulerAngles.ToString()));
+        Tap(new Vector3(20, 20));
     }
 
     [Fact]

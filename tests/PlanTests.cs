@@ -107,9 +107,28 @@ public class PlanTests
     [Fact]
     public void ImageThatFailsToLoadShowsTheMissingBox()
     {
-        Load(Plan("<image url='file:///nothing.png' h='1000'/>"));
-        Assert.NotNull(All<ImageView>().Single().GetComponentInChildren<MissingObject>());
+        // Also the second time, when its download has failed before.
+        foreach (var _ in new[] { 1, 2 })
+        {
+            Load(Plan("<image url='file:///nothing.png' h='1000'/>"));
+            Assert.NotNull(All<ImageView>().Single().GetComponentInChildren<MissingObject>());
+        }
         host.Run("set_view 0");
+    }
+
+    [Fact]
+    public void ImageDownloadClearedWhileLoadingTakesNothing()
+    {
+        // Two images asked for at once load in the same frame; the first one's answer clears the downloads (as leaving
+        // a view under memory shortage does) while the second is under way: that one is not loaded after all.
+        var first = new ImageAsset();
+        var second = new ImageAsset();
+        first.onImageLoaded += (a, ok) => DownLord.DownloadManager.Instance.Clear();
+        var data = System.IO.Path.Combine(System.AppContext.BaseDirectory, "ZenderiaCoreJNI-data");
+        first.Load($"file://{data}/images/./chair_top.png");
+        second.Load($"file://{data}/textures/./oak.png");
+        host.Run("frames 20");
+        Assert.Null(second.loadedSprite);
     }
 
     [Fact]

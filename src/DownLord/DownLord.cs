@@ -163,7 +163,8 @@ namespace DownLord
                 Debug.LogError(string.Format("{0} ERROR: {1}", this, webRequest.error));
             }
 
-            if (state != State.Error)
+            // A download destroyed meanwhile takes nothing from its request.
+            if (state == State.Loading)
             {
                 AssignLoadee(downloadHandler, webRequest);
 
@@ -207,11 +208,12 @@ namespace DownLord
         {
             loadee = null;
 
-            // Destroying an unfinished download marks it Error first; only a Loaded download
-            // notifies listeners of destruction.
+            // Destroying an unfinished download reports an error to its listeners; only a Loaded
+            // download notifies them of destruction.
             if (state <= State.Loading)
             {
                 state = State.Error;
+                distributor.OnError();
             }
             else if (state == State.Loaded)
             {

@@ -151,6 +151,12 @@ namespace DownLord
                 {
                     AssetBundleDownload dl = download as AssetBundleDownload;
                     dl.distributor.Add(listener);
+                    // The distributor hands a loaded bundle to the late listener; a failed
+                    // download tells it here.
+                    if (dl.state == DownloadBase.State.Error)
+                    {
+                        listener.OnError();
+                    }
                     // The listener has been added, but a download that was dropped under memory
                     // shortage must be queued again to run.
                     CheckReEnqueue(download);
@@ -184,6 +190,10 @@ namespace DownLord
                 {
                     TextureDownload dl = download as TextureDownload;
                     dl.distributor.Add(listener);
+                    if (dl.state == DownloadBase.State.Error)
+                    {
+                        listener.OnError();
+                    }
                     CheckReEnqueue(download);
                 }
                 else
@@ -204,9 +214,9 @@ namespace DownLord
 
         private void CheckReEnqueue(DownloadBase download)
         {
-            // The Contains check keeps a download from being queued twice. Nothing is queued
-            // during memory shortage, because the scheduler would drop it again.
-            if(!memoryShortage && download.state == DownloadBase.State.New && !queue.Contains(download))
+            // The Contains check keeps a download from being queued twice. During memory shortage
+            // the scheduler drops it again and tells its listeners of the error.
+            if(download.state == DownloadBase.State.New && !queue.Contains(download))
             {
                 queue.Enqueue(download);
                 download.Enqueued();
