@@ -78,6 +78,8 @@ namespace Zenderia {
         }
 
         public void SetTarget(IPlanImageViewModel target) {
+            // The previous target's events no longer move or hide the gizmo.
+            UnsetTarget();
             this.target = target;
             gameObject.SetActive(true);
 
