@@ -29,7 +29,19 @@ namespace UnityEngine
         static T[] Copy<T>(T[] a) => a == null ? Array.Empty<T>() : (T[])a.Clone();
 
         public Bounds bounds { get; set; }
-        public Vector3[] vertices { get => Copy(v); set => v = Copy(value); }
+        // as Unity, an array with fewer vertices than the indices use is refused with an error and the old ones stay
+        public Vector3[] vertices
+        {
+            get => Copy(v);
+            set
+            {
+                var a = Copy(value);
+                foreach (var s in subs)
+                    foreach (int i in s.indices)
+                        if (i >= a.Length) { Debug.LogError("Mesh.vertices: " + a.Length + " vertices, fewer than the indices use"); return; }
+                v = a;
+            }
+        }
         public Vector3[] normals { get => Copy(n); set => n = Copy(value); }
         public Vector2[] uv { get => Copy(uv0); set => uv0 = Copy(value); }
         public Vector2[] uv2 { get => Copy(uv1); set => uv1 = Copy(value); }
