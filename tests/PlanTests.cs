@@ -86,6 +86,9 @@ public class PlanTests
         Assert.DoesNotContain("[E", host.Run("set_camera_mode_orbit") + host.Run("frames 30"));
         Assert.Equal(7, All<WallView>().Count(w => w.GetComponent<MeshFilter>().mesh.vertexCount > 0));
         Assert.Equal(2, All<CeilingView>().Length);
+        // The core sends floor 20 a triangle: its ceiling takes the fewer vertices too.
+        Assert.DoesNotContain("[E", host.Run("update_mesh_2d 20 \"0 0 4000 0 0 3000\" \"0 1 2\""));
+        Assert.Contains(All<CeilingView>(), c => c.GetComponent<MeshFilter>().mesh.vertexCount == 3);
         Assert.NotNull(PlanObject("chair").transform.Find("chair(Clone)"));
         host.Run("set_camera_mode_ortho");
         host.Run("frames 30");

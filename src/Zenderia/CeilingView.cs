@@ -78,7 +78,10 @@ namespace Zenderia {
             }
 
             // Vertices go in before the indices, because SetIndices checks the indices against the
-            // current vertex count.
+            // current vertex count; a new vertex count clears the old triangles first.
+            if (mesh.vertexCount != vertLength) {
+                mesh.Clear();
+            }
             mesh.vertices = floorMesh.vertex;
             mesh.SetIndices(triangles, MeshTopology.Triangles, 0);
             mesh.normals = normals;
