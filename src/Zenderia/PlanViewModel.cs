@@ -300,9 +300,9 @@ namespace Zenderia
         {
             imageElements.Add(imageViewModel);
 
-            // The default is an empty string, not null, so unless it is set to null every image
-            // gets this value, including the empty one.
-            if(draftBase64String != null)
+            // Only draft data that SetDraftImage handed over replaces the image's own; the empty
+            // default leaves it as it is.
+            if(!string.IsNullOrEmpty(draftBase64String))
             {
                 imageViewModel.base64String = draftBase64String;
             }
