@@ -517,19 +517,20 @@ namespace Zenderia
 
         /// <summary>
         /// Places the avatar in the largest floor with an area above zero; rotation is measured
-        /// from the old pos to the new centre. With no such floor it falls back to (1,1,1) and
+        /// from the given pos to the new centre. With no such floor it falls back to (1,1,1) and
         /// rotation 0.
         /// </summary>
         public void GetAvatarEntryPosition(ref Vector3 pos, ref float rotation)
         {
             var bestArea = 0.0f;
+            Vector2 start = pos.V3toV2();
             foreach (FloorViewModel floor in floors)
             {
                 if (bestArea < floor.area)
                 {
                     bestArea = floor.area;
                     Vector2 newCenter = floor.randomPositionInside;
-                    rotation = 90 - LinearAlgebraUtils.FullAngle(pos.V3toV2(), newCenter);
+                    rotation = 90 - LinearAlgebraUtils.FullAngle(start, newCenter);
                     pos.x = newCenter.x;
                     pos.z = newCenter.y;
                 }
