@@ -140,6 +140,9 @@ public class PlanTests
         PlannerInterface.removeElement(((PlanElementViewModel)All<TextView2d>().Single().viewModel).nativeReference);
         Assert.Contains("removeElement(40)", host.Take() + host.Run("frames 1"));
         Assert.Empty(All<TextView2d>());
+        // A chair added at a view position (m) lies there in the core (mm).
+        var added = PlannerInterface.AddPlanObject(new ItemParameter("zenderia_white:chair", new Vector3(0.5f, 0.9f, 0.5f)), new Vector3(1, 0, 2));
+        Near(new Vector3(1, 0, 2), added.position);
         host.Run("set_view 0");
     }
 

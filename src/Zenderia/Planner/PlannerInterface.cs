@@ -414,11 +414,11 @@ namespace Zenderia.Planner
         public static PlanObjectViewModel AddPlanObject(ItemParameter item, Vector3? position = null, float rotation = 0, Rapi.ObjectType objectType = Rapi.ObjectType.Default)
         {
             Vector3 realDimensions = (item.dimensions != null) ? item.dimensions.Value : Constants.defaultDimensions;
-            // Dimensions are converted to model units in place before the native call. The
-            // position is passed through unconverted here, while AddPlanObjectConfiguration
-            // converts it as well.
+            // Dimensions and position are converted to model units in place before the native
+            // call, as AddPlanObjectConfiguration does.
             realDimensions.DimensionViewToModel();
             Vector3 realPosition = (position != null) ? position.Value : Vector3.zero;
+            VectorExtension.PositionViewToModel(ref realPosition);
             // The rotation is given in degrees and the engine takes radians, e.g. 90 becomes about
             // 1.5708.
             IntPtr planElement = addPlanObject(item.id, Rapi.ObjectTypeHelper.ToXmlString(objectType), realDimensions, realPosition, rotation * Mathf.Deg2Rad);
