@@ -76,6 +76,7 @@ namespace Zenderia
         /// </summary>
         public void InitSpecialized(Rapi.DetailType detailType)
         {
+            this.detailType = detailType;
             string prefabName = null;
 
             if (detailType == Rapi.DetailType.door)
