@@ -309,6 +309,10 @@ namespace Zenderia
                 GameObject.Destroy(outlineArcTransform.gameObject);
                 outlineArcTransform = null;
             }
+            // The wall part's material copy and the outlines' own copies go with the section.
+            Destroy(material);
+            if (outlineQuadMaterial != null) Destroy(outlineQuadMaterial);
+            if (outlineArcMaterial != null) Destroy(outlineArcMaterial);
         }
 
         void SetColor(bool active)
