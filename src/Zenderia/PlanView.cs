@@ -24,6 +24,7 @@ namespace Zenderia
 		public CanvasGroup measureGuiTree;
 		public CanvasGroup imageGuiTree;
 
+		IContext context;
 
 
 		#region ViewModel
@@ -176,6 +177,7 @@ namespace Zenderia
 
 			// These handlers must be removed in OnRemove, or the context keeps calling a destroyed
 			// view.
+			this.context = context;
 			context.enterIsolationMode += Context_enterIsolationMode;
 			context.exitIsolationMode += Context_exitIsolationMode;
 		}
@@ -254,15 +256,14 @@ namespace Zenderia
 		}
 
 		/// <summary>
-		/// Unsubscribes via Context.active, which only matches the subscription if the active
-		/// context is still the one passed to Setup.
+		/// Unsubscribes from the context passed to Setup, even when another one is active by now.
 		/// </summary>
 		public override void OnRemove()
 		{
-			if (Context.active != null)
+			if (context != null)
 			{
-				Context.active.enterIsolationMode -= Context_enterIsolationMode;
-				Context.active.exitIsolationMode -= Context_exitIsolationMode;
+				context.enterIsolationMode -= Context_enterIsolationMode;
+				context.exitIsolationMode -= Context_exitIsolationMode;
 			}
 
 			base.OnRemove();
