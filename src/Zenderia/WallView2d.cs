@@ -227,13 +227,15 @@ namespace Zenderia
         private void CreateMeshCollider()
         {
             DestroyWallCollider();
-            if (mesh != null)
-                mesh.Clear();
-            // A mesh collider always starts from a new mesh, and the wall material is restored
-            // because a meta wall had switched to the line material.
-            mesh = new Mesh();
-            // Marked dynamic because the vertices are rewritten on every wall update.
-            mesh.MarkDynamic();
+            // The first mesh collider creates the mesh; a meta wall switching back shows it again
+            // with the vertices just written, and the wall material is restored because a meta
+            // wall had switched to the line material.
+            if (mesh == null)
+            {
+                mesh = new Mesh();
+                // Marked dynamic because the vertices are rewritten on every wall update.
+                mesh.MarkDynamic();
+            }
             mf.mesh = mesh;
 
             mr.material = material;
