@@ -236,6 +236,11 @@ namespace Zenderia
                 // Marked dynamic because the vertices are rewritten on every wall update.
                 mesh.MarkDynamic();
             }
+            else if (mf.sharedMesh != mesh)
+            {
+                // The meta wall's line mesh is shown no more.
+                UnityEngine.Object.Destroy(mf.sharedMesh);
+            }
             mf.mesh = mesh;
 
             mr.material = material;
@@ -270,6 +275,8 @@ namespace Zenderia
             // A line needs two endpoints; only the first two vertices are used.
             if (vertices.Length > 1)
             {
+                // The previous line mesh is destroyed; the wall mesh is kept for a switch back.
+                if (mf.sharedMesh != mesh) UnityEngine.Object.Destroy(mf.sharedMesh);
                 mf.mesh = GenerateLine(vertices[0], vertices[1]);
             }
             else
