@@ -178,13 +178,14 @@ namespace Zenderia
                 }
                 else
                 {
+                    // The new collider takes pointer hits only when the wall is editable.
                     if (meta && wallCollider is MeshCollider)
                     {
-                        CreateBoxCollider(vertices);
+                        CreateCollider(vertices, editable);
                     }
                     else if (!meta && wallCollider is BoxCollider)
                     {
-                        CreateMeshCollider();
+                        CreateCollider(vertices, editable);
                     }
                 }
 
