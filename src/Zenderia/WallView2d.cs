@@ -311,6 +311,10 @@ namespace Zenderia
         {
             base.OnRemove();
             DestroyWallCollider();
+            // The wall's material copy and its meshes go with it (a meta wall shows a line mesh).
+            UnityEngine.Object.Destroy(material);
+            if (mf.sharedMesh != mesh) UnityEngine.Object.Destroy(mf.sharedMesh);
+            UnityEngine.Object.Destroy(mesh);
             UnityEngine.Object.Destroy(this.gameObject);
         }
 
