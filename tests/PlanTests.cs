@@ -104,6 +104,8 @@ public class PlanTests
         Assert.DoesNotContain("[E", output);
         Assert.Empty(All<WallView2d>());
         Assert.Empty(All<NodeView>());
+        // The replaced plans' measure makes no view on a later switch to 3D and back.
+        Assert.DoesNotContain("[E", host.Run("set_camera_mode_orbit") + host.Run("frames 30") + host.Run("set_camera_mode_ortho") + host.Run("frames 30"));
         host.Run("set_view 0");
     }
 

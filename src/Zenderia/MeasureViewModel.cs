@@ -152,6 +152,11 @@ namespace Zenderia
         {
             base.Remove();
 
+            // Unsubscribes so the removed model no longer makes views on later view-mode changes.
+            if (context != null)
+            {
+                context.viewModeChanged -= ContextViewModeChanged;
+            }
             PlannerInterface.RemoveElementCallback(this, PlanElementType.Measure);
         }
     }

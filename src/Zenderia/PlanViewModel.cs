@@ -287,13 +287,16 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// Measures and images get views at once, even before InitPlan, so the plan view must
-        /// already exist.
+        /// Before InitPlan the measure is only stored; InitAllMeasureElements builds its views
+        /// once, later.
         /// </summary>
         public void AddMeasure(MeasureViewModel measureViewModel)
         {
             measureElements.Add(measureViewModel);
-            measureViewModel.InitViews(_context);
+            if (initialized)
+            {
+                measureViewModel.InitViews(_context);
+            }
         }
 
         public void AddImage(ImageViewModel imageViewModel)
