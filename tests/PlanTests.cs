@@ -291,6 +291,22 @@ public class PlanTests
     }
 
     [Fact]
+    public void NotEditablePlan()
+    {
+        host.Run("set_view 0");
+        host.Run("set_view 1");
+        host.Run("set_plan_xml @plan.xml -1 0");
+        host.Run("frames 20");
+        // Neither the text nor the measure's handles take taps and drags.
+        var output = Tap(At(2500, 2000)) + host.Run("key A down") + host.Run("key A up");
+        Assert.Null(Selected);
+        Assert.DoesNotContain("setTextElementContent", output);
+        Vector2 h = All<MeasureView2dHandle>().First().transform.position;
+        Assert.DoesNotContain("setMeasurePoint", Drag(h, h + new Vector2(100, 100)));
+        host.Run("set_view 0");
+    }
+
+    [Fact]
     public void DeleteKeyAndTextEdit()
     {
         Load();

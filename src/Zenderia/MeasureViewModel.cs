@@ -145,6 +145,7 @@ namespace Zenderia
             var view = gameObj.GetComponent<MeasureView2d>();
             view.SetViewModel(this);
             view.Init(planViewModel.viewObject);
+            view.isActive = interactive && _interactive;
             view2d = view;
         }
 

@@ -43,6 +43,18 @@ namespace Zenderia
 			viewModel.RequestInspector();
 		}
 
+		/// <summary>
+		/// A label that is not interactive takes no taps or drags; they reach the plan beneath.
+		/// </summary>
+		public override bool interactive
+		{
+			set
+			{
+				base.interactive = value;
+				textContent.textComponent.raycastTarget = value;
+			}
+		}
+
 		void Awake()
 		{
 			SetSelected(false);

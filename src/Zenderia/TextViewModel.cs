@@ -74,6 +74,8 @@ namespace Zenderia
             var tv2d = go.GetComponent<TextView2d>();
             tv2d.Init(planView);
             tv2d.SetViewModel(this);
+            tv2d.visible = visible;
+            tv2d.interactive = interactive;
             view2d = tv2d;
         }
 
