@@ -40,6 +40,7 @@ namespace Zenderia
         void OnDestroy()
         {
             PlannerInterface.unitChanged -= OnUnitChanged;
+            UnregisterUserEvents();
 
             // The line sits outside this object's hierarchy, so it has to be destroyed here.
             Destroy(measurement.gameObject);
