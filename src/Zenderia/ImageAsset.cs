@@ -45,10 +45,11 @@ namespace Zenderia
                 onImageLoaded(this, false);
         }
         /// <summary>
-        /// Only the sprite reference is cleared; the texture belongs to the download.
+        /// The sprite made on load is destroyed; the texture belongs to the download.
         /// </summary>
         public virtual void OnLoaderDestroy()
         {
+            if (loadedSprite != null) Object.Destroy(loadedSprite);
             loadedSprite = null;
         }
 #endregion
