@@ -141,7 +141,7 @@ namespace Zenderia
 		public void OnEndDrag(PointerEventData eventData)
 		{
 			RectTransform rt = transform as RectTransform;
-			rt.anchoredPosition = eventData.position;
+			rt.anchoredPosition = eventData.position * MainController.guiScaleInverse;
 			MainController.currentAppMain.OnPlanElementDragEnd();
 			// After a drag the enlargement is dropped only if the pointer is no longer over the
 			// handle.

@@ -179,7 +179,7 @@ namespace Zenderia
 
 		public void OnEndDrag(PointerEventData eventData)
 		{
-			(transform as RectTransform).anchoredPosition = eventData.position * MainController.guiScale;
+			(transform as RectTransform).anchoredPosition = eventData.position * MainController.guiScaleInverse;
 			MainController.currentAppMain.OnPlanElementDragEnd();
 			dragging = false;
 			textContent.interactable = true;
