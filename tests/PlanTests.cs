@@ -86,6 +86,9 @@ public class PlanTests
         Assert.DoesNotContain("[E", host.Run("set_camera_mode_orbit") + host.Run("frames 30"));
         Assert.Equal(7, All<WallView>().Count(w => w.GetComponent<MeshFilter>().mesh.vertexCount > 0));
         Assert.Equal(2, All<CeilingView>().Length);
+        // The core sends floor 20 a triangle: its ceiling takes the fewer vertices too.
+        Assert.DoesNotContain("[E", host.Run("update_mesh_2d 20 \"0 0 4000 0 0 3000\" \"0 1 2\""));
+        Assert.Contains(All<CeilingView>(), c => c.GetComponent<MeshFilter>().mesh.vertexCount == 3);
         Assert.NotNull(PlanObject("chair").transform.Find("chair(Clone)"));
         host.Run("set_camera_mode_ortho");
         host.Run("frames 30");
@@ -101,6 +104,8 @@ public class PlanTests
         Assert.DoesNotContain("[E", output);
         Assert.Empty(All<WallView2d>());
         Assert.Empty(All<NodeView>());
+        // The replaced plans' measure makes no view on a later switch to 3D and back.
+        Assert.DoesNotContain("[E", host.Run("set_camera_mode_orbit") + host.Run("frames 30") + host.Run("set_camera_mode_ortho") + host.Run("frames 30"));
         host.Run("set_view 0");
     }
 
@@ -156,6 +161,9 @@ public class PlanTests
         PlannerInterface.removeElement(((PlanElementViewModel)All<TextView2d>().Single().viewModel).nativeReference);
         Assert.Contains("removeElement(40)", host.Take() + host.Run("frames 1"));
         Assert.Empty(All<TextView2d>());
+        // A chair added at a view position (m) lies there in the core (mm).
+        var added = PlannerInterface.AddPlanObject(new ItemParameter("zenderia_white:chair", new Vector3(0.5f, 0.9f, 0.5f)), new Vector3(1, 0, 2));
+        Near(new Vector3(1, 0, 2), added.position);
         host.Run("set_view 0");
     }
 
@@ -312,6 +320,22 @@ public class PlanTests
         menu = Menu;
         Assert.Equal(new[] { "Duplicate", "Info" }, menu.Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.name).OrderBy(n => n));
         Assert.Empty(Object.FindObjectOfType<PlanObjectGizmo>().GetComponentsInChildren<PlanObjectGizmoRotator>());
+        host.Run("set_view 0");
+    }
+
+    [Fact]
+    public void NotEditablePlan()
+    {
+        host.Run("set_view 0");
+        host.Run("set_view 1");
+        host.Run("set_plan_xml @plan.xml -1 0");
+        host.Run("frames 20");
+        // Neither the text nor the measure's handles take taps and drags.
+        var output = Tap(At(2500, 2000)) + host.Run("key A down") + host.Run("key A up");
+        Assert.Null(Selected);
+        Assert.DoesNotContain("setTextElementContent", output);
+        Vector2 h = All<MeasureView2dHandle>().First().transform.position;
+        Assert.DoesNotContain("setMeasurePoint", Drag(h, h + new Vector2(100, 100)));
         host.Run("set_view 0");
     }
 

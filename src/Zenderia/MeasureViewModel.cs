@@ -145,6 +145,7 @@ namespace Zenderia
             var view = gameObj.GetComponent<MeasureView2d>();
             view.SetViewModel(this);
             view.Init(planViewModel.viewObject);
+            view.isActive = interactive && _interactive;
             view2d = view;
         }
 
@@ -152,6 +153,11 @@ namespace Zenderia
         {
             base.Remove();
 
+            // Unsubscribes so the removed model no longer makes views on later view-mode changes.
+            if (context != null)
+            {
+                context.viewModeChanged -= ContextViewModeChanged;
+            }
             PlannerInterface.RemoveElementCallback(this, PlanElementType.Measure);
         }
     }

@@ -287,22 +287,25 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// Measures and images get views at once, even before InitPlan, so the plan view must
-        /// already exist.
+        /// Before InitPlan the measure is only stored; InitAllMeasureElements builds its views
+        /// once, later.
         /// </summary>
         public void AddMeasure(MeasureViewModel measureViewModel)
         {
             measureElements.Add(measureViewModel);
-            measureViewModel.InitViews(_context);
+            if (initialized)
+            {
+                measureViewModel.InitViews(_context);
+            }
         }
 
         public void AddImage(ImageViewModel imageViewModel)
         {
             imageElements.Add(imageViewModel);
 
-            // The default is an empty string, not null, so unless it is set to null every image
-            // gets this value, including the empty one.
-            if(draftBase64String != null)
+            // Only draft data that SetDraftImage handed over replaces the image's own; the empty
+            // default leaves it as it is.
+            if(!string.IsNullOrEmpty(draftBase64String))
             {
                 imageViewModel.base64String = draftBase64String;
             }
@@ -517,19 +520,20 @@ namespace Zenderia
 
         /// <summary>
         /// Places the avatar in the largest floor with an area above zero; rotation is measured
-        /// from the old pos to the new centre. With no such floor it falls back to (1,1,1) and
+        /// from the given pos to the new centre. With no such floor it falls back to (1,1,1) and
         /// rotation 0.
         /// </summary>
         public void GetAvatarEntryPosition(ref Vector3 pos, ref float rotation)
         {
             var bestArea = 0.0f;
+            Vector2 start = pos.V3toV2();
             foreach (FloorViewModel floor in floors)
             {
                 if (bestArea < floor.area)
                 {
                     bestArea = floor.area;
                     Vector2 newCenter = floor.randomPositionInside;
-                    rotation = 90 - LinearAlgebraUtils.FullAngle(pos.V3toV2(), newCenter);
+                    rotation = 90 - LinearAlgebraUtils.FullAngle(start, newCenter);
                     pos.x = newCenter.x;
                     pos.z = newCenter.y;
                 }

@@ -178,13 +178,14 @@ namespace Zenderia
                 }
                 else
                 {
+                    // The new collider takes pointer hits only when the wall is editable.
                     if (meta && wallCollider is MeshCollider)
                     {
-                        CreateBoxCollider(vertices);
+                        CreateCollider(vertices, editable);
                     }
                     else if (!meta && wallCollider is BoxCollider)
                     {
-                        CreateMeshCollider();
+                        CreateCollider(vertices, editable);
                     }
                 }
 
@@ -227,13 +228,20 @@ namespace Zenderia
         private void CreateMeshCollider()
         {
             DestroyWallCollider();
-            if (mesh != null)
-                mesh.Clear();
-            // A mesh collider always starts from a new mesh, and the wall material is restored
-            // because a meta wall had switched to the line material.
-            mesh = new Mesh();
-            // Marked dynamic because the vertices are rewritten on every wall update.
-            mesh.MarkDynamic();
+            // The first mesh collider creates the mesh; a meta wall switching back shows it again
+            // with the vertices just written, and the wall material is restored because a meta
+            // wall had switched to the line material.
+            if (mesh == null)
+            {
+                mesh = new Mesh();
+                // Marked dynamic because the vertices are rewritten on every wall update.
+                mesh.MarkDynamic();
+            }
+            else if (mf.sharedMesh != mesh)
+            {
+                // The meta wall's line mesh is shown no more.
+                UnityEngine.Object.Destroy(mf.sharedMesh);
+            }
             mf.mesh = mesh;
 
             mr.material = material;
@@ -268,6 +276,8 @@ namespace Zenderia
             // A line needs two endpoints; only the first two vertices are used.
             if (vertices.Length > 1)
             {
+                // The previous line mesh is destroyed; the wall mesh is kept for a switch back.
+                if (mf.sharedMesh != mesh) UnityEngine.Object.Destroy(mf.sharedMesh);
                 mf.mesh = GenerateLine(vertices[0], vertices[1]);
             }
             else
@@ -301,6 +311,10 @@ namespace Zenderia
         {
             base.OnRemove();
             DestroyWallCollider();
+            // The wall's material copy and its meshes go with it (a meta wall shows a line mesh).
+            UnityEngine.Object.Destroy(material);
+            if (mf.sharedMesh != mesh) UnityEngine.Object.Destroy(mf.sharedMesh);
+            UnityEngine.Object.Destroy(mesh);
             UnityEngine.Object.Destroy(this.gameObject);
         }
 
