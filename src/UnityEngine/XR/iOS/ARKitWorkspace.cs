@@ -4,17 +4,17 @@ namespace UnityEngine.XR.iOS
 {
 	/*! A 2D point. */
 	public struct ARPoint {
-		/*! Doubleing point x coordinate. */
+		/*! Floating point x coordinate. */
 		public double x;
-		/*! Doubleing point y coordinate. */
+		/*! Floating point y coordinate. */
 		public double y;
 	}
 
 	/*! A 2D size. */
 	public struct ARSize {
-		/*! Doubleing point width. */
+		/*! Floating point width. */
 		public double width;
-		/*! Doubleing point height. */
+		/*! Floating point height. */
 		public double height;
 	}
 
