@@ -255,10 +255,10 @@ namespace Zenderia
             switch (category)
             {
                 case MaterialCategory.Floor:
-                    defaultMaterialDispatcherFloor = new MaterialDispatcher(defaultMaterialFloor, 11);
+                    defaultMaterialDispatcherFloor = new MaterialDispatcher(defaultMaterialFloor, Layer.Floor);
                     return defaultMaterialDispatcherFloor;
                 case MaterialCategory.Wall:
-                    defaultMaterialDispatcherWall = new MaterialDispatcher(defaultMaterialWall, 14);
+                    defaultMaterialDispatcherWall = new MaterialDispatcher(defaultMaterialWall, Layer.StaticStructure);
                     return defaultMaterialDispatcherWall;
                 default:
                     defaultMaterialDispatcherDefault = new MaterialDispatcher(defaultMaterial);
@@ -300,10 +300,10 @@ namespace Zenderia
             switch (category)
             {
                 case MaterialCategory.Floor:
-                    layer = 11;
+                    layer = Layer.Floor;
                     break;
                 case MaterialCategory.Wall:
-                    layer = 14;
+                    layer = Layer.StaticStructure;
                     break;
             }
             // Without a bundled material, the category default is shown at first, and the catalog
@@ -362,7 +362,7 @@ namespace Zenderia
             Material material = new Material(Resources.Load<Material>("Materials/Default"));
             material.name = materialKey;
 
-            materialDispatcher = new MaterialDispatcher(material, 0);
+            materialDispatcher = new MaterialDispatcher(material, Layer.Default);
 
             e.sourceType = ObjectSource.UnityAsset;
             e.materialDispatcher = materialDispatcher;

@@ -242,8 +242,8 @@ namespace Zenderia
 				contentRoot = transform;
 			}
 
-			// Wall sections use layer 13, other objects layer 12.
-			gameObject.layer = viewModel is WallSectionViewModel ? 13 : 12;
+			// Wall sections use the WallSection layer, other objects the Furniture layer.
+			gameObject.layer = viewModel is WallSectionViewModel ? Layer.WallSection : Layer.Furniture;
 
 			if(viewModel.objectType == Rapi.ObjectType.Door)
 			{

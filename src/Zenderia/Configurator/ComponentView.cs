@@ -550,7 +550,7 @@ namespace Zenderia.Configurator {
 
 			if ( boxCollider == null ) {
 				var colliderGo = new GameObject( "boxCollider" );
-				colliderGo.layer = 21;
+				colliderGo.layer = Layer.FurnitureSecondary;
 				colliderGo.transform.SetParent( transform, false );
 				boxCollider = colliderGo.AddComponent<BoxCollider>();
 			}
@@ -595,7 +595,7 @@ namespace Zenderia.Configurator {
 			// Create a new subGameObject representing the mesh
 			GameObject meshGo = new GameObject();
 			meshGo.transform.SetParent( transform, false );
-			meshGo.layer = 12;
+			meshGo.layer = Layer.Furniture;
 
 			// Create and setup mesh
 			Mesh mesh = new Mesh();
@@ -744,7 +744,7 @@ namespace Zenderia.Configurator {
 					// Deactivated and moved to layer 0 at once because Destroy is deferred to the
 					// end of the frame, so bounds and renderer queries this frame ignore it.
 					child.gameObject.SetActive( false );
-					child.gameObject.layer = 0;
+					child.gameObject.layer = Layer.Default;
 					DestroyMeshesDeep( child, skipMask );
 					Destroy( child.gameObject );
 				}
