@@ -520,7 +520,7 @@ namespace Zenderia
 
         [ExposeDifferentiated(PreprocessorCondition = "!NO_PLAN")]
         [MonoPInvokeCallback(typeof(delegate_V_II))]
-        public static void CreatePlanTopView(int sizeX = 720, int sizeY = 520)
+        public static void CreatePlanTopView(int sizeX = Constants.PLAN_THUMBNAIL_SIZE_X, int sizeY = Constants.PLAN_THUMBNAIL_SIZE_Y)
         {
             if (GetIsIsolationMode())
             {
@@ -575,7 +575,7 @@ namespace Zenderia
 
         [ExposeDifferentiated(PreprocessorCondition = "!NO_PLAN")]
         [MonoPInvokeCallback(typeof(delegate_V_I))]
-        public static void CreatePlanTopPrintView(int maxResolution = 4000)
+        public static void CreatePlanTopPrintView(int maxResolution = Constants.PLAN_PRINT_SIZE_MAX)
         {
             PlanAppMain planAppPlan = MainController.currentAppMain as PlanAppMain;
             if (planAppPlan != null)
@@ -583,7 +583,7 @@ namespace Zenderia
                 PlanViewModel planViewModel = planAppPlan.plan;
                 if (planViewModel != null)
                 {
-                    if (maxResolution > 4000) maxResolution = 4000;
+                    if (maxResolution > Constants.PLAN_PRINT_SIZE_MAX) maxResolution = Constants.PLAN_PRINT_SIZE_MAX;
 
                     Bounds bounds = planViewModel.bounds;
 
@@ -686,7 +686,7 @@ namespace Zenderia
 
         [ExposeDifferentiated(InWebGLIntegrated = false, InEditor = false)]
         [MonoPInvokeCallback(typeof(delegate_Bd_II))]
-        public static ByteData CreateComponentTopView(int id, int pixelPerMeter = 200)
+        public static ByteData CreateComponentTopView(int id, int pixelPerMeter = Constants.TOP_IMAGE_PIXEL_PER_METER)
         {
             var returnBitmap = new ByteData();
             if (!ConfiguratorInterface.TryGetPlanObject(id, out var planObject))
@@ -724,7 +724,7 @@ namespace Zenderia
 
         [ExposeDifferentiated(InWebGLIntegrated = false, InEditor = false)]
         [MonoPInvokeCallback(typeof(delegate_Bd_II))]
-        public static ByteData CreateComponentPerspectiveView(int id, int size = 320)
+        public static ByteData CreateComponentPerspectiveView(int id, int size = Constants.THUMBNAIL_SIZE)
         {
             var returnBitmap = new ByteData();
             if (!ConfiguratorInterface.TryGetPlanObject(id, out var planObject))
@@ -752,7 +752,7 @@ namespace Zenderia
 
         [Expose]
         [MonoPInvokeCallback(typeof(delegate_V_IIIB))]
-        public static void CreateComponentViews(int id, int topPixelPerMeter = 200, int perspectiveSize = 320, bool tolerateMinorErrors = true)
+        public static void CreateComponentViews(int id, int topPixelPerMeter = Constants.TOP_IMAGE_PIXEL_PER_METER, int perspectiveSize = Constants.THUMBNAIL_SIZE, bool tolerateMinorErrors = true)
         {
             MainController.Instance.StartCoroutine(CreateComponentViewsRoutine(id, topPixelPerMeter, perspectiveSize, tolerateMinorErrors));
         }
@@ -953,7 +953,7 @@ namespace Zenderia
             return bytes;
         }
 
-        private static byte[] RenderComponentPerspectiveView(ObjectView target, int returnId, Bounds bounds, Camera cam, int size = 320)
+        private static byte[] RenderComponentPerspectiveView(ObjectView target, int returnId, Bounds bounds, Camera cam, int size = Constants.THUMBNAIL_SIZE)
         {
             cam.orthographic = false;
             cam.fieldOfView = 15;
@@ -986,7 +986,7 @@ namespace Zenderia
         #endregion
 
         #region IEnumerator
-        public static IEnumerator CreateComponentViewsRoutine(int id, int topPixelPerMeter = 200, int perspectiveSize = 320, bool tolerateMinorErrors = true)
+        public static IEnumerator CreateComponentViewsRoutine(int id, int topPixelPerMeter = Constants.TOP_IMAGE_PIXEL_PER_METER, int perspectiveSize = Constants.THUMBNAIL_SIZE, bool tolerateMinorErrors = true)
         {
             if (!ConfiguratorInterface.TryGetPlanObject(id, out var planObject))
             {

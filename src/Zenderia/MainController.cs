@@ -276,7 +276,7 @@ namespace Zenderia
             if(instance == this)
             {
                 // only when creating the instance
-                onUnityZenderiaMainLoaded("12");
+                onUnityZenderiaMainLoaded(Constants.AssetRevision);
             }
         }
 
