@@ -94,7 +94,7 @@ namespace Zenderia
                 mainCamera = Camera.main;
             }
 
-            selectionHighlighter = Instantiate(Resources.Load<SelectionHighlighter>("SelectionHighlighter")) as SelectionHighlighter;
+            selectionHighlighter = Instantiate(Resources.Load<SelectionHighlighter>("SelectionHighlighter"));
 
             // Selection is cleared after a delay of 3 without interaction; Quit removes this
             // handler.

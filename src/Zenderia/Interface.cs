@@ -877,7 +877,7 @@ namespace Zenderia
                 }
 
                 // move hidden components to different layer so they won't be rendered
-                MeshUtils.MoveToLayerRecursively(comp.transform, (int)Layer.Invisible, Layer.CombinedFurnitureMask);
+                MeshUtils.MoveToLayerRecursively(comp.transform, Layer.Invisible, Layer.CombinedFurnitureMask);
             }
 
             GameObject renderCam = new GameObject("RenderCamera");
