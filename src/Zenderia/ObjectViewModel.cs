@@ -160,8 +160,7 @@ namespace Zenderia
         /// </summary>
         public virtual ObjectIconsMenu.ObjectIconFeature GetFeatures()
         {
-            ObjectIconsMenu.ObjectIconFeature result = ObjectIconsMenu.ObjectIconFeature.Inspector;
-            return result;
+            return ObjectIconsMenu.ObjectIconFeature.Inspector;
         }
 
         public void SetDimensions(Vector3 newDimensions, Zenderia.Planner.Anchor anchor)

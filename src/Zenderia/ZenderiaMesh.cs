@@ -67,8 +67,7 @@ namespace Zenderia
                 }
                 else
                 {
-                    MaterialDispatcher mTmp = MaterialDatabase.GetDefaultMaterialDispatcher(category);
-                    materialDispatchers.Add(mTmp);
+                    materialDispatchers.Add(MaterialDatabase.GetDefaultMaterialDispatcher(category));
                     dispatcher = materialDispatchers.Count - 1;
                     defaultMaterialDict.Add((int)category, dispatcher);
                 }

@@ -393,9 +393,7 @@ namespace Zenderia.Configurator {
 		/// </summary>
 		private void UpdateDragPlane( PointerEventData eventData ) {
 			if ( dragCamera != null ) {
-				var forwardTransform = dragCamera.transform;
-				Vector3 forward = forwardTransform.forward;
-				dragPlane = new Plane( forward, dragStartPosition );
+				dragPlane = new Plane( dragCamera.transform.forward, dragStartPosition );
 				dragPlaneDirty = false;
 			}
 		}

@@ -35,8 +35,7 @@ namespace Zenderia
                 VectorExtension.PositionModelToView(ref lineTo);
                 // For example, a rotation of (0, π/2, 0) radians becomes (0, 0, -90) degrees.
                 rotation *= Mathf.Rad2Deg;
-                var tmp = new Vector3(-rotation.x, -rotation.z, -rotation.y);
-                rotation = tmp;
+                rotation = new Vector3(-rotation.x, -rotation.z, -rotation.y);
             }
 
             /// <summary>
@@ -80,8 +79,7 @@ namespace Zenderia
                 VectorExtension.PositionModelToView(ref position);
                 rotation *= Mathf.Rad2Deg;
 
-                var tmp = new Vector3(-rotation.x, -rotation.z, -rotation.y);
-                rotation = tmp;
+                rotation = new Vector3(-rotation.x, -rotation.z, -rotation.y);
             }
 
             public void ApplyMatrix(Matrix4x4 localToWorld)
