@@ -292,8 +292,8 @@ namespace Zenderia
             if (plan != null && plan.viewObject != null)
             {
                 Transform viewObjectTransform = plan.viewObject.transform;
-                Bounds center = plan.bounds;
-                Vector3 p = center.center;
+                Bounds bounds = plan.bounds;
+                Vector3 p = bounds.center;
                 p.y = 0;
                 // Bounds are in view-local space, so the offset is rotated by the view's own
                 // rotation.

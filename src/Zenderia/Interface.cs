@@ -531,10 +531,10 @@ namespace Zenderia
             
             var returnBitmap = new ByteData();
             
-            PlanAppMain planAppPlan = MainController.currentAppMain as PlanAppMain;
-            if (planAppPlan != null)
+            PlanAppMain planApp = MainController.currentAppMain as PlanAppMain;
+            if (planApp != null)
             {
-                PlanViewModel planViewModel = planAppPlan.plan;
+                PlanViewModel planViewModel = planApp.plan;
                 if (planViewModel != null)
                 {
                     Bounds bounds = planViewModel.bounds;
@@ -577,10 +577,10 @@ namespace Zenderia
         [MonoPInvokeCallback(typeof(delegate_V_I))]
         public static void CreatePlanTopPrintView(int maxResolution = Constants.PLAN_PRINT_SIZE_MAX)
         {
-            PlanAppMain planAppPlan = MainController.currentAppMain as PlanAppMain;
-            if (planAppPlan != null)
+            PlanAppMain planApp = MainController.currentAppMain as PlanAppMain;
+            if (planApp != null)
             {
-                PlanViewModel planViewModel = planAppPlan.plan;
+                PlanViewModel planViewModel = planApp.plan;
                 if (planViewModel != null)
                 {
                     if (maxResolution > Constants.PLAN_PRINT_SIZE_MAX) maxResolution = Constants.PLAN_PRINT_SIZE_MAX;
@@ -614,7 +614,7 @@ namespace Zenderia
 
                     SelectionManager.ClearSelection();
 
-                    planAppPlan.StartCoroutine(RenderPlanTopViewRoutine());
+                    planApp.StartCoroutine(RenderPlanTopPrintViewRoutine());
                     return;
                 }
             }
@@ -622,7 +622,7 @@ namespace Zenderia
             OnPlanTopPrintViewRenderError();
         }
         
-        private static IEnumerator RenderPlanTopViewRoutine()
+        private static IEnumerator RenderPlanTopPrintViewRoutine()
         {
             // wait one frame (important!) so that all graphics are up to date again.
             yield return new WaitForEndOfFrame();

@@ -278,11 +278,11 @@ namespace Zenderia
 		{
 			float oldY = transform.localPosition.y;
 			// Read before the transform update to compare against the stored dimensions.
-			Vector3 oldDimensions = viewModel.dimensions;
+			Vector3 newDimensions = viewModel.dimensions;
 
 			UpdateTransform();
 
-			bool dimensionsChanged = CheckUpdateDimensions(oldDimensions);
+			bool dimensionsChanged = CheckUpdateDimensions(newDimensions);
 
 			// at the beginning the view might be loaded in 2d and then replaced with the 3d object view
 			bool doShadow = !viewModel.isConfigurable || configurableView.firstConstructionEnded;
@@ -314,7 +314,7 @@ namespace Zenderia
 
 					if(dimensionsChanged)
 					{
-						shadow.UpdateSize(MeshUtils.V3toV2(oldDimensions));
+						shadow.UpdateSize(MeshUtils.V3toV2(newDimensions));
 					}
 				}
 			}

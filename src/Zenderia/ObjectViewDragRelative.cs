@@ -13,15 +13,15 @@ namespace Zenderia
 
         public override void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData)
         {
-            var screensPoint = eventData.pointerPressRaycast.module.eventCamera.WorldToScreenPoint(transform.position);
+            var screenPoint = eventData.pointerPressRaycast.module.eventCamera.WorldToScreenPoint(transform.position);
             // An object behind the camera has no meaningful screen offset, so none is used.
-            if (screensPoint.z <= 0)
+            if (screenPoint.z <= 0)
             {
                 screenOffset = Vector2.zero;
             }
             else
             {
-                screenOffset = (Vector2)screensPoint - eventData.position;
+                screenOffset = (Vector2)screenPoint - eventData.position;
             }
 
             isDragged = true;

@@ -292,7 +292,7 @@ namespace Zenderia.Configurator
         /// because Unity's equality operator treats destroyed objects as null.
         /// </summary>
         static IEnumerator DockTargetToHintRoutine(ComponentView childComponent, ComponentView parentComponent,
-            int ownSnapComponentId, int parentDockId,  Vector3 position)
+            int childDockId, int parentDockId,  Vector3 position)
         {
             var myDockTarget = childComponent;
             SnapManager.DeactivateSnapping(true);
@@ -305,7 +305,7 @@ namespace Zenderia.Configurator
                 yield break;
             }
 
-            RequestDockComponent(myDockTarget.id, ownSnapComponentId, parentComponent.id,parentDockId, position);
+            RequestDockComponent(myDockTarget.id, childDockId, parentComponent.id,parentDockId, position);
             
             if (myDockTarget != null)
             {
@@ -399,23 +399,23 @@ namespace Zenderia.Configurator
             yield return null;
         }
 
-        public static void RequestPlanComponentConstruction(int objectId)
+        public static void RequestPlanComponentConstruction(int componentId)
         {
-            requestPlanComponentConstruction(objectId);
+            requestPlanComponentConstruction(componentId);
         }
 
         [Expose, MonoPInvokeCallback(typeof(Cpp.delegate_V_I))]
-        public static void PlanObjectUpdated(int componentId)
+        public static void PlanObjectUpdated(int objectId)
         {
             IConfigurationViewModel viewModel;
-            if (GetPlanObjectByConfigurationId(componentId, out viewModel))
+            if (GetPlanObjectByConfigurationId(objectId, out viewModel))
             {
                 // Reached when a registered entry was stored as null. The entry is purged so the
                 // next update for this id reports not found.
                 if (viewModel == null)
                 {
-                    Debug.LogError(string.Format("PlanObject {0} is null!", componentId));
-                    planObjects.Remove(componentId);
+                    Debug.LogError(string.Format("PlanObject {0} is null!", objectId));
+                    planObjects.Remove(objectId);
                     return;
                 }
                 viewModel.ConfigurableObjectUpdated();
