@@ -467,7 +467,7 @@ namespace Zenderia
                
                bool containsTransparency = false;
                
-               //due to messed up Zenderia API materials.json, there is a risk that we will have multiple textures defined with same MultipingType; we will use the largest texture in that case
+               //due to messed up Zenderia API materials.json, there is a risk that we will have multiple textures defined with same MappingType; we will use the largest texture in that case
                Dictionary<Zenderia.Model.Texture.MappingType, Zenderia.Model.Texture> texturesWithMappingType = new Dictionary<Zenderia.Model.Texture.MappingType, Zenderia.Model.Texture>();
                foreach (Zenderia.Model.Texture t in textures)
                {

@@ -9,7 +9,7 @@ namespace Zenderia
 
         private void CreateSkinCanvas()
         {
-            // Guarded on exists, but line 111 reads MainCamera.Instance unguarded when the canvas
+            // Guarded on exists, but MainCamera.Instance is read unguarded below when the canvas
             // is first created.
             if(MainCamera.exists) MainCamera.Instance.ActivatePlanBackgroundCamera(true);
             if (tenantSkinCanvas == null)
