@@ -296,7 +296,7 @@ namespace Zenderia
                 }
             }
 
-            int layer = 0;
+            int layer = Layer.Default;
             switch (category)
             {
                 case MaterialCategory.Floor:
