@@ -668,7 +668,7 @@ namespace Zenderia
             MainController.guiCanvasConstant.renderMode = RenderMode.ScreenSpaceOverlay;
             MainController.guiCanvasConstant.planeDistance = 100;
 
-            if (MainCamera.Instance.currentController is OrthoBoundsCameraController orthoBoundsCameraController)
+            if (MainCamera.Instance.currentController is OrthoBoundsCameraController)
             {
                 PlannerInterface.planViewModel.viewObject.SetNodesActive(true);
             }

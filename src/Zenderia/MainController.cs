@@ -582,7 +582,6 @@ namespace Zenderia
         public void SetContentEditable(bool editable) {
             if (MainCamera.exists)
             {
-                var cc = MainCamera.Instance;
                 if (!editable)
                 {
                     SelectionManager.ClearSelection();
