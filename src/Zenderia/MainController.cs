@@ -276,7 +276,7 @@ namespace Zenderia
             if(instance == this)
             {
                 // only when creating the instance
-                onUnityZenderiaMainLoaded("12");
+                onUnityZenderiaMainLoaded(Constants.AssetRevision);
             }
         }
 
@@ -582,7 +582,6 @@ namespace Zenderia
         public void SetContentEditable(bool editable) {
             if (MainCamera.exists)
             {
-                var cc = MainCamera.Instance;
                 if (!editable)
                 {
                     SelectionManager.ClearSelection();

@@ -255,10 +255,10 @@ namespace Zenderia
             switch (category)
             {
                 case MaterialCategory.Floor:
-                    defaultMaterialDispatcherFloor = new MaterialDispatcher(defaultMaterialFloor, 11);
+                    defaultMaterialDispatcherFloor = new MaterialDispatcher(defaultMaterialFloor, Layer.Floor);
                     return defaultMaterialDispatcherFloor;
                 case MaterialCategory.Wall:
-                    defaultMaterialDispatcherWall = new MaterialDispatcher(defaultMaterialWall, 14);
+                    defaultMaterialDispatcherWall = new MaterialDispatcher(defaultMaterialWall, Layer.StaticStructure);
                     return defaultMaterialDispatcherWall;
                 default:
                     defaultMaterialDispatcherDefault = new MaterialDispatcher(defaultMaterial);
@@ -296,14 +296,14 @@ namespace Zenderia
                 }
             }
 
-            int layer = 0;
+            int layer = Layer.Default;
             switch (category)
             {
                 case MaterialCategory.Floor:
-                    layer = 11;
+                    layer = Layer.Floor;
                     break;
                 case MaterialCategory.Wall:
-                    layer = 14;
+                    layer = Layer.StaticStructure;
                     break;
             }
             // Without a bundled material, the category default is shown at first, and the catalog
@@ -362,7 +362,7 @@ namespace Zenderia
             Material material = new Material(Resources.Load<Material>("Materials/Default"));
             material.name = materialKey;
 
-            materialDispatcher = new MaterialDispatcher(material, 0);
+            materialDispatcher = new MaterialDispatcher(material, Layer.Default);
 
             e.sourceType = ObjectSource.UnityAsset;
             e.materialDispatcher = materialDispatcher;
@@ -467,7 +467,7 @@ namespace Zenderia
                
                bool containsTransparency = false;
                
-               //due to messed up Zenderia API materials.json, there is a risk that we will have multiple textures defined with same MultipingType; we will use the largest texture in that case
+               //due to messed up Zenderia API materials.json, there is a risk that we will have multiple textures defined with same MappingType; we will use the largest texture in that case
                Dictionary<Zenderia.Model.Texture.MappingType, Zenderia.Model.Texture> texturesWithMappingType = new Dictionary<Zenderia.Model.Texture.MappingType, Zenderia.Model.Texture>();
                foreach (Zenderia.Model.Texture t in textures)
                {

@@ -393,9 +393,7 @@ namespace Zenderia.Configurator {
 		/// </summary>
 		private void UpdateDragPlane( PointerEventData eventData ) {
 			if ( dragCamera != null ) {
-				var forwardTransform = dragCamera.transform;
-				Vector3 forward = forwardTransform.forward;
-				dragPlane = new Plane( forward, dragStartPosition );
+				dragPlane = new Plane( dragCamera.transform.forward, dragStartPosition );
 				dragPlaneDirty = false;
 			}
 		}
@@ -550,7 +548,7 @@ namespace Zenderia.Configurator {
 
 			if ( boxCollider == null ) {
 				var colliderGo = new GameObject( "boxCollider" );
-				colliderGo.layer = 21;
+				colliderGo.layer = Layer.FurnitureSecondary;
 				colliderGo.transform.SetParent( transform, false );
 				boxCollider = colliderGo.AddComponent<BoxCollider>();
 			}
@@ -595,7 +593,7 @@ namespace Zenderia.Configurator {
 			// Create a new subGameObject representing the mesh
 			GameObject meshGo = new GameObject();
 			meshGo.transform.SetParent( transform, false );
-			meshGo.layer = 12;
+			meshGo.layer = Layer.Furniture;
 
 			// Create and setup mesh
 			Mesh mesh = new Mesh();
@@ -744,7 +742,7 @@ namespace Zenderia.Configurator {
 					// Deactivated and moved to layer 0 at once because Destroy is deferred to the
 					// end of the frame, so bounds and renderer queries this frame ignore it.
 					child.gameObject.SetActive( false );
-					child.gameObject.layer = 0;
+					child.gameObject.layer = Layer.Default;
 					DestroyMeshesDeep( child, skipMask );
 					Destroy( child.gameObject );
 				}
