@@ -29,7 +29,7 @@ namespace Zenderia {
             // Adds new components on every call, so Init is meant to run only once per object.
             MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
             MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-            meshRenderer.lightmapIndex = (int)0;
+            meshRenderer.lightmapIndex = 0;
             meshRenderer.lightmapScaleOffset = viewModel.lightmapScaleOffset;
 
             mesh = new Mesh();

@@ -89,7 +89,7 @@ namespace Zenderia
 		public void Init(Transform parent)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Prefabs/NodeView2d");
-			GameObject view2dGo = (GameObject)Instantiate(prefab);
+			GameObject view2dGo = Instantiate(prefab);
 			view2d = view2dGo.GetComponent<NodeView2d>();
 			view2d.transform.SetParent(parent, false);
 			view2d.nodeView = GetComponent<Selectable>();

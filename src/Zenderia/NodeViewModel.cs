@@ -28,8 +28,7 @@ namespace Zenderia
         {
             get
             {
-                // The native id is narrowed to int by this cast.
-                return (int)PlannerInterface.getNodeId(nativeReference);
+                return PlannerInterface.getNodeId(nativeReference);
             }
         }
 
@@ -127,7 +126,7 @@ namespace Zenderia
         private ViewBase CreateViewObject(PlanView planView, Transform parent = null, bool visible = true, bool interactive = true)
         {
             GameObject prefab = Resources.Load<GameObject>("Prefabs/NodeView");
-            GameObject instance = UnityEngine.Object.Instantiate(prefab) as GameObject;
+            GameObject instance = UnityEngine.Object.Instantiate(prefab);
             // worldPositionStays is false, so the prefab keeps its local transform relative to
             // parent.
             instance.transform.SetParent(parent, false);

@@ -446,7 +446,7 @@ namespace Zenderia
             {
                 // The first leaf runs from (-1,-0.5) to (-0.5,0), a quarter circle of radius 0.5
                 // around (-1,0).
-                float angle = Mathf.PI * 0.5f * (subDivisions - i) / (float)(subDivisions);
+                float angle = Mathf.PI * 0.5f * (subDivisions - i) / subDivisions;
 
                 subPoints[i + 1] = new Vector2(
                     Mathf.Cos(angle) * 0.5f - 1,
@@ -455,7 +455,7 @@ namespace Zenderia
             // second arc
             for (int i = 0; i <= subDivisions; i++)
             {
-                float angle = Mathf.PI * 0.5f * (i) / (float)(subDivisions);
+                float angle = Mathf.PI * 0.5f * (i) / subDivisions;
 
                 // The second leaf continues from (-0.5,0) to (0,-0.5), a quarter circle of radius
                 // 0.5 around the origin.
