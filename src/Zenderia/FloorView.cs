@@ -95,8 +95,8 @@ public class FloorView : PlanElementView, ISelectable, IObjectIconsUser, IOpenCo
     }
 
     public void InitMesh() {
-        gameObject.tag = "StaticStructure";
-        MeshUtils.MoveToLayerRecursively(gameObject.transform, 11);
+        gameObject.tag = Tag.StaticStructure;
+        MeshUtils.MoveToLayerRecursively(gameObject.transform, Layer.Floor);
 
         if (gameObject.GetComponent<MeshFilter>()==null) {
             gameObject.AddComponent<MeshFilter>();
@@ -144,7 +144,7 @@ public class FloorView : PlanElementView, ISelectable, IObjectIconsUser, IOpenCo
         // The outline is raised 0.005 above the floor so it does not z-fight with the floor
         // surface.
         outlineGameObject.transform.localPosition = new Vector3(0, 0.005f, 0);
-        outlineGameObject.layer = 16;
+        outlineGameObject.layer = Layer.Gizmo;
         outlineMesh = outlineGameObject.AddComponent<ZenderiaMesh>();
         MeshRenderer meshRenderer = outlineGameObject.GetComponent<MeshRenderer>();
         outlineGameObject.GetComponent<Renderer>().material = Resources.Load<Material>("Materials/FloorOutline");

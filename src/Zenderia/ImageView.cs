@@ -65,7 +65,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         spriteGameObject.transform.SetParent(transform, false);
         spriteGameObject.transform.localEulerAngles = new Vector3(90, 0, 0);
         sprite = spriteGameObject.AddComponent<SpriteRenderer>();
-        gameObject.layer = 16;
+        gameObject.layer = Layer.Gizmo;
     }
 
     private void SetInteraction() {

@@ -93,9 +93,7 @@ namespace Zenderia
 
         public void InitMesh()
         {
-            // Layer 8 is assigned directly; raycasts or cameras that filter by layer rely on this
-            // number.
-            this.gameObject.layer = 8;
+            this.gameObject.layer = Layer.Plan;
             if (planView.wallTree != null)
             {
                 this.gameObject.transform.parent = planView.wallTree;
