@@ -174,7 +174,7 @@ namespace Zenderia
                 viewModel.point2 = MainCamera.Instance.camera.ScreenToWorldPoint(point2);
             }
 
-            viewModel.label = PlannerInterface.formatMMValueToUnitString(totalDistance*1000, MainController.plannerSettings.unit, UnitFormatType.Short) + "";
+            viewModel.label = PlannerInterface.formatMMValueToUnitString(totalDistance * VectorExtension.VIEW_TO_MODEL_FACTOR, MainController.plannerSettings.unit, UnitFormatType.Short) + "";
 
         }
 

@@ -81,7 +81,7 @@ namespace Zenderia
 			{
 				// The native core reports ceiling height in millimetres; for example, 2500 becomes
 				// 2.5 view units.
-				return PlannerInterface.getCeilingHeight(nativeReference) * 0.001f;
+				return PlannerInterface.getCeilingHeight(nativeReference) * VectorExtension.MODEL_TO_VIEW_FACTOR;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace Zenderia
 		public float maxWallHeight {
 			get {
 				// The native height is scaled by 0.001 for view units; a native 2500 becomes 2.5.
-				return Zenderia.Planner.PlannerInterface.getNodeMaxHeight(nativeReference) * 0.001f;
+				return Zenderia.Planner.PlannerInterface.getNodeMaxHeight(nativeReference) * VectorExtension.MODEL_TO_VIEW_FACTOR;
 			}
 		}
 

@@ -36,7 +36,7 @@ namespace Zenderia {
 		}
 
 		private float GetDistAlongWallOnSide(Side objectSide, WallViewModel.Side wallSide) {
-			return PlannerInterface.getDistAlongWallOnSide(nativeReference, objectSide, wallSide) * 0.001f;
+			return PlannerInterface.getDistAlongWallOnSide(nativeReference, objectSide, wallSide) * VectorExtension.MODEL_TO_VIEW_FACTOR;
 		}
 
 

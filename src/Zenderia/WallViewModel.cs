@@ -93,11 +93,11 @@ namespace Zenderia
         {
             // The native values are in millimetres; this converts them to metres, e.g. 2500 gives
             // 2.5.
-            get { return PlannerInterface.getWallHeight(this.nativeReference) * 0.001f; }
+            get { return PlannerInterface.getWallHeight(this.nativeReference) * VectorExtension.MODEL_TO_VIEW_FACTOR; }
         }
         public float thickness
         {
-            get { return PlannerInterface.getWallThickness(this.nativeReference) * 0.001f; }
+            get { return PlannerInterface.getWallThickness(this.nativeReference) * VectorExtension.MODEL_TO_VIEW_FACTOR; }
         }
         public float angleRad
         {
@@ -110,7 +110,7 @@ namespace Zenderia
         }
         public float wallLength
         {
-            get { return PlannerInterface.getWallLength(this.nativeReference, preferredSide) * 0.001f; }
+            get { return PlannerInterface.getWallLength(this.nativeReference, preferredSide) * VectorExtension.MODEL_TO_VIEW_FACTOR; }
         }
         public Side preferredSide
         {

@@ -797,8 +797,8 @@ namespace Zenderia.Planner
                 for (int i = 0; i < vertices.Length; i++)
                 {
                     //transform to world coordinates
-                    vertices[i].x = vertices[i].x * 0.001f;
-                    vertices[i].y = vertices[i].y * 0.001f;
+                    vertices[i].x = vertices[i].x * VectorExtension.MODEL_TO_VIEW_FACTOR;
+                    vertices[i].y = vertices[i].y * VectorExtension.MODEL_TO_VIEW_FACTOR;
                 }
             }
 
