@@ -201,9 +201,7 @@ namespace Zenderia
 
         public virtual Vector3 GetGizmoPosition()
         {
-            var p = position;
-
-            return new Vector3(p.x, p.y, p.z);
+            return position;
         }
 
         public override void Remove()

@@ -217,8 +217,7 @@ namespace Zenderia
 			{ 
 				// Icons sit just right of the text and slightly below its anchor: half its width
 				// plus 10, then 10 down.
-				var p = (transform as RectTransform).anchoredPosition + new Vector2(textContent.textComponent.preferredWidth/2f + 10f, -10f);
-				return p;
+				return (transform as RectTransform).anchoredPosition + new Vector2(textContent.textComponent.preferredWidth/2f + 10f, -10f);
 			}
 	    }
 

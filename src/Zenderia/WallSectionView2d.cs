@@ -65,8 +65,7 @@ namespace Zenderia
 
         public static WallSectionView2d CreateWallSectionView2d(IObjectViewModel planObject, Transform parent, bool visible = true, bool interactive = true)
         {
-            var go = Instantiate(Resources.Load<WallSectionView2d>("Prefabs/WallSectionView2d"));
-            return go;
+            return Instantiate(Resources.Load<WallSectionView2d>("Prefabs/WallSectionView2d"));
         }
 
 
@@ -428,9 +427,7 @@ namespace Zenderia
             }
             subPoints[subDivisions+1] = Vector2.zero;
 
-            var m = LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0,-1), new Vector2(0,1));
-
-            return m;
+            return LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0,-1), new Vector2(0,1));
         }
 
         public static Mesh GenerateDoubleArc(int subDivisions = 8)
@@ -466,8 +463,7 @@ namespace Zenderia
             }
             subPoints[2*subDivisions + 3] = Vector2.zero;
 
-            var m = LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0, 1), new Vector2(0, 1));
-            return m;
+            return LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0, 1), new Vector2(0, 1));
         }
     }
 }

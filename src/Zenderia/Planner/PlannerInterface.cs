@@ -393,8 +393,7 @@ namespace Zenderia.Planner
             // result is null if that target is not a NodeViewModel.
             IntPtr reference = getReference(planElement);
             GCHandle handle = (GCHandle)reference;
-            NodeViewModel node = handle.Target as NodeViewModel;
-            return node;
+            return handle.Target as NodeViewModel;
         }
 
         public static WallViewModel AddWall(NodeViewModel fromNode, NodeViewModel toNode)
@@ -407,8 +406,7 @@ namespace Zenderia.Planner
             }
             IntPtr reference = getReference(planElement);
             GCHandle handle = (GCHandle)reference;
-            WallViewModel wall = handle.Target as WallViewModel;
-            return wall;
+            return handle.Target as WallViewModel;
         }
 
         public static PlanObjectViewModel AddPlanObject(ItemParameter item, Vector3? position = null, float rotation = 0, Rapi.ObjectType objectType = Rapi.ObjectType.Default)
@@ -481,8 +479,7 @@ namespace Zenderia.Planner
             }
             IntPtr reference = getReference(planElement);
             GCHandle handle = (GCHandle)reference;
-            ImageViewModel image = handle.Target as ImageViewModel;
-            return image;
+            return handle.Target as ImageViewModel;
         }
 
         public static void RemoveElementCallback(ViewModelBase element, PlanElementType type)
