@@ -145,8 +145,8 @@ namespace Zenderia {
 
             // Composing with -90° on X cancels the flat-lay tilt from TargetUpdated, so the target
             // receives the rotation without that tilt.
-            var euler = transform.rotation * Quaternion.Euler(-90, 0, 0);
-            target.rotation = new Vector3(euler.eulerAngles.x, euler.eulerAngles.y, euler.eulerAngles.z);
+            var targetRotation = transform.rotation * Quaternion.Euler(-90, 0, 0);
+            target.rotation = new Vector3(targetRotation.eulerAngles.x, targetRotation.eulerAngles.y, targetRotation.eulerAngles.z);
         }
     }
 

@@ -194,18 +194,18 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
 
     public void OnBeginDrag(PointerEventData eventData) {
         if (interactive) {
-            var gathScreenPosition = MainCamera.Instance.camera.ScreenToWorldPoint(eventData.position);
+            var pointerWorldPosition = MainCamera.Instance.camera.ScreenToWorldPoint(eventData.position);
             // The offset between the image and the pointer is stored at drag start, so the image
             // does not jump to the pointer.
-            dragDiff = viewModel.position - gathScreenPosition;
+            dragDiff = viewModel.position - pointerWorldPosition;
             MainController.currentAppMain.OnPlanElementDragStart();
         }
     }
 
     public void OnDrag(PointerEventData eventData) {
         if (interactive) {
-            var gathScreenPosition = MainCamera.Instance.camera.ScreenToWorldPoint(eventData.position);
-            viewModel.position = gathScreenPosition + dragDiff;
+            var pointerWorldPosition = MainCamera.Instance.camera.ScreenToWorldPoint(eventData.position);
+            viewModel.position = pointerWorldPosition + dragDiff;
         }
     }
 

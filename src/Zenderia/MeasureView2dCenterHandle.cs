@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 namespace Zenderia
 {
     /// <summary>
-    /// The point handle to move the while measurement laments.
+    /// The point handle to move the whole measurement.
     /// </summary>
     public class MeasureView2dCenterHandle : MonoBehaviour
                                           , IBeginDragHandler

@@ -253,16 +253,16 @@ namespace Zenderia
                 floorViewModel.InitViews(_context);
                 // A new floor is interactive only when the plan is editable and the active
                 // PlanMain, if any, has no interaction running.
-                bool iact = editable;
-                if (iact)
+                bool interactive = editable;
+                if (interactive)
                 {
-                    var m = MainController.currentAppMain as PlanMain;
-                    if (m != null)
+                    var planMain = MainController.currentAppMain as PlanMain;
+                    if (planMain != null)
                     {
-                        iact &= !m.IsInteractionActive();
+                        interactive &= !planMain.IsInteractionActive();
                     }
                 }
-                floorViewModel.viewObject.interactive = iact;
+                floorViewModel.viewObject.interactive = interactive;
                 Rapi.Interface.LoadCatalogItems();
             }
         }

@@ -104,13 +104,13 @@ namespace Zenderia
 
 		void InitOutlineQuad(Rapi.DetailType detailType)
 		{
-            var _outlineQuadGO = new GameObject();
-            outlineQuadTransform = _outlineQuadGO.transform;
+            var outlineQuadGO = new GameObject();
+            outlineQuadTransform = outlineQuadGO.transform;
             outlineQuadTransform.SetParent(transform, false);
-            var meshFilter = _outlineQuadGO.AddComponent<MeshFilter>();
+            var meshFilter = outlineQuadGO.AddComponent<MeshFilter>();
 
             SetOutlineMesh(meshFilter, detailType, OutlinePart.wallPart);
-            var meshRenderer = _outlineQuadGO.AddComponent<MeshRenderer>();
+            var meshRenderer = outlineQuadGO.AddComponent<MeshRenderer>();
             if (globalLineMaterial == null) { globalLineMaterial = Resources.Load<Material>("Materials/LineMaterial"); }
             // Each outline gets its own copy of the line material, because scaleX and scaleY are
             // set per instance.
