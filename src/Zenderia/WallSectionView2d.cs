@@ -65,8 +65,7 @@ namespace Zenderia
 
         public static WallSectionView2d CreateWallSectionView2d(IObjectViewModel planObject, Transform parent, bool visible = true, bool interactive = true)
         {
-            var go = Instantiate(Resources.Load<WallSectionView2d>("Prefabs/WallSectionView2d"));
-            return go;
+            return Instantiate(Resources.Load<WallSectionView2d>("Prefabs/WallSectionView2d"));
         }
 
 
@@ -105,13 +104,13 @@ namespace Zenderia
 
 		void InitOutlineQuad(Rapi.DetailType detailType)
 		{
-            var _outlineQuadGO = new GameObject();
-            outlineQuadTransform = _outlineQuadGO.transform;
+            var outlineQuadGO = new GameObject();
+            outlineQuadTransform = outlineQuadGO.transform;
             outlineQuadTransform.SetParent(transform, false);
-            var meshFilter = _outlineQuadGO.AddComponent<MeshFilter>();
+            var meshFilter = outlineQuadGO.AddComponent<MeshFilter>();
 
             SetOutlineMesh(meshFilter, detailType, OutlinePart.wallPart);
-            var meshRenderer = _outlineQuadGO.AddComponent<MeshRenderer>();
+            var meshRenderer = outlineQuadGO.AddComponent<MeshRenderer>();
             if (globalLineMaterial == null) { globalLineMaterial = Resources.Load<Material>("Materials/LineMaterial"); }
             // Each outline gets its own copy of the line material, because scaleX and scaleY are
             // set per instance.
@@ -428,9 +427,7 @@ namespace Zenderia
             }
             subPoints[subDivisions+1] = Vector2.zero;
 
-            var m = LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0,-1), new Vector2(0,1));
-
-            return m;
+            return LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0,-1), new Vector2(0,1));
         }
 
         public static Mesh GenerateDoubleArc(int subDivisions = 8)
@@ -446,7 +443,7 @@ namespace Zenderia
             {
                 // The first leaf runs from (-1,-0.5) to (-0.5,0), a quarter circle of radius 0.5
                 // around (-1,0).
-                float angle = Mathf.PI * 0.5f * (subDivisions - i) / (float)(subDivisions);
+                float angle = Mathf.PI * 0.5f * (subDivisions - i) / subDivisions;
 
                 subPoints[i + 1] = new Vector2(
                     Mathf.Cos(angle) * 0.5f - 1,
@@ -455,7 +452,7 @@ namespace Zenderia
             // second arc
             for (int i = 0; i <= subDivisions; i++)
             {
-                float angle = Mathf.PI * 0.5f * (i) / (float)(subDivisions);
+                float angle = Mathf.PI * 0.5f * (i) / subDivisions;
 
                 // The second leaf continues from (-0.5,0) to (0,-0.5), a quarter circle of radius
                 // 0.5 around the origin.
@@ -466,8 +463,7 @@ namespace Zenderia
             }
             subPoints[2*subDivisions + 3] = Vector2.zero;
 
-            var m = LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0, 1), new Vector2(0, 1));
-            return m;
+            return LineGenerator.CreateMeshFromPath(subPoints, false, new Vector2(0, 1), new Vector2(0, 1));
         }
     }
 }
