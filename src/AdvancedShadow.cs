@@ -218,7 +218,7 @@ public class AdvancedShadowGenerator : MonoBehaviour
 
         if (hidden)
         {
-            NeturalUtils.HideAllRenderers(advancedShadow.transform);
+            RendererUtils.HideAllRenderers(advancedShadow.transform);
         }
 
         advancedShadow.SetTexture(image);

@@ -53,7 +53,7 @@ namespace Zenderia
 					_visible = value;
 					// The trailing false is passed through as given; its meaning is set by
 					// SetAllRenderersEnabled.
-					NeturalUtils.SetAllRenderersEnabled(value, transform, false);
+					RendererUtils.SetAllRenderersEnabled(value, transform, false);
 				}
 			}
 		}

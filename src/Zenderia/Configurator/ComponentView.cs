@@ -28,7 +28,7 @@ namespace Zenderia.Configurator {
 				// Renderers are only touched on an actual change, so setting the same value
 				// repeatedly does nothing.
 				if ( _visible != value ) {
-					NeturalUtils.SetAllRenderersEnabled( value, transform, ( int )Layer.CombinedFurnitureMask );
+					RendererUtils.SetAllRenderersEnabled( value, transform, ( int )Layer.CombinedFurnitureMask );
 					_visible = value;
 				}
 			}

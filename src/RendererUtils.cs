@@ -4,7 +4,7 @@ using UnityEngine;
 /// Switches renderers in a hierarchy on and off without deactivating the objects, so their
 /// scripts keep running.
 /// </summary>
-public static class NeturalUtils
+public static class RendererUtils
 {
     public static void HideAllRenderers(Transform root)
     {
