@@ -323,7 +323,7 @@ public class MainCamera : MonoBehaviour
         if (offsetCenter != null)
         {
             offsetCenter.onProjectionMatrixSet -= OnProjectionMatrixSet;
-            offsetCenter.onProjectionMatrixReset -= OnProjecitionMatrixReset;
+            offsetCenter.onProjectionMatrixReset -= OnProjectionMatrixReset;
         }
     }
 
@@ -715,9 +715,9 @@ public class MainCamera : MonoBehaviour
             _tenantSkinCamera.gameObject.SetActive(activate);
     }
 
-	public void SetZoomLevel(float dist){
+	public void SetZoomLevel(float level){
 		if (currentController is BoundsTargetCameraController) {
-			((currentController as BoundsTargetCameraController)).SetZoomLevel (dist);
+			currentController.SetZoomLevel (level);
 		}
 	}
 
@@ -727,7 +727,7 @@ public class MainCamera : MonoBehaviour
 		if (offsetCenter == null) {
 			offsetCenter = gameObject.AddComponent<OffsetCameraProjection> ();
 			offsetCenter.onProjectionMatrixSet += OnProjectionMatrixSet;
-			offsetCenter.onProjectionMatrixReset += OnProjecitionMatrixReset;
+			offsetCenter.onProjectionMatrixReset += OnProjectionMatrixReset;
 		}
 
 		offsetCenter.left = left;
@@ -759,7 +759,7 @@ public class MainCamera : MonoBehaviour
 		}
 	}
 
-	private void OnProjecitionMatrixReset ()
+	private void OnProjectionMatrixReset ()
 	{
 		if (isolationCamera != null) {			
 			isolationCamera.ResetProjectionMatrix ();
