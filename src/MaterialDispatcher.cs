@@ -175,7 +175,7 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
             combinedMeshRenderer.gameObject.layer = combineLayer;
             // The combined mesh on layer 14, the value the Wall category uses, is also tagged
             // "StaticStructure".
-            if (combineLayer == 14)
+            if (combineLayer == Zenderia.Layer.StaticStructure)
             {
                 combinedMeshRenderer.gameObject.tag = "StaticStructure";
             }

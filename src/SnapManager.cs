@@ -154,7 +154,7 @@ public class SnapManager : MonoBehaviour
 		    ghostTarget.AddComponent<SnapHint>();
 	    }
 	    // Layer depends on whether a highlight is active when the hint is created.
-	    ghostTarget.layer = Highlighter.somethingHighlighted ? 15 : 12;
+	    ghostTarget.layer = Highlighter.somethingHighlighted ? Layer.FurnitureIsolation : Layer.Furniture;
 	    ghostTarget.transform.parent = ghostParent.transform;
 		if (lineHint)
 		{
