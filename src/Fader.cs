@@ -34,11 +34,11 @@ public class Fader : SimpleFader
                 {
                     if (hasAlphaProperty)
                     {
-                        materialAlpha = (float)endValue;
+                        materialAlpha = endValue;
                     }
                     else
                     {
-                        fadeColor.a = (float)endValue;
+                        fadeColor.a = endValue;
                         material.SetColor(MaterialUtils.colorPropId, fadeColor);
                     }
                 }
@@ -47,7 +47,7 @@ public class Fader : SimpleFader
             {
                 // Fade-in always lasts 0.3 s. With fade-out time 1, start 1, end 0.3 and 0.5 s
                 // left, alpha is 0.3 + 0.5 * 0.7 = 0.65.
-                float val = endValue + time / (fadedOut ? fadeOutTime : 0.3f) * (startValue - endValue);
+                float val = endValue + time / (fadedOut ? fadeOutTime : fadeInTime) * (startValue - endValue);
                 if (hasAlphaProperty)
                 {
                     materialAlpha = val;
@@ -150,7 +150,7 @@ public class Fader : SimpleFader
             }
 
             endValue = 1f;
-            time = 0.3f;
+            time = fadeInTime;
 
             fading = true;
         }
