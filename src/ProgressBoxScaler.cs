@@ -15,9 +15,8 @@ public class ProgressBoxScaler : BoxScaler {
 	/// Passed straight to the shader without clamping or scaling.
 	/// </summary>
 	public void SetProgress(float realProgress) {
-		var normalizedProgress = realProgress;
 		if (material != null) {
-			material.SetFloat(MaterialUtils.progressPropId, normalizedProgress);
+			material.SetFloat(MaterialUtils.progressPropId, realProgress);
 		}
 	}
 

@@ -31,9 +31,7 @@ public abstract class ScreenElement {
 		}
 
 		// nearest point in between
-		var upper = c1 / c2;
-
-		factor = upper;
+		factor = c1 / c2;
 
 		var Pb = S.start + factor * d1;
 		return (P - Pb).sqrMagnitude;

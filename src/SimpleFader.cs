@@ -40,8 +40,7 @@ public class SimpleFader : MonoBehaviour {
 				}
 			} else {
 				// Linear from startValue to endValue; time counts down to zero.
-				var newAlpha = endValue + (time / (fadedOut ? fadeOutTime : fadeInTime)) * (startValue - endValue);
-				materialAlpha = newAlpha;
+				materialAlpha = endValue + (time / (fadedOut ? fadeOutTime : fadeInTime)) * (startValue - endValue);
 			}
 		}
 	}

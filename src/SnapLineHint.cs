@@ -13,16 +13,14 @@ public class SnapLineHint : SnapHint
 
 	public Vector3 GetSnapPositionOnLine(Camera cam, Vector2 pointerPosition)
 	{
-		ScreenLine shineScreen = new ScreenLine();
-		shineScreen.start = cam.WorldToScreenPoint(lineFrom);
-		shineScreen.end = cam.WorldToScreenPoint(lineTo);
+		ScreenLine screenLine = new ScreenLine();
+		screenLine.start = cam.WorldToScreenPoint(lineFrom);
+		screenLine.end = cam.WorldToScreenPoint(lineTo);
 		float t;
-		Vector2 pointerPos = pointerPosition;
 		// Only t is used: the pointer projected onto the screen-space line, which maps to the same
 		// fraction between positionFrom and positionTo.
-		ScreenElement.SqrDistance(pointerPos, shineScreen, out t);
-		Vector3 localPos = GetLocalPositionOnLine(t);
-		return localPos;
+		ScreenElement.SqrDistance(pointerPosition, screenLine, out t);
+		return GetLocalPositionOnLine(t);
 	}
 
 	Vector3 GetLocalPositionOnLine(float factor)
