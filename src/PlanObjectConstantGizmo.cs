@@ -48,7 +48,7 @@ public class PlanObjectConstantGizmo : UIBehaviour
 		UnsetTarget();
 	}
 
-	#region ApperanceConsntant
+	#region AppearanceConstant
 
 	[SerializeField]
 	private GameObject rotators;
@@ -87,7 +87,7 @@ public class PlanObjectConstantGizmo : UIBehaviour
 		}
 	}
 
-	#endregion ApperanceConstant
+	#endregion AppearanceConstant
 
 	#region Control Constant
 

@@ -15,7 +15,7 @@ public class PlanObjectGizmo : UIBehaviour
 
 	#endregion MonoBehaviour
 
-	#region ApperanceVariable
+	#region AppearanceVariable
 
 	[SerializeField]
 	protected GameObject rotators;
@@ -25,7 +25,7 @@ public class PlanObjectGizmo : UIBehaviour
 	[SerializeField]
 	protected GameObject[] scalersNonX;
 
-	#endregion ApperanceVariable
+	#endregion AppearanceVariable
 
 	#region Control Variable
 
@@ -93,10 +93,10 @@ public class PlanObjectGizmo : UIBehaviour
 		UnsetTarget();
 		this.target = target;
 		transform.position = target.position;
-		bool isGizmoVisibile = !target.isLocked;
-		bool scalersVisibile = isGizmoVisibile && target.scalable;
-		scalers.gameObject.SetActive(scalersVisibile);
-		if (scalersVisibile)
+		bool isGizmoVisible = !target.isLocked;
+		bool scalersVisible = isGizmoVisible && target.scalable;
+		scalers.gameObject.SetActive(scalersVisible);
+		if (scalersVisible)
 		{
 			var wallObject = target.isWallSection;
 			for (int i = 0; i < scalersNonX.Length; i++)
@@ -105,7 +105,7 @@ public class PlanObjectGizmo : UIBehaviour
 			}
 		}
 
-		rotators.gameObject.SetActive(isGizmoVisibile && target.rotatable);
+		rotators.gameObject.SetActive(isGizmoVisible && target.rotatable);
 		TargetUpdated();
 		target.changed += TargetUpdated;
 		target.removed += TargetRemoved;
