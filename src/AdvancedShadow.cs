@@ -255,7 +255,7 @@ public class AdvancedShadowGenerator : MonoBehaviour
                 continue;
             }
 
-            Matrix4x4 transform = mf.transform.localToWorldMatrix;
+            Matrix4x4 localToWorld = mf.transform.localToWorldMatrix;
             Mesh mesh = mf.sharedMesh;
             if (mesh == null)
             {
@@ -267,7 +267,7 @@ public class AdvancedShadowGenerator : MonoBehaviour
                     continue;
                 }
             }
-            Graphics.DrawMeshNow(mesh, transform);
+            Graphics.DrawMeshNow(mesh, localToWorld);
         }
 
     }

@@ -229,11 +229,11 @@ public static class LinearAlgebraUtils
     public static float FullAngle(Vector2 point1, Vector2 point2)
     {
         Vector2 theVector = point2 - point1;
-        Vector2 theUP = new Vector2(1, 0);
+        Vector2 xAxis = new Vector2(1, 0);
 
-        float angle = Vector2.Angle(theVector, theUP);
+        float angle = Vector2.Angle(theVector, xAxis);
 
-        Vector3 cross = Vector3.Cross(theVector, theUP);
+        Vector3 cross = Vector3.Cross(theVector, xAxis);
 
         if (cross.z > 0)
         {

@@ -138,14 +138,14 @@ public class MaterialUtils {
 	}
 
 	/// <summary>
-	/// Works for any float property despite the out name. A missing property gives 0 and false.
+	/// A missing property gives 0 and false.
 	/// </summary>
-	public static bool TryGetShaderPropertyFloat(Material material, int propertyId, out float metallic) {
+	public static bool TryGetShaderPropertyFloat(Material material, int propertyId, out float value) {
 		if(material.HasProperty(propertyId)) {
-			metallic = material.GetFloat(propertyId);
+			value = material.GetFloat(propertyId);
 			return true;
 		} 
-		metallic = 0f;
+		value = 0f;
 		return false;
 	}
 

@@ -65,11 +65,11 @@ public class ObjectFloater : MonoBehaviour
                 factor = Mathf.Max(0, factor - Time.deltaTime / downTime);
             }
 
-            float height = EaseUtils.EaseQuadraticInOut(factor);
+            float easedFactor = EaseUtils.EaseQuadraticInOut(factor);
             // Writes only while animating, so an idle target is never overwritten.
             if (changed)
             {
-                _target.localPosition = new Vector3(0.0f, this.height * height, 0.0f);
+                _target.localPosition = new Vector3(0.0f, height * easedFactor, 0.0f);
             }
         }
     }
