@@ -29,7 +29,7 @@ public class EventSystemConfigurator : MonoBehaviour
                 {
                     eventSystem.pixelDragThreshold = Mathf.FloorToInt(eventSystem.pixelDragThreshold * Screen.dpi / 90f);
                 }
-                repeatDelay = (eventSystem.currentInputModule as StandaloneInputModule).repeatDelay;
+                repeatDelay = inputModule.repeatDelay;
                 Destroy(this);
             }
         }

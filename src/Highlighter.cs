@@ -58,7 +58,7 @@ public abstract class Highlighter : MonoBehaviour
     /// </summary>
     protected virtual void OnDestroy()
     {
-        if (isActivated && count > 0 && isActivated)
+        if (isActivated && count > 0)
         {
             count--;
             isActivated = false;

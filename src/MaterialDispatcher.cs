@@ -95,9 +95,6 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
             materials[slot] = _material;
             renderer.materials = materials;
         }
-        else
-        {
-        }
 
         return _material;
     }
