@@ -6,7 +6,7 @@ public class Room : MonoBehaviour {
 		// density stays tied to the size.
 		transform.localScale = Vector3.one * (100f * factor);
 
-        GetComponent<Renderer>().material.SetTextureScale("_OcclusionTex", Vector2.one * 5f * factor);
+        GetComponent<Renderer>().material.SetTextureScale(MaterialUtils.TEXTURE_OCCLUSION, Vector2.one * 5f * factor);
     }
 
 	public void SetActive(bool active) {
