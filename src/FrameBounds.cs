@@ -47,23 +47,23 @@ public class FrameBounds : MonoBehaviour
 		var cameraDestination = target.transform.position + target.transform.TransformDirection(bounds.center);// Focus point in World Space
 		// Rays through the middle of each screen edge give the directions of the four frustum side
 		// planes.
-		Vector3 bottomLeft = camera.ViewportPointToRay(new Vector3(0.5f, 1, 0)).direction;
-		Vector3 bottomRight = camera.ViewportPointToRay(new Vector3(0.5f, 0, 0)).direction;
-		Vector3 topLeft = camera.ViewportPointToRay(new Vector3(0f, 0.5f, 0)).direction;
-		Vector3 topRight = camera.ViewportPointToRay(new Vector3(1f, 0.5f, 0)).direction;
+		Vector3 topDirection = camera.ViewportPointToRay(new Vector3(0.5f, 1, 0)).direction;
+		Vector3 bottomDirection = camera.ViewportPointToRay(new Vector3(0.5f, 0, 0)).direction;
+		Vector3 leftDirection = camera.ViewportPointToRay(new Vector3(0f, 0.5f, 0)).direction;
+		Vector3 rightDirection = camera.ViewportPointToRay(new Vector3(1f, 0.5f, 0)).direction;
 
 		Vector3 cameraRight = camera.transform.right;
 		Vector3 cameraUp = camera.transform.up;
 
-		Plane LNormal = new Plane(Vector3.Cross(bottomLeft, cameraRight).normalized, cameraDestination); // Left plane
-		Plane RNormal = new Plane(Vector3.Cross(bottomRight, -cameraRight).normalized, cameraDestination);// Right plane
-		Plane TNormal = new Plane(Vector3.Cross(topLeft, cameraUp).normalized, cameraDestination);// Bottom plane
-		Plane BNormal = new Plane(Vector3.Cross(topRight, -cameraUp).normalized, cameraDestination);// Top plane
+		Plane topSide = new Plane(Vector3.Cross(topDirection, cameraRight).normalized, cameraDestination); // Top plane
+		Plane bottomSide = new Plane(Vector3.Cross(bottomDirection, -cameraRight).normalized, cameraDestination);// Bottom plane
+		Plane leftSide = new Plane(Vector3.Cross(leftDirection, cameraUp).normalized, cameraDestination);// Left plane
+		Plane rightSide = new Plane(Vector3.Cross(rightDirection, -cameraUp).normalized, cameraDestination);// Right plane
 
-		Plane? lPlane = null;
-		Plane? rPlane = null;
-		Plane? tPlane = null;
-		Plane? bPlane = null;
+		Plane? topPlane = null;
+		Plane? bottomPlane = null;
+		Plane? leftPlane = null;
+		Plane? rightPlane = null;
 
 		Vector3 point = new Vector3();
 
@@ -77,48 +77,48 @@ public class FrameBounds : MonoBehaviour
 			var globalPoint = target.transform.TransformDirection(point);
 			var pointInSpace = cameraDestination + globalPoint;
 
-			Plane tmpPlane = new Plane(-LNormal.normal, pointInSpace);
+			Plane tmpPlane = new Plane(-topSide.normal, pointInSpace);
 			// For each side, keeps the corner plane farthest out that still faces the focus point,
 			// i.e. the outermost corner on that side.
-			if (tmpPlane.GetSide(cameraDestination) && ((lPlane == null) || (tmpPlane.distance > lPlane.Value.distance)))
-				lPlane = tmpPlane;
+			if (tmpPlane.GetSide(cameraDestination) && ((topPlane == null) || (tmpPlane.distance > topPlane.Value.distance)))
+				topPlane = tmpPlane;
 
-			tmpPlane = new Plane(-RNormal.normal, pointInSpace);
-			if (tmpPlane.GetSide(cameraDestination) && ((rPlane == null) || (tmpPlane.distance > rPlane.Value.distance)))
-				rPlane = tmpPlane;
+			tmpPlane = new Plane(-bottomSide.normal, pointInSpace);
+			if (tmpPlane.GetSide(cameraDestination) && ((bottomPlane == null) || (tmpPlane.distance > bottomPlane.Value.distance)))
+				bottomPlane = tmpPlane;
 
-			tmpPlane = new Plane(-TNormal.normal, pointInSpace);
-			if (tmpPlane.GetSide(cameraDestination) && ((tPlane == null) || (tmpPlane.distance > tPlane.Value.distance)))
-				tPlane = tmpPlane;
+			tmpPlane = new Plane(-leftSide.normal, pointInSpace);
+			if (tmpPlane.GetSide(cameraDestination) && ((leftPlane == null) || (tmpPlane.distance > leftPlane.Value.distance)))
+				leftPlane = tmpPlane;
 
-			tmpPlane = new Plane(-BNormal.normal, pointInSpace);
-			if (tmpPlane.GetSide(cameraDestination) && ((bPlane == null) || (tmpPlane.distance > bPlane.Value.distance)))
-				bPlane = tmpPlane;
+			tmpPlane = new Plane(-rightSide.normal, pointInSpace);
+			if (tmpPlane.GetSide(cameraDestination) && ((rightPlane == null) || (tmpPlane.distance > rightPlane.Value.distance)))
+				rightPlane = tmpPlane;
 		}
 
-		// Diagonals for later
-		Vector3 TRCorner = Vector3.zero;
-		Vector3 BLCorner = Vector3.zero;
+		// The lines where the top and bottom planes meet and where the left and right planes meet
+		Vector3 horizontalLinePoint = Vector3.zero;
+		Vector3 horizontalLineDirection = Vector3.zero;
 		// Nullable Value throws if no corner produced a plane for a side.
-		LinearAlgebraUtils.PlanePlaneIntersection(lPlane.Value, rPlane.Value, out TRCorner, out BLCorner);
+		LinearAlgebraUtils.PlanePlaneIntersection(topPlane.Value, bottomPlane.Value, out horizontalLinePoint, out horizontalLineDirection);
 
-		Vector3 TLCorner = Vector3.zero;
-		Vector3 BRCorner = Vector3.zero;
-		LinearAlgebraUtils.PlanePlaneIntersection(tPlane.Value, bPlane.Value, out TLCorner, out BRCorner);
+		Vector3 verticalLinePoint = Vector3.zero;
+		Vector3 verticalLineDirection = Vector3.zero;
+		LinearAlgebraUtils.PlanePlaneIntersection(leftPlane.Value, rightPlane.Value, out verticalLinePoint, out verticalLineDirection);
 
-		float distance1 = LinearAlgebraUtils.ClosestDistance(TRCorner, BLCorner, cameraDestination);
-		float distance2 = LinearAlgebraUtils.ClosestDistance(TLCorner, BRCorner, cameraDestination);
+		float distance1 = LinearAlgebraUtils.ClosestDistance(horizontalLinePoint, horizontalLineDirection, cameraDestination);
+		float distance2 = LinearAlgebraUtils.ClosestDistance(verticalLinePoint, verticalLineDirection, cameraDestination);
 
 		Vector3 offset = new Vector3();
 		// The final position comes from the closest point between the two plane-intersection
 		// lines, using the pair farther from the focus.
 		if (distance1 > distance2)
 		{
-			LinearAlgebraUtils.ClosestPoint(TRCorner, BLCorner, TLCorner, BRCorner, out offset);
+			LinearAlgebraUtils.ClosestPoint(horizontalLinePoint, horizontalLineDirection, verticalLinePoint, verticalLineDirection, out offset);
 		}
 		else
 		{
-			LinearAlgebraUtils.ClosestPoint(TLCorner, BRCorner, TRCorner, BLCorner, out offset);
+			LinearAlgebraUtils.ClosestPoint(verticalLinePoint, verticalLineDirection, horizontalLinePoint, horizontalLineDirection, out offset);
 		}
 
 		camera.transform.position = offset;
