@@ -95,9 +95,6 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
             materials[slot] = _material;
             renderer.materials = materials;
         }
-        else
-        {
-        }
 
         return _material;
     }
@@ -175,7 +172,7 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
             combinedMeshRenderer.gameObject.layer = combineLayer;
             // The combined mesh on layer 14, the value the Wall category uses, is also tagged
             // "StaticStructure".
-            if (combineLayer == 14)
+            if (combineLayer == Zenderia.Layer.StaticStructure)
             {
                 combinedMeshRenderer.gameObject.tag = "StaticStructure";
             }
