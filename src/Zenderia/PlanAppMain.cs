@@ -147,7 +147,7 @@ namespace Zenderia
 				// Fog depends on the mode being entered: 0.04 for first person and 0.01 otherwise,
 				// both at half fraction. OnCameraTransitionEnded reapplies the same values once
 				// the switch completes.
-				float fogDensity = type == CameraController.CameraType.FirstPerson ? 0.04f : 0.01f;
+				float fogDensity = type == CameraController.CameraType.FirstPerson ? LightingManager.fogDensityNear : LightingManager.fogDensityFar;
 				float fogDensityFraction = 0.5f;
 				// Fog is cleared when leaving orthographic, and the full density is only restored
 				// when the transition ends. Entering orthographic also clears density and cuts the
@@ -175,7 +175,7 @@ namespace Zenderia
 			}
 			if (LightingManager.exists && !MainCamera.Instance.currentController.isOrthographic)
 			{
-				LightingManager.Instance.SetFogDensity(type == CameraController.CameraType.FirstPerson ? 0.04f : 0.01f, 0.5f);
+				LightingManager.Instance.SetFogDensity(type == CameraController.CameraType.FirstPerson ? LightingManager.fogDensityNear : LightingManager.fogDensityFar, 0.5f);
 			}
 		}
 
