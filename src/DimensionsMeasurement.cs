@@ -87,7 +87,7 @@ public class DimensionsMeasurement : MonoBehaviour
     /// </summary>
     void Init(Transform parent)
     {
-        Measurement measurementPrefab = Resources.Load<Measurement>("Prefabs/Measurement");
+        Measurement measurementPrefab = Resources.Load<Measurement>(Measurement.MEASUREMENT_PREFAB_PATH);
         for (int i = 0; i < 2; i++)
         {
             var measurement = Instantiate<Measurement>(measurementPrefab);

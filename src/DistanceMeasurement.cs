@@ -86,7 +86,7 @@ public class DistanceMeasurement : MonoBehaviour {
 
     public void Init(Transform parent)
     {
-        Measurement measurementPrefab = Resources.Load<Measurement>("Prefabs/Measurement");
+        Measurement measurementPrefab = Resources.Load<Measurement>(Measurement.MEASUREMENT_PREFAB_PATH);
         for (int i = 0; i < LinesQuantity; i++)
         {
             var measurement = Instantiate<Measurement>(measurementPrefab);

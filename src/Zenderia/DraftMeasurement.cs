@@ -82,7 +82,7 @@ namespace Zenderia
 
         public void Init(Transform parent)
         {
-            Measurement measurementPrefab = Resources.Load<Measurement>("Prefabs/Measurement");
+            Measurement measurementPrefab = Resources.Load<Measurement>(Measurement.MEASUREMENT_PREFAB_PATH);
             var newMeasurement = Instantiate<Measurement>(measurementPrefab);
 
             newMeasurement.customOffset = 5;

@@ -68,7 +68,7 @@ public class MeasureView2d : PlanElementView, IPointerClickHandler, IObjectIcons
         // The measurement prefab is created once, so repeat calls only reparent it and subscribe
         // no extra handlers.
         if (measurement == null) {
-			measurement = Instantiate<Measurement>(Resources.Load<Measurement>("Prefabs/Measurement"));
+			measurement = Instantiate<Measurement>(Resources.Load<Measurement>(Measurement.MEASUREMENT_PREFAB_PATH));
             changed += UpdateMeasure;
 			removed += RemoveMeasure;
             measurement.Init();

@@ -282,7 +282,7 @@ namespace Zenderia
         {
             if (measurement == null)
             {
-                var prefab = Resources.Load<Measurement>("Prefabs/Measurement");
+                var prefab = Resources.Load<Measurement>(Measurement.MEASUREMENT_PREFAB_PATH);
                 measurement = GameObject.Instantiate(prefab);
                 // Subscribed only once, since the measurement is created once and reused, and
                 // removing the wall removes it too.
