@@ -15,7 +15,7 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
     private int combineLayer;
     Vector2 textureScale = Vector2.one;
     
-    public MaterialDispatcher(Material initialMaterial, int combineLayer = 0)
+    public MaterialDispatcher(Material initialMaterial, int combineLayer = Zenderia.Layer.Default)
     {
         _material = initialMaterial;
         this.combineLayer = combineLayer;
@@ -165,16 +165,16 @@ public class MaterialDispatcher: ICatalogItemRequester, DownLord.ILoadingListene
                 MaterialTarget target = targets[i];
                 if (target.renderer != null) {
                     target.renderer.enabled = false;
-                    target.renderer.tag = "OriginalRenderer";
+                    target.renderer.tag = Zenderia.Tag.OriginalRenderer;
                 }
             }
             
             combinedMeshRenderer.gameObject.layer = combineLayer;
-            // The combined mesh on layer 14, the value the Wall category uses, is also tagged
-            // "StaticStructure".
+            // The combined mesh on the StaticStructure layer, which the Wall category uses, is also
+            // tagged StaticStructure.
             if (combineLayer == Zenderia.Layer.StaticStructure)
             {
-                combinedMeshRenderer.gameObject.tag = "StaticStructure";
+                combinedMeshRenderer.gameObject.tag = Zenderia.Tag.StaticStructure;
             }
 
             // From now on, DispatchMaterial only updates the merged renderer.

@@ -226,8 +226,8 @@ namespace Zenderia
         }
 
         /// <summary>
-        /// One dispatcher per category is shared by every mesh. Floor combines on layer 11, Wall on
-        /// 14, and anything else on layer 0 with the plain default material.
+        /// One dispatcher per category is shared by every mesh. Floor combines on the Floor layer,
+        /// Wall on StaticStructure, and anything else on Default with the plain default material.
         /// </summary>
         public static MaterialDispatcher GetDefaultMaterialDispatcher(MaterialCategory category)
         {

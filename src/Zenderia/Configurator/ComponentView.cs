@@ -739,8 +739,8 @@ namespace Zenderia.Configurator {
 			for ( int i = 0; i < transform.childCount; ++i ) {
 				var child = transform.GetChild( i );
 				if ( ( Layer.GetMask( child.gameObject.layer ) & skipMask ) == 0 ) {
-					// Deactivated and moved to layer 0 at once because Destroy is deferred to the
-					// end of the frame, so bounds and renderer queries this frame ignore it.
+					// Deactivated and moved to the Default layer at once because Destroy is deferred to
+					// the end of the frame, so bounds and renderer queries this frame ignore it.
 					child.gameObject.SetActive( false );
 					child.gameObject.layer = Layer.Default;
 					DestroyMeshesDeep( child, skipMask );
