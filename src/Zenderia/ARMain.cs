@@ -160,7 +160,7 @@ namespace Zenderia
             outOfSight = point.x < 0 || point.x > 1 || point.y < 0 || point.y > 1;
             if (outOfSight)
             {
-                CertifyOutOfSightArrow();
+                EnsureOutOfSightArrow();
                 point.z = 0;
 
                 // Rotates the arrow by the angle between the screen-centre-to-target vector and
@@ -184,7 +184,7 @@ namespace Zenderia
         {
         }
 
-        void CertifyOutOfSightArrow()
+        void EnsureOutOfSightArrow()
         {
             if (outOfSightArrow == null)
             {

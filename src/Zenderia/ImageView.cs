@@ -73,7 +73,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         // A collider is also kept when loading failed, so the placeholder box can still be hit.
         bool collider = select || loadingErrorOccured;
         if (collider) {
-            CertifyBoxCollider();
+            EnsureBoxCollider();
         }
         EnableSelectGesture(select);
         if (boxCollider != null && viewModel != null && viewModel.isLoaded) {
@@ -82,7 +82,7 @@ public class ImageView : PlanElementView, IPlanImageView, ISelectable, IObjectIc
         }
     }
 
-    private void CertifyBoxCollider() {
+    private void EnsureBoxCollider() {
         if (boxCollider == null) {
             boxCollider = gameObject.AddComponent<BoxCollider>();
         }

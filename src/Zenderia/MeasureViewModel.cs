@@ -81,21 +81,21 @@ namespace Zenderia
         {
             if (context.viewMode == ViewMode.TopOrthogonal)
             {
-                // In 3D mode no view is created, since CertifyView does nothing.
-                CertifyView2d(context);
+                // In 3D mode no view is created, since EnsureView does nothing.
+                EnsureView2d(context);
             }
             else
             {
-                CertifyView(context);
+                EnsureView(context);
             }
             context.viewModeChanged += ContextViewModeChanged;
         }
 
-        private void CertifyView(IContext context)
+        private void EnsureView(IContext context)
         {
         }
 
-        private void CertifyView2d(IContext context)
+        private void EnsureView2d(IContext context)
         {
             bool orthogonalViewMode = context.viewMode == ViewMode.TopOrthogonal;
 
@@ -120,7 +120,7 @@ namespace Zenderia
                 {
                     viewObject.visible = false;
                 }
-                CertifyView2d(context);
+                EnsureView2d(context);
             }
             else
             {
@@ -128,7 +128,7 @@ namespace Zenderia
                 {
                     view2d.gameObject.SetActive(false);
                 }
-                CertifyView(context);
+                EnsureView(context);
             }
         }
 

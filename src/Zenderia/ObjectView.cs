@@ -87,8 +87,8 @@ namespace Zenderia
 				visibilityChanged(visible);
 			}
 
-			CertifyView();	
-			CertifyBoxCollider();
+			EnsureView();	
+			EnsureBoxCollider();
 		}
 
 		BoundsTarget _boundsTarget;
@@ -250,18 +250,18 @@ namespace Zenderia
 				gameObject.AddComponent<ObjectViewDoor>();
 			}
 
-			CertifyView();	
+			EnsureView();	
 
-			// Set after CertifyView and before the collider so the collider is created with real
+			// Set after EnsureView and before the collider so the collider is created with real
 			// dimensions, not NaN.
 			dimensions = viewModel.dimensions;
-			CertifyBoxCollider();
-			CertifyPreloader();
+			EnsureBoxCollider();
+			EnsurePreloader();
 			SetInteraction();
 
 			// Collider size is recomputed for objects that block the avatar when an existing
 			// collider was kept.
-			if(!MainController.isAugmented && !(viewModel is WallSectionViewModel) && collideWithAvatar && CertifyBoxCollider())
+			if(!MainController.isAugmented && !(viewModel is WallSectionViewModel) && collideWithAvatar && EnsureBoxCollider())
 			{
 				UpdateBoxColliderSize();
 			}
@@ -296,7 +296,7 @@ namespace Zenderia
 			{
 				// A freshly created shadow already has the current height and size, so it is not
 				// updated again.
-				doShadow = ! CertifyShadow();
+				doShadow = ! EnsureShadow();
 			}
 
 			if(shadow != null)
@@ -404,7 +404,7 @@ namespace Zenderia
 		/// Creates the box collider if it wasn't set up already, also enables it if it has to be visible.
 		/// </summary>
 		/// <returns><c>false</c> if a new box collider was created, <c>true</c> if not.</returns>
-		bool CertifyBoxCollider()
+		bool EnsureBoxCollider()
 		{
 			// Returns false only when a collider was just created, so callers can skip a second
 			// resize.
@@ -481,7 +481,7 @@ namespace Zenderia
 
 			bool allowClick = active || loadingErrorOccured;
 
-			CertifyBoxCollider();
+			EnsureBoxCollider();
 			EnableClick(allowClick);
 			EnableSelectable(active);
 			EnableDragGesture(active);
@@ -527,7 +527,7 @@ namespace Zenderia
 
 			if(shadowVisible)
 			{
-				CertifyShadow();
+				EnsureShadow();
 			}
 			RemovePreloader();
 
@@ -626,7 +626,7 @@ namespace Zenderia
 
 			if(shadowVisible)
 			{
-				CertifyShadow();
+				EnsureShadow();
 			}
 
 			if(initialConstruction != null)
@@ -648,7 +648,7 @@ namespace Zenderia
 			}
 		}
 
-		void CertifyPreloader()
+		void EnsurePreloader()
 		{
 			if(preloader == null && visible && showPreloader)
 			{
@@ -657,7 +657,7 @@ namespace Zenderia
 			}
 		}
 
-		void CertifyMissingBox()
+		void EnsureMissingBox()
 		{
 			if(!viewModel.isWallSection && missingBox == null)
 			{
@@ -666,7 +666,7 @@ namespace Zenderia
 			}
 		}
 
-		void CertifyView()
+		void EnsureView()
 		{
 			if(viewModel.isConfigurable)
 			{
@@ -681,19 +681,19 @@ namespace Zenderia
 			{
 				if(viewModel.context.viewMode == ViewMode._2d)
 				{
-					CertifyView2d();
+					EnsureView2d();
 				}
 				else
 				{
-					if(CertifyStaticView())
+					if(EnsureStaticView())
 					{
-						CertifyPreloader();
+						EnsurePreloader();
 					}
 				}
 			}
 		}
 
-		void CertifyView2d()
+		void EnsureView2d()
 		{
 			if(viewModel.isWallSection)
 			{
@@ -711,7 +711,7 @@ namespace Zenderia
 			}
 		}
 
-		bool CertifyStaticView()
+		bool EnsureStaticView()
 		{
 			if(staticView == null)
 			{
@@ -723,7 +723,7 @@ namespace Zenderia
 			return false;
 		}
 
-		bool CertifyShadow()
+		bool EnsureShadow()
 		{
 			if(shadow == null)
 			{
@@ -764,9 +764,9 @@ namespace Zenderia
 				// Leaving 2D starts loading the static model if it was never loaded.
 				if(visible && !view2dActive)
 				{
-					if(CertifyStaticView())
+					if(EnsureStaticView())
 					{
-						CertifyPreloader();
+						EnsurePreloader();
 					}
 				}
 			}
@@ -779,7 +779,7 @@ namespace Zenderia
 		public void OnLoadingError()
 		{
 			RemovePreloader();
-			CertifyMissingBox();
+			EnsureMissingBox();
 		}
 
 		#region dragging callbacks

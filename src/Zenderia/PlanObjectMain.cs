@@ -243,7 +243,7 @@ namespace Zenderia
         }
 
         [Conditional("STANDALONE")]
-        private void CertifyArModeButton()
+        private void EnsureArModeButton()
         {
             
         }

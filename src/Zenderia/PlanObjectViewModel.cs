@@ -273,7 +273,7 @@ namespace Zenderia
 
         virtual protected void OnLoadingError()
         {
-            // view is null until a view is created, so this is only valid after CertifyView has
+            // view is null until a view is created, so this is only valid after EnsureView has
             // run.
             view.OnLoadingError();
         }
@@ -310,7 +310,7 @@ namespace Zenderia
 
         override public void InitViews(IContext context)
         {
-            CertifyView();
+            EnsureView();
             context.enterIsolationMode += Context_enterIsolationMode;
             context.exitIsolationMode += Context_exitIsolationMode;
         }
@@ -319,7 +319,7 @@ namespace Zenderia
         /// Creates the view at most once and never while isolation mode is on; non-configurable
         /// objects then request their catalog item, which sets catalogItem and type.
         /// </summary>
-        private void CertifyView()
+        private void EnsureView()
         {
             if (!viewCreated && !context.isolationMode)
             {
@@ -341,7 +341,7 @@ namespace Zenderia
             // destroyed.
             if (isolatedObject == objectView)
             {
-                CertifyView();
+                EnsureView();
             }
             else
             {
@@ -354,7 +354,7 @@ namespace Zenderia
 
         private void Context_exitIsolationMode(IContext context, IObjectView isolatedObject)
         {
-            CertifyView();
+            EnsureView();
             // Every object comes back visible but not editable after isolation ends.
             objectView.editable = false;
             objectView.visible = true;

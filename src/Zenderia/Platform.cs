@@ -25,7 +25,7 @@ namespace Zenderia
 			arSupported = true;
 		}
 
-		public static bool CertifyCameraPermission()
+		public static bool EnsureCameraPermission()
 		{
 			return false;
 		}

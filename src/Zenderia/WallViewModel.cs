@@ -182,16 +182,16 @@ namespace Zenderia
             {
                 // Only the view for the current mode is built; the other one is made lazily in
                 // OnViewModeChanged.
-                CertifyView2d(context);
+                EnsureView2d(context);
             }
             else
             {
-                CertifyView(context);
+                EnsureView(context);
             }
             context.viewModeChanged += OnViewModeChanged;
         }
 
-        void CertifyView(IContext context)
+        void EnsureView(IContext context)
         {
             if (this.viewObject == null)
             {
@@ -201,7 +201,7 @@ namespace Zenderia
             }
         }
 
-        void CertifyView2d(IContext context)
+        void EnsureView2d(IContext context)
         {
             if (this.view2d == null)
             {
@@ -232,7 +232,7 @@ namespace Zenderia
                 }
                 if (active)
                 {
-                    CertifyView2d(context);
+                    EnsureView2d(context);
                     view2d.gameObject.SetActive(active);
                 }
 
@@ -247,8 +247,8 @@ namespace Zenderia
                 {
                     this.view2d.gameObject.SetActive(false);
                 }
-                // CertifyView makes the 3D view exist before visible is set.
-                CertifyView(context);
+                // EnsureView makes the 3D view exist before visible is set.
+                EnsureView(context);
                 viewObject.visible = true;
                 if (active && viewObject != null)
                 {
